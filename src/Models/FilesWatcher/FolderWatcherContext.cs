@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Concurrent;
+using System.Threading;
+using System.Threading.Tasks;
+using Common.Core.Interfaces;
+using Sydalin.DAM.Core.Models.FilesWatcher.FileEvents;
+
+namespace Sydalin.DAM.Core.Models.FilesWatcher
+{
+    /// <summary>
+    /// Queues file events and raises them one at a time on a single long-running background task.
+    /// </summary>
+    public class FolderWatcherContext : IRestartable
+    {
+        private readonly ConcurrentQueue<IFileEvent> _events;
+        private readonly ManualResetEventSlim _resetEvent;
+        private readonly object _sync = new object();
+        private readonly TimeSpan _idleSpinTimeout = TimeSpan.FromMilliseconds(300);
+
+        public bool IsRunning { get; private set; }
+
+        public FolderWatcherContext()
+        {
+            _events = new ConcurrentQueue<IFileEvent>();
+            _resetEvent = new ManualResetEventSlim();
+            InitTask();
+        }
+
+        public void EnqueueEvent(IFileEvent fileEvent)
+        {
+            // Enqueueing and signalling happen under the same lock the sender holds while it
+            // drains the queue, so an event can't slip in between draining and resetting the
+            // signal.
+            lock (_sync)
+            {
+                _events.Enqueue(fileEvent);
+                _resetEvent.Set();
+            }
+        }
+
+        public void Stop()
+        {
+            lock (_sync)
+            {
+                if (IsRunning == false)
+                {
+                    return;
+                }
+
+                // Pending events are thrown away, not raised.
+                _resetEvent.Set();
+                while (_events.TryDequeue(out var _)) ;
+                _resetEvent.Reset();
+
+                IsRunning = false;
+            }
+        }
+
+        public void Restart()
+        {
+            Stop();
+            // Stop sets IsRunning to false, so the old loop quits on its next check, and a new
+            // sender task is started.
+            InitTask();
+        }
+
+        private void InitTask()
+        {
+            IsRunning = true;
+            Task.Factory.StartNew(SendEvents, TaskCreationOptions.LongRunning);
+        }
+
+        private void SendEvents()
+        {
+            while (IsRunning)
+            {
+                lock (_sync)
+                {
+                    // The wait times out after 300 ms. That lets the loop recheck IsRunning, but
+                    // it also keeps the lock held for the length of each wait.
+                    if (_resetEvent.Wait(_idleSpinTimeout) == false || IsRunning == false)
+                    {
+                        continue;
+                    }
+
+                    _resetEvent.Reset();
+                    ExecuteOperations();
+                }
+            }
+        }
+
+        private void ExecuteOperations()
+        {
+            while (_events.TryDequeue(out var fileEvent))
+            {
+                fileEvent.RaiseEvent();
+            }
+        }
+    }
+}
