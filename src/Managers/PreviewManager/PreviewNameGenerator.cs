@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 
-namespace Sydalin.DAM.Core.Managers.PreviewManager
+namespace Sydalin.DAM.Core.Managers
 {
     public static class PreviewNameGenerator
     {
