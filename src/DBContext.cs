@@ -577,6 +577,14 @@ namespace Sydalin.DAM.Core
         }
 
         /// <summary>
+        /// Returns those of the given images that match the query.
+        /// </summary>
+        public List<IDBImageWrapper> GetImagesInQuery(DBImageSelectWrapper imageQuery, List<IDBImageWrapper> dbImages)
+        {
+            return _dbReactorWrapper.GetImagesInQuery(imageQuery, dbImages);
+        }
+
+        /// <summary>
         /// A null image is silently ignored instead of throwing, unlike most other image members
         /// here.
         /// </summary>
@@ -586,6 +594,11 @@ namespace Sydalin.DAM.Core
             {
                 _dbReactorWrapper.SetImageExivAttributes(dbImage, metadata);
             }
+        }
+
+        public void SetImageExivAttributes(IEnumerable<SetImageExivDTO> imageExifs)
+        {
+            _dbReactorWrapper.SetImagesExivAttributes(imageExifs);
         }
 
         public void FetchImageAttributes(IDBImageWrapper image)

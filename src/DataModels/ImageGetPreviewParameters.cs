@@ -17,7 +17,7 @@ namespace Sydalin.DAM.Core.DataModels
 
         public bool IsForceUpdate { get; private set; }
 
-        public ImageGetPreviewParameters(IDAMImageModel model, PreviewSizeEnum previewSize, Action<IImagePreviewDataModel> previewAction, bool isForceUpdate = false)
+        public ImageGetPreviewParameters(IDAMImageModel model, PreviewSizeEnum previewSize, Action<IImagePreviewDataModel> previewAction = null, bool isForceUpdate = false)
         {
             Model = model;
             PreviewAction = previewAction;

@@ -7,6 +7,8 @@ namespace Sydalin.DAM.Core.Enums
     {
         Replace,
         Add,
-        Remove
+        Remove,
+        // The gallery is cleared and refilled: the same mode as Replace.
+        Reset = Replace
     }
 }

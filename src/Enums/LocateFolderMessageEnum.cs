@@ -6,6 +6,8 @@ namespace Sydalin.DAM.Core.Enums
     public enum LocateFolderMessageEnum
     {
         SubfoldersExist,
-        OpenedImagesExist
+        OpenedImagesExist,
+        FolderInHierarchyAlreadyExists = SubfoldersExist,
+        FolderInHierarchyIsLoadedAlready = OpenedImagesExist
     }
 }

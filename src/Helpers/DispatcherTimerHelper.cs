@@ -13,7 +13,7 @@ namespace Sydalin.DAM.Core.Helpers
                 IsEnabled = false,
             };
             // The timer starts disabled, so callers must call Start before any tick fires.
-            timer.Tick += delegate (object sender, EventArgs args)
+            timer.Tick += delegate (object sender, System.EventArgs args)
             {
                 onTickAction.Invoke();
             };

@@ -25,5 +25,13 @@ namespace Sydalin.DAM.Core.Helpers
         {
             return IsFileSupported(imageMetadata, DAMStorage.MinimalSupportedSize);
         }
+
+        /// <summary>
+        /// The same size rule for an image already in the catalog.
+        /// </summary>
+        public static bool IsFileSupported(int width, int height)
+        {
+            return width > DAMStorage.MinimalSupportedSize.Width && height > DAMStorage.MinimalSupportedSize.Height;
+        }
     }
 }

@@ -61,6 +61,8 @@ namespace Sydalin.DAM.Core.Interfaces
         /// </summary>
         DateTime? TodayDate { get; }
         bool IsNewOnboardingNeeded { get; set; }
+        bool IsSurveySkipped { get; set; }
+        bool IsSurveyCompleted { get; set; }
 
         /// <summary>
         /// The bool result reports whether loading succeeded.

@@ -2,10 +2,12 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Common.Core.DataModels.History;
 using Common.Core.Interfaces;
+using Common.Infrastructure.Enums;
 using DBCoreWinWrapper;
 using Sydalin.DAM.Core.DataModels;
 using Sydalin.DAM.Core.DataModels.BaseStates;
 using Sydalin.DAM.Core.Enums;
+using DefaultSmartFiltersEnum = Sydalin.DAM.Core.Enums.DefaultSmartFiltersEnum;
 using Sydalin.DAM.Core.Models;
 using Sydalin.DAM.Core.Models.Import.DataModels;
 using Sydalin.DAM.Core.Models.Nodes;
@@ -403,6 +405,11 @@ namespace Sydalin.DAM.Core.Interfaces
         /// Sets image EXIV attributes
         /// </summary>
         void SetImageMetadata(IDBImageWrapper image, DBExivImgAttribWrapper exivAttributes);
+
+        /// <summary>
+        /// Sets EXIV attributes of many images in one queued operation
+        /// </summary>
+        void SetImagesMetadata(IEnumerable<SetImageExivDTO> imageExifs, SubPriorityEnum priority);
         
         /// <summary>
         /// Saves folder tree to DB

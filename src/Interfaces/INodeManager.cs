@@ -6,6 +6,7 @@ using Common.Core.Interfaces;
 using DBCoreWinWrapper;
 using Sydalin.DAM.Core.DataModels;
 using Sydalin.DAM.Core.Enums;
+using DefaultSmartFiltersEnum = Sydalin.DAM.Core.Enums.DefaultSmartFiltersEnum;
 using Sydalin.DAM.Core.Interfaces.Managers;
 using Sydalin.DAM.Core.Managers;
 using Sydalin.DAM.Core.Managers.Nodes;
@@ -107,9 +108,9 @@ namespace Sydalin.DAM.Core.Interfaces
         Task<ImportInformationDataModel> GetCurrentImportInfoAsync();
         Task<DBImageSelectWrapper> GetSmartFilterQueryAsync(DBSmartFilterWrapper smartFilter);
         /// <summary>
-        /// Each pair holds a node and its child count, down to the given depth.
+        /// Each pair holds a node and its depth in the tree, down to the given depth.
         /// </summary>
-        List<(CatalogNodeModel Node, int ChildrenCount)> GetNodeWithChildrenForRoot(int depth);
+        List<(CatalogNodeModel node, int depth)> GetNodeWithChildrenForRoot(int depth);
 
         /// <summary>
         /// Gets the node model for a built-in smart filter.
@@ -137,6 +138,14 @@ namespace Sydalin.DAM.Core.Interfaces
         /// The original folder is passed so both folders can be updated.
         /// </summary>
         void MoveImages(List<IDAMImageModel> images, FolderNodeModel originalFolder, FolderNodeModel destinationFolder);
+        /// <summary>
+        /// Like MoveImages for files already moved on disk: only the catalog and the nodes follow.
+        /// </summary>
+        void ChangeImagesRefFolder(List<IDAMImageModel> images, FolderNodeModel sourceFolder, FolderNodeModel destinationFolder);
+        /// <summary>
+        /// Adds the folders through the folder importer, without a progress dialog.
+        /// </summary>
+        Task AddNewFolderAsync(IEnumerable<AddFolderParameters> parameters);
         /// <summary>
         /// Raises ImagesWithoutFolderRemoved for the given images.
         /// </summary>

@@ -44,6 +44,11 @@ namespace Sydalin.DAM.Core.Interfaces
         /// Tries to find in memoryCache preview with size equal or less than requested. if not - returns null.
         /// </summary>
         Task<IImagePreviewDataModel> GetEqualOrLesserPreviewFromMemoryCacheAsync(IDAMImageModel model, PreviewSizeEnum previewSize);
+
+        /// <summary>
+        /// Tries to find in the disk cache a preview with size equal or less than requested. if not - returns null.
+        /// </summary>
+        Task<IImagePreviewDataModel> GetEqualOrLesserPreviewFromDiskCacheAsync(IDAMImageModel model, PreviewSizeEnum previewSize);
         
         /// <summary>
         /// Get the preview for specified image. If preview for this size does not exist - it will be created.

@@ -42,6 +42,7 @@ using Sydalin.Core.Storages;
 using Sydalin.DAM.Core.DataModels;
 using Sydalin.DAM.Core.EventArgs;
 using Sydalin.DAM.Core.Interfaces;
+using Sydalin.DAM.Core.Interfaces.Managers;
 using Sydalin.DAM.Core.Managers.History;
 using Sydalin.DAM.Core.Models;
 using Sydalin.DAM.Core.Models.Factories;
@@ -78,6 +79,8 @@ namespace Sydalin.DAM.Core.Managers
 
         #endregion
 
+        public event Action CurrentImageStateUpdated;
+
         public AdjustmentManager(IDBManager dbManager, IPreviewManager previewManager, DAMStorage storage, 
             SydalinStorage sydalinStorage, IRenderManager renderManager, ILayersManager layersManager, IUIController uiController, IOperationManager operationManager, 
             IImageLoader imageLoader, IHistoryStateLoader historyStateLoader, IBrushService brushService, IEventAggregator eventAggregator, 
@@ -100,6 +103,15 @@ namespace Sydalin.DAM.Core.Managers
         }
 
         #region Public methods
+
+        /// <summary>
+        /// Reloads the current state of the image open in the editor when it is one of the given
+        /// images.
+        /// </summary>
+        public Task CurrentImageUpdateAsync(IList<IDAMImageModel> images)
+        {
+            return ApplyStateToOpenedImage(images.ToList(), image => Task.FromResult(image.CurrentState), CancellationToken.None);
+        }
 
         public void CopyAdjustmentFromSelectedImage()
         {
@@ -462,6 +474,7 @@ namespace Sydalin.DAM.Core.Managers
             // for the image shown in the editor.
             await stateLoader.AddStateToHistoryAsync(imageDocument, deserialize, newState, imageModel, cancellationToken, _historyStateLoader)
                 .ConfigureAwait(false);
+            CurrentImageStateUpdated?.Invoke();
         }
 
         private async Task AddStatesToImagesAsync(Dictionary<IDAMImageModel, IDBImageStateWrapper> imagesStates, CancellationToken cancellationToken)

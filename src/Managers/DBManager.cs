@@ -672,6 +672,12 @@ namespace Sydalin.DAM.Core.Managers
             EnqueueAsync(op, SubPriorityEnum.BackgroundOperation);
         }
 
+        public void SetImagesMetadata(IEnumerable<SetImageExivDTO> imageExifs, SubPriorityEnum priority)
+        {
+            SetImagesExivAttributesOperation op = new SetImagesExivAttributesOperation(imageExifs);
+            EnqueueAsync(op, priority);
+        }
+
         public void SaveAndFetchTree(IFolderTreeNode rootNode, DBVolumeWrapper volume)
         {
             SaveAndFetchTreeOperation op = new SaveAndFetchTreeOperation(rootNode, volume);

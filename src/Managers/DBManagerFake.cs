@@ -1,4 +1,5 @@
 using Common.Infrastructure.Extensions;
+using Common.Infrastructure.Enums;
 using DBCoreWinWrapper;
 using Sydalin.DAM.Core.DataModels;
 using Sydalin.DAM.Core.Interfaces;
@@ -10,6 +11,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Common.Core.DataModels.History;
 using Sydalin.DAM.Core.Enums;
+using DefaultSmartFiltersEnum = Sydalin.DAM.Core.Enums.DefaultSmartFiltersEnum;
 using Unity;
 using System.Threading;
 
@@ -636,6 +638,10 @@ namespace Sydalin.DAM.Core.Managers
         }
 
         public void SetImageMetadata(IDBImageWrapper image, DBExivImgAttribWrapper exivAttributes)
+        {
+        }
+
+        public void SetImagesMetadata(IEnumerable<SetImageExivDTO> imageExifs, SubPriorityEnum priority)
         {
         }
 

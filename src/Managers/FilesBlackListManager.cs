@@ -193,7 +193,7 @@ namespace Sydalin.DAM.Core.Managers
             }).ToList();
         }
 
-        private List<FileInfo> GetFilteredImagePaths(IEnumerable<FileInfo> fileInfos, HashSet<string> existingImages = null)
+        public List<FileInfo> GetFilteredImagePaths(IEnumerable<FileInfo> fileInfos, HashSet<string> existingImages = null)
         {
             return fileInfos.Where(fileInfo => existingImages?.Contains(fileInfo.FullName) != true
                                                && ImageFileTypes.IsFileSupported(fileInfo)

@@ -268,7 +268,7 @@ namespace Sydalin.DAM.Core.Managers
 
             // Exceptions are ignored so that one failing image does not stop the others, and the
             // database removal below still runs.
-            _imagesManager.RemoveImages(imageModels, saveImageSampleLocation: true, ignoreExceptions: true);
+            _imagesManager.RemoveImages(imageModels, raiseImagesRemoved: true, removeFromCache: true);
             _imagesManager.RemoveImagesFromDB(imageModels);
         }
     }

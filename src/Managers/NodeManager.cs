@@ -10,6 +10,7 @@ using Prism.Events;
 using Sydalin.DAM.Core.DataModels;
 using Sydalin.DAM.Core.Dialogs;
 using Sydalin.DAM.Core.Enums;
+using DefaultSmartFiltersEnum = Sydalin.DAM.Core.Enums.DefaultSmartFiltersEnum;
 using Sydalin.DAM.Core.Extensions;
 using Sydalin.DAM.Core.FileSystem.Commands;
 using Sydalin.DAM.Core.Helpers;
@@ -788,7 +789,7 @@ namespace Sydalin.DAM.Core.Managers
                 var isSuccess = _storage.FolderCache.TryAdd(newFolder);
                 if (isSuccess)
                 {
-                    parent.AddChild(newFolder, notify: true, selectOnAdd: selectOnAdd, renameOnAdd: renameOnAdd);
+                    parent.AddChild(newFolder, raiseEvent: true, selectOnAdd: selectOnAdd, renameOnAdd: renameOnAdd);
                 }
 
                 // Raised even if the cache add failed, so listeners may see the same root folder
@@ -963,6 +964,21 @@ namespace Sydalin.DAM.Core.Managers
             destinationFolder.AddChildImageModels(movedImages, true);
 
             RaiseNodesChanged();
+        }
+
+        /// <inheritdoc/>
+        public void ChangeImagesRefFolder(List<IDAMImageModel> images, FolderNodeModel sourceFolder, FolderNodeModel destinationFolder)
+        {
+            _dbManager.ChangeImagesFolder(images, destinationFolder.FolderPathModel);
+            sourceFolder.RemoveImagesFromNode(images);
+            destinationFolder.AddChildImageModels(images, true);
+            RaiseNodesChanged();
+        }
+
+        /// <inheritdoc/>
+        public Task AddNewFolderAsync(IEnumerable<AddFolderParameters> parameters)
+        {
+            return IOContainer.Instance.Resolve<Models.Import.IFolderImporter>().AddNewFolderAsync(parameters, null);
         }
 
         /// <inheritdoc/>

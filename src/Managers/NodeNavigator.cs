@@ -10,6 +10,7 @@ using Sydalin.DAM.Core.Interfaces;
 using Sydalin.DAM.Core.Interfaces.Managers;
 using Sydalin.DAM.Core.Models;
 using Sydalin.DAM.Core.Models.Nodes;
+using Sydalin.DAM.Core.Models.Nodes.SmartFilters;
 using Sydalin.DAM.Core.Settings;
 using Sydalin.DAM.Core.Storages;
 using Prism.Events;
@@ -27,7 +28,7 @@ namespace Sydalin.DAM.Core.Managers
         public bool IsSmartFilterSelected => _storage.CurrentNode?.NodeType == NodeTypeEnum.SmartFilter;
         public bool IsFolderSelected => _storage.CurrentNode?.NodeType == NodeTypeEnum.Folder;
         public bool IsCurrentNodeTrash => (_storage.CurrentNode as SmartFilterNodeModel)?.IsTrash ?? false;
-        public bool IsCurrentNodeLostEdits => _storage.CurrentNode?.NodeType == NodeTypeEnum.LostEdit;
+        public bool IsCurrentNodeLostEdits => _storage.CurrentNode is LostEditsNodeModel;
 
         private readonly DAMStorage          _storage;
         private readonly IEventAggregator    _eventAggregator;

@@ -13,6 +13,7 @@ using DBCoreWinWrapper;
 using Sydalin.DAM.Core.DataModels;
 using Sydalin.DAM.Core.Interfaces;
 using Sydalin.DAM.Core.Models;
+using Sydalin.DAM.Core.Models.Nodes;
 using Sydalin.DAM.Core.Storages;
 using Unity;
 

@@ -157,6 +157,13 @@ namespace Sydalin.DAM.Core.Managers
             return _previewGetter.GetEqualOrLesserPreviewFromMemoryCacheAsync(model, previewSize);
         }
 
+        public Task<IImagePreviewDataModel> GetEqualOrLesserPreviewFromDiskCacheAsync(
+            IDAMImageModel model,
+            PreviewSizeEnum previewSize)
+        {
+            return _previewGetter.GetEqualOrLesserPreviewFromDiskCacheAsync(model, previewSize);
+        }
+
         public bool IsPreviewInMemoryCache(IDAMImageModel model, PreviewSizeEnum previewSize)
         {
             return _previewGetter.IsPreviewInMemoryCache(model, previewSize);

@@ -30,6 +30,10 @@ namespace Sydalin.DAM.Core.Mediators
         /// Carries a read-only collection, so subscribers cannot change the list they are given.
         /// </summary>
         public IEventMediatorEvent<IReadOnlyCollection<IDAMImageModel>> LostUpdated { get; }
+        /// <summary>
+        /// Carries the images whose EXIF data was just written to the catalog.
+        /// </summary>
+        public IEventMediatorEvent<IReadOnlyCollection<IDAMImageModel>> ExivDataUpdated { get; }
 
         public ImageModelEventsGroup()
         {
@@ -40,6 +44,7 @@ namespace Sydalin.DAM.Core.Mediators
             ImageFirstlyChanged = new EventMediatorEvent<IDAMImageModel>();
             NewImagesAdded = new EventMediatorEvent<IReadOnlyCollection<IDAMImageModel>>();
             LostUpdated = new EventMediatorEvent<IReadOnlyCollection<IDAMImageModel>>();
+            ExivDataUpdated = new EventMediatorEvent<IReadOnlyCollection<IDAMImageModel>>();
         }
     }
 }

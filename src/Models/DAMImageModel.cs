@@ -65,6 +65,11 @@ namespace Sydalin.DAM.Core.Models
         public int Width => DBImage?.Width ?? 1;
         public int ImportIndex => DBImage?.ImportIndex ?? 1;
         public long Size => DBImage?.FileSize ?? 0L;
+        private static readonly string[] VideoExtensions = { ".mp4", ".mov", ".m4v", ".avi", ".mts", ".wmv" };
+        public bool IsVideo => VideoExtensions.Contains(GetFileExtension().ToLowerInvariant());
+        public TimeSpan VideoDuration { get; set; }
+        public int TutorialId { get; set; }
+        private IEnumerable<string> _stateResources;
         public string FileSystemId { get; set; }
         public long Id => DBImage.Id;
         public long PathId => DBImage.PathId;
@@ -347,6 +352,22 @@ namespace Sydalin.DAM.Core.Models
             SetAspectRatio(CurrentState);
 
             RaiseImageStateChanged(imageStateArgs.IsInitialStateSet);
+        }
+
+        /// <summary>
+        /// Completes before returning, so the caller reads the new state right after.
+        /// </summary>
+        public void SetCurrentState(ImageStateArgs imageStateArgs)
+        {
+            SetCurrentStateAsync(imageStateArgs).GetAwaiter().GetResult();
+        }
+
+        /// <summary>
+        /// Keeps the resource names of the state set next (plug-in mode).
+        /// </summary>
+        public void SetStateResources(IEnumerable<string> resources)
+        {
+            _stateResources = resources;
         }
 
         public void SetRating(int rating)

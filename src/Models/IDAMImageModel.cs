@@ -69,6 +69,9 @@ namespace Sydalin.DAM.Core.Models
         /// The file size, kept as a long so large files do not overflow an int.
         /// </summary>
         long Size { get; }
+        bool IsVideo { get; }
+        TimeSpan VideoDuration { get; set; }
+        int TutorialId { get; set; }
 
         bool GetIsImageExist();
         void SetRawJpgType(RawJpgType rawJpgType);
@@ -106,6 +109,8 @@ namespace Sydalin.DAM.Core.Models
         /// </summary>
         Task<bool> CanAddState(ImageStateArgs imageStateArgs);
         Task SetCurrentStateAsync(ImageStateArgs imageStateArgs);
+        void SetCurrentState(ImageStateArgs imageStateArgs);
+        void SetStateResources(IEnumerable<string> resources);
 
         void SetRating(int rating);
         void SetTrashed(bool isTrashed);

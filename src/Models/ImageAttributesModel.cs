@@ -50,6 +50,8 @@ namespace Sydalin.DAM.Core.Models
 
         public bool IsFullFilled => ExivAttributes?.IsFullFilled ?? false;
 
+        public int ExivVersion => ExivAttributes?.ExivVersion ?? 0;
+
         public DBExivImgAttribWrapper ExivAttributes { get; private set; }
 
         internal ImageAttributesModel(DBExivImgAttribWrapper exivAttributes, ImagePathModel pathModel)
@@ -71,6 +73,14 @@ namespace Sydalin.DAM.Core.Models
             }
 
             return _imageDateTime.Value;
+        }
+
+        /// <summary>
+        /// Recomputes the cached capture time, so metadata filled since the first read is used.
+        /// </summary>
+        public void UpdateImageDateTime()
+        {
+            _imageDateTime = CreateImageDateTime();
         }
 
         public string GetImageDateTime(string pattern)

@@ -17,6 +17,7 @@ using Common.Plugin;
 using Sydalin.Core.Documents;
 using Sydalin.DAM.Core.Interfaces;
 using Sydalin.DAM.Core.Interfaces.Managers;
+using Sydalin.DAM.Core.Interfaces.Tutorial;
 using Sydalin.DAM.Core.Managers;
 using Unity;
 
@@ -111,6 +112,25 @@ namespace Sydalin.DAM.Core.Models
                 // ActionExecute is null-checked here, unlike in OpenDocumentsAsync, so a missing
                 // handler just skips navigation.
                 _container.FilesCommands.Open.ActionExecute?.Invoke();
+            }
+        }
+
+        /// <summary>
+        /// Copies the tutorial sample images, adds them without a folder and gives each the id of
+        /// its scenario, which the tutorial node filters on.
+        /// </summary>
+        public async Task AddTutorialImagesAsync()
+        {
+            var scenarios = IOContainer.Instance.Resolve<ITutorialService>().CopyImagesToTutorialDirectory().ToList();
+            var addedImages = await _nodeManager.ImportForQuickEditsManager
+                .AddImagesWithoutFolderAsync(scenarios.Select(x => x.ImageFile).ToList()).ConfigureAwait(false);
+            foreach (var scenario in scenarios)
+            {
+                var imageModel = addedImages.FirstOrDefault(x => string.Equals(x.GetImagePath(), scenario.ImageFile, StringComparison.OrdinalIgnoreCase));
+                if (imageModel != null)
+                {
+                    imageModel.TutorialId = scenario.Id;
+                }
             }
         }
 

@@ -69,7 +69,7 @@ namespace Sydalin.DAM.Core.Settings
             }
         }
 
-        public string SelectedDocumentGuid
+        public virtual string SelectedDocumentGuid
         {
             get
             {
@@ -88,7 +88,7 @@ namespace Sydalin.DAM.Core.Settings
         /// <summary>
         /// Idle or web state
         /// </summary> 
-        public string SelectedNodeId
+        public virtual string SelectedNodeId
         {
             get
             {
@@ -108,7 +108,7 @@ namespace Sydalin.DAM.Core.Settings
 
         public int MinIntervalBetweenImportsMinutes => _settings.MinIntervalBetweenImportsMinutes;
 
-        public NavigationToViewRightPanelEnum SelectedRightPanelView
+        public virtual NavigationToViewRightPanelEnum SelectedRightPanelView
         {
             get
             {
@@ -124,7 +124,7 @@ namespace Sydalin.DAM.Core.Settings
             }
         }
 
-        public ViewModesEnum SelectedViewMode
+        public virtual ViewModesEnum SelectedViewMode
         {
             get
             {
@@ -286,6 +286,32 @@ namespace Sydalin.DAM.Core.Settings
                 if (_settings.IsNewOnboardingNeeded != value)
                 {
                     _settings.IsNewOnboardingNeeded = value;
+                    _settings.Save();
+                }
+            }
+        }
+
+        public bool IsSurveySkipped
+        {
+            get => _settings.IsSurveySkipped;
+            set
+            {
+                if (_settings.IsSurveySkipped != value)
+                {
+                    _settings.IsSurveySkipped = value;
+                    _settings.Save();
+                }
+            }
+        }
+
+        public bool IsSurveyCompleted
+        {
+            get => _settings.IsSurveyCompleted;
+            set
+            {
+                if (_settings.IsSurveyCompleted != value)
+                {
+                    _settings.IsSurveyCompleted = value;
                     _settings.Save();
                 }
             }

@@ -104,6 +104,8 @@ namespace Sydalin.DAM.Core.Settings
         [XmlIgnore]
         public DateTime CurrentDate { get; set; }
         public bool IsNewOnboardingNeeded { get; set; }
+        public bool IsSurveySkipped { get; set; }
+        public bool IsSurveyCompleted { get; set; }
         #endregion
 
         #region .ctor
@@ -260,6 +262,8 @@ namespace Sydalin.DAM.Core.Settings
             TodayDate = null;
             CurrentDate = stateSettings.TodayDate ?? DateTime.Today;
             IsNewOnboardingNeeded = stateSettings.IsNewOnboardingNeeded;
+            IsSurveySkipped = stateSettings.IsSurveySkipped;
+            IsSurveyCompleted = stateSettings.IsSurveyCompleted;
         }
 
         /// <summary>

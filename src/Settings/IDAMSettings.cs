@@ -62,6 +62,8 @@ namespace Sydalin.DAM.Core.Settings
 
         System.DateTime CurrentDate { get; set; }
         bool IsNewOnboardingNeeded { get; set; }
+        bool IsSurveySkipped { get; set; }
+        bool IsSurveyCompleted { get; set; }
         /// <summary>
         /// Stores the sort settings under the given node id, replacing any earlier entry for that
         /// node.

@@ -25,6 +25,11 @@ namespace Sydalin.DAM.Core.Interfaces.Managers
         void RemoveImages(List<IDAMImageModel> images, bool raiseImagesRemoved, bool removeFromCache = true);
 
         /// <summary>
+        /// True while folders are being imported.
+        /// </summary>
+        bool IsFoldersImporting { get; }
+
+        /// <summary>
         /// Removes records from the database only, leaving memory and the catalog as they are.
         /// </summary>
         void RemoveImagesFromDB(List<IDAMImageModel> images);
@@ -48,7 +53,7 @@ namespace Sydalin.DAM.Core.Interfaces.Managers
         /// When isInitialStateSet is true the model is created with its initial state already in
         /// place. When updateImageState is false, the image state is left as it is.
         /// </summary>
-        Task<IDAMImageModel> CreateDAMImageModelAsync(IDBImageWrapper dbImage, bool isInitialStateSet, bool updateImageState = true);
+        Task<IDAMImageModel> CreateDAMImageModelAsync(IDBImageWrapper dbImage, bool isInitialStateSet = true, bool updateImageState = true);
         /// <summary>
         /// Gathers everything needed to add one file, including an optional document file stored
         /// next to the image.
@@ -76,7 +81,7 @@ namespace Sydalin.DAM.Core.Interfaces.Managers
         /// Rebuilds the gallery contents and can also navigate to the gallery or switch to edit
         /// mode.
         /// </summary>
-        void UpdateImagesInGallery(bool needNavigateToGallery, bool isStateLoading, bool switchToEditMode = false);
+        void UpdateImagesInGallery(bool needNavigateToGallery, bool isStateLoading = false, bool switchToEditMode = false);
 
         /// <summary>
         /// Removes not existing image models from memory and DB.

@@ -36,6 +36,8 @@ namespace Sydalin.DAM.Core.Logics.Models
         private PluginsCommandManager _pluginsCommands;
         private EducationCenterCommandManager _educationCenterCommands;
 
+        public FilesModel FilesModel { get; } = new FilesModel();
+
         public BatchCommandManager BatchCommands
         {
             get

@@ -3,6 +3,7 @@ using System.Linq;
 using Sydalin.DAM.Core.Containers;
 using Sydalin.DAM.Core.DataModels;
 using Sydalin.DAM.Core.Enums;
+using DefaultSmartFiltersEnum = Sydalin.DAM.Core.Enums.DefaultSmartFiltersEnum;
 using Sydalin.DAM.Core.Models;
 using Sydalin.DAM.Core.Models.Nodes;
 using DBCoreWinWrapper;
@@ -279,7 +280,7 @@ namespace Sydalin.DAM.Core.Mediators.CommandManagers
             // Disabled on day nodes and on the opened-images node. This assumes
             // OpenedImagesNodeModel is not null.
             return currentNode != null &&
-                   currentNode.NodeType != NodeTypeEnum.Day &&
+                   !(currentNode is CalendarDayNodeModel) &&
                    currentNode.ExtendedId != _container.Storage.OpenedImagesNodeModel.ExtendedId &&
                    !IsSearchVisible();
         }

@@ -30,6 +30,7 @@ using Common.Infrastructure.Models.FlipRotate;
 using Common.Native.Models;
 using Sydalin.DAM.Core.Documents;
 using Sydalin.DAM.Core.Managers;
+using Sydalin.Core.Interfaces.Tutorial;
 using MiplWrapper;
 using Prism.Events;
 using Unity;
@@ -85,6 +86,15 @@ namespace Sydalin.DAM.Core.Models.Export
 			InitWithModel();
 		}
 
+		/// <summary>
+		/// Model-only mode as the action panel builds it; the hint executor and the image writer
+		/// take no part in gathering the export information.
+		/// </summary>
+		public DAMExportInformationProvider(IDAMImageModel imageModel, IImageLoader imageReader, IPathsProvider pathsProvider, IHintExecutor hintExecutor, IImageWriterWrapper imageWriter)
+			: this(imageModel, imageReader, pathsProvider)
+		{
+		}
+
 		private DAMExportInformationProvider(IImageLoader imageReader, IPathsProvider pathsProvider)
 		{
 			_imageReader = imageReader.OrThrowIfNull(nameof(imageReader));
@@ -99,6 +109,11 @@ namespace Sydalin.DAM.Core.Models.Export
 		/// Gets document if possible.
 		/// </summary>
 		public IImageDocument Document { get; private set; }
+
+		/// <summary>
+		/// The catalog image in model-only mode; null in document-backed mode.
+		/// </summary>
+		public IDAMImageModel ImageModel => _imageModel;
 
 		/// <summary>
 		/// Ensures that all data is loaded.

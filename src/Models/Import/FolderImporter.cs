@@ -158,6 +158,11 @@ namespace Sydalin.DAM.Core.Models.Import
             return AddNewFolderAsync(parameters, CancellationToken.None, progressReporter);
         }
 
+        public Task AddSilentNewFolderAsync(string path, FolderNodeModel parent)
+        {
+            return AddNewFolderAsync(new[] { new AddFolderParameters(path, parent, true, false, false, true) }, CancellationToken.None, null);
+        }
+
         /// <summary>
         /// Adds new ref folder and images to storage.
         /// </summary>

@@ -24,5 +24,9 @@ namespace Sydalin.DAM.Core.Models.Import
         /// Imports several folders at once, reports progress as it goes, and returns a folder node.
         /// </summary>
         Task<FolderNodeModel> AddNewFolderAsync(IEnumerable<AddFolderParameters> parameters, ProgressReporter progressReporter);
+        /// <summary>
+        /// Adds one folder with its subfolders under the parent, with no dialog and no progress.
+        /// </summary>
+        Task AddSilentNewFolderAsync(string path, FolderNodeModel parent);
     }
 }

@@ -463,11 +463,10 @@ namespace Sydalin.DAM.Core.Models.MainContent
             // names. Plugin mode uses its own filter, which already returns strings.
             if (!_pluginHelper.IsPluginMode)
             {
-                var paths = _container.BlackListManager.GetFilteredImagePaths(args);
-                return paths.Select(x => x.FullName).ToList();
+                return _container.BlackListManager.GetFilteredImagePaths(args.ToArray());
             }
 
-            return _container.BlackListManager.GetFilteredImagePathsForPlugin(args);
+            return _container.BlackListManager.GetFilteredImagePathsForPlugin(args.ToArray());
         }
 
         private static void LogPropagatedException(Exception error, string fileName = null)

@@ -222,7 +222,7 @@ namespace Sydalin.DAM.Core.Models.Metadata
         public List<IDAMImageModel> ImagesToRemove { get; }
         public ICatalogNodeModel CatalogNode { get; }
 
-        public UpdateImageMetadataModel(IEnumerable<IDAMImageModel> model, MetadataModel exivUpdateModel, SubPriorityEnum subPriority, CancellationToken token, ICatalogNodeModel catalogNode, Action action)
+        public UpdateImageMetadataModel(IEnumerable<IDAMImageModel> model, MetadataModel exivUpdateModel, SubPriorityEnum subPriority, CancellationToken token, ICatalogNodeModel catalogNode, Action action = null)
         {
             Model = model;
             SubPriority = subPriority;

@@ -1,6 +1,7 @@
 using Sydalin.DAM.Core.Caching;
 using Sydalin.DAM.Core.DataModels;
 using Sydalin.DAM.Core.Enums;
+using DefaultSmartFiltersEnum = Sydalin.DAM.Core.Enums.DefaultSmartFiltersEnum;
 using Sydalin.DAM.Core.Interfaces;
 using Sydalin.DAM.Core.Models.Filtering;
 using DBCoreWinWrapper;
@@ -88,7 +89,7 @@ namespace Sydalin.DAM.Core.Models.Nodes
                 {
                     // Empty directory nodes are pruned on removal; the removed event is not raised
                     // per image here.
-                    if (TryRemoveImage(image, removeEmptyDirectoryNode: true, invokeImagesRemoved: false))
+                    if (TryRemoveImage(image, fromAllChildNodes: true, updateImagesCount: false))
                     {
                         removedImages.Add(image);
                     }

@@ -218,7 +218,7 @@ namespace Sydalin.DAM.Core.Models.Nodes
             return result;
         }
 
-        private IEnumerable<IDAMImageModel> GetAllNodeImagesWithTrashed()
+        internal IEnumerable<IDAMImageModel> GetAllNodeImagesWithTrashed()
         {
             var trashedImages = GetAllTrashedImages();
             // Union drops duplicates, so an image found in both sources appears once.
@@ -292,6 +292,15 @@ namespace Sydalin.DAM.Core.Models.Nodes
         public void CreateSubfolder()
         {
             DamCommandMediator.NodeCommands.CreateSubFolder.Execute(this);
+        }
+
+        /// <summary>
+        /// A folder holds the images whose files lie in it; they leave it only by a move or a
+        /// removal.
+        /// </summary>
+        public override void UnbindImagesFromNode(List<IDAMImageModel> images)
+        {
+            throw new NotSupportedException();
         }
 
         protected override bool CanAddImage(IDAMImageModel imageModel)
@@ -572,7 +581,7 @@ namespace Sydalin.DAM.Core.Models.Nodes
             return false;
         }
 
-        public bool MoveTo(FolderNodeModel folderModel, bool raiseEvent)
+        public bool MoveTo(FolderNodeModel folderModel, bool raiseEvent = true)
         {
             // The DB path is renamed before the parent changes. If that rename fails, the parent
             // is kept.

@@ -5,6 +5,7 @@ using Common.Infrastructure.Extensions;
 using Common.Infrastructure.Logics;
 using DBCoreWinWrapper;
 using Sydalin.DAM.Core.Enums;
+using DefaultSmartFiltersEnum = Sydalin.DAM.Core.Enums.DefaultSmartFiltersEnum;
 using Sydalin.DAM.Core.Helpers;
 using Sydalin.DAM.Core.Interfaces;
 using Sydalin.DAM.Core.Models.Filtering;

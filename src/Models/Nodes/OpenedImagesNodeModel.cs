@@ -4,6 +4,7 @@ using Common.Infrastructure.Logics;
 using DBCoreWinWrapper;
 using Sydalin.DAM.Core.DataModels;
 using Sydalin.DAM.Core.Enums;
+using DefaultSmartFiltersEnum = Sydalin.DAM.Core.Enums.DefaultSmartFiltersEnum;
 using Sydalin.DAM.Core.Interfaces;
 using Sydalin.DAM.Core.Interfaces.Managers;
 using Sydalin.DAM.Core.Models.Filtering;

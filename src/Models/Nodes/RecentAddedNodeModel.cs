@@ -2,6 +2,7 @@ using Common.Infrastructure.Logics;
 using DBCoreWinWrapper;
 using Sydalin.DAM.Core.DataModels;
 using Sydalin.DAM.Core.Enums;
+using DefaultSmartFiltersEnum = Sydalin.DAM.Core.Enums.DefaultSmartFiltersEnum;
 using Sydalin.DAM.Core.Helpers;
 using Sydalin.DAM.Core.Interfaces;
 using Prism.Events;
@@ -47,7 +48,7 @@ namespace Sydalin.DAM.Core.Models.Nodes
                 {
                     // The count is not updated for each removal; it is updated once at the end
                     // instead.
-                    if (TryRemoveImage(image, updateGallery: true, updateImagesCount: false))
+                    if (TryRemoveImage(image, fromAllChildNodes: true, updateImagesCount: false))
                     {
                         removedImages.Add(image);
                     }

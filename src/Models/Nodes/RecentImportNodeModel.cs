@@ -125,7 +125,7 @@ namespace Sydalin.DAM.Core.Models.Nodes
 
             foreach (var image in images)
             {
-                if (TryRemoveImage(image, updateGallery: true, updateImagesCount: false))
+                if (TryRemoveImage(image, fromAllChildNodes: true, updateImagesCount: false))
                 {
                     removedImages.Add(image);
                 }

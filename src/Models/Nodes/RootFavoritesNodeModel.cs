@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Sydalin.DAM.Core.Enums;
+using DefaultSmartFiltersEnum = Sydalin.DAM.Core.Enums.DefaultSmartFiltersEnum;
 using Sydalin.DAM.Core.Intefaces;
 using Sydalin.DAM.Core.Interfaces;
 using Sydalin.DAM.Core.Models.Nodes;

@@ -6,6 +6,7 @@ using Common.Localizer.Helpers;
 using DBCoreWinWrapper;
 using Sydalin.DAM.Core.DataModels;
 using Sydalin.DAM.Core.Enums;
+using DefaultSmartFiltersEnum = Sydalin.DAM.Core.Enums.DefaultSmartFiltersEnum;
 using Sydalin.DAM.Core.Interfaces;
 using Sydalin.DAM.Core.Managers.Nodes;
 using Sydalin.DAM.Core.Properties;

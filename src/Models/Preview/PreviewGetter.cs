@@ -13,6 +13,7 @@ using Sydalin.DAM.Core.DataModels;
 using Sydalin.DAM.Core.Enums;
 using Sydalin.DAM.Core.Interfaces;
 using Sydalin.DAM.Core.Interfaces.Managers;
+using Sydalin.DAM.Core.Managers;
 using Sydalin.DAM.Infrastructure.Interfaces;
 using MiplWrapper;
 using Prism.Events;

@@ -1,4 +1,5 @@
 using Sydalin.DAM.Core.Enums;
+using DefaultSmartFiltersEnum = Sydalin.DAM.Core.Enums.DefaultSmartFiltersEnum;
 using Sydalin.DAM.Core.Interfaces;
 using Sydalin.DAM.Core.Models.Filtering;
 using Sydalin.DAM.Core.Models.Filtering.ImagesFilters;

@@ -2,6 +2,7 @@ using System;
 using Common.Core.Helpers;
 using Common.Infrastructure.Enums;
 using Sydalin.DAM.Core.Enums;
+using DefaultSmartFiltersEnum = Sydalin.DAM.Core.Enums.DefaultSmartFiltersEnum;
 using Sydalin.DAM.Core.Interfaces;
 using DBCoreWinWrapper;
 

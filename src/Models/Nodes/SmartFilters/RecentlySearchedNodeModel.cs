@@ -4,6 +4,7 @@ using Common.Core.Helpers;
 using Common.Infrastructure.Enums;
 using Sydalin.DAM.Core.DataModels.Search;
 using Sydalin.DAM.Core.Enums;
+using DefaultSmartFiltersEnum = Sydalin.DAM.Core.Enums.DefaultSmartFiltersEnum;
 using Sydalin.DAM.Core.Interfaces;
 using Sydalin.DAM.Core.Models.Filtering;
 using DBCoreWinWrapper;

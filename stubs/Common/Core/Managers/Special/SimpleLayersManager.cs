@@ -1,0 +1,51 @@
+// Stand-in for Common.Core.Managers.Special (outside editor framework): plain stand-in, the layers manager of export and preview documents; it keeps the document it was given.
+using System.Drawing;
+using System.Threading;
+using Common.Core.Interfaces;
+using Common.Core.Interfaces.Filters;
+using Common.Infrastructure.Interfaces.Image;
+using MiplWrapper;
+
+namespace Common.Core.Managers.Special
+{
+    public class SimpleLayersManager : ILayersManager
+    {
+        public SimpleLayersManager(IFiltersInfo filtersInfo, IWorkspacesList workspacesList, IFiltersGroupFactory filtersGroupFactory,
+            IImageSizeCalculator imageSizeCalculator)
+        {
+            FiltersInfo = filtersInfo;
+            WorkspacesList = workspacesList;
+            FiltersGroupFactory = filtersGroupFactory;
+            ImageSizeCalculator = imageSizeCalculator;
+        }
+
+        public IFiltersInfo FiltersInfo { get; }
+
+        public IWorkspacesList WorkspacesList { get; }
+
+        public IFiltersGroupFactory FiltersGroupFactory { get; }
+
+        public IImageSizeCalculator ImageSizeCalculator { get; }
+
+        public IImageDocument Document { get; private set; }
+
+        public void InitImage(IImageDocument document, string name, string path, IMiplImage image, CancellationToken cancellationToken)
+        {
+            cancellationToken.ThrowIfCancellationRequested();
+            Document = document;
+        }
+
+        public void SetCurrentLayer(IImageDocument document, string layerId)
+        {
+        }
+
+        public void ChangeCanvasSize(IImageDocument document, Size canvasSize)
+        {
+        }
+
+        public void Dispose()
+        {
+            Document = null;
+        }
+    }
+}

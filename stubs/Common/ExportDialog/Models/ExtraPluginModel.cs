@@ -1,0 +1,21 @@
+// Stand-in for Common.ExportDialog.Models (outside export dialog): plain stand-in, the extra plug-in export writes nothing.
+using System.Threading.Tasks;
+using Common.Core.Interfaces;
+
+namespace Common.ExportDialog.Models
+{
+    public class ExtraPluginModel
+    {
+        private readonly IExportInformationProvider _provider;
+
+        public ExtraPluginModel(IExportInformationProvider provider)
+        {
+            _provider = provider;
+        }
+
+        public Task ExportToExtraPluginAsync()
+        {
+            return Task.CompletedTask;
+        }
+    }
+}

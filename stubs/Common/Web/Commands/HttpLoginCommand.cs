@@ -1,0 +1,15 @@
+// Stand-in for Common.Web.Commands (outside web services): plain stand-in, the login command the host's local listener would run.
+using System;
+
+namespace Common.Web.Commands
+{
+    public class HttpLoginCommand
+    {
+        private readonly Func<string, bool> _login;
+
+        public HttpLoginCommand(Func<string, bool> login)
+        {
+            _login = login;
+        }
+    }
+}

@@ -1,0 +1,26 @@
+// Stand-in for Common.Web.Interfaces (outside web services): plain stand-in, the web helper interfaces src/ uses.
+using System;
+
+namespace Common.Web.Interfaces
+{
+    public interface ISpecialWebHelper
+    {
+        bool IsNetworkAvailable();
+    }
+
+    /// <summary>
+    /// The callbacks of the survey web page.
+    /// </summary>
+    public interface ISurveyWebClient
+    {
+        event Action Close;
+
+        event Action Success;
+
+        void HandleClose(string param);
+
+        void HandleSkip(string param);
+
+        void HandleSuccessfulFeedback(string param);
+    }
+}

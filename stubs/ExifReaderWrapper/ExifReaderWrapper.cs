@@ -1,0 +1,200 @@
+// Stand-in for ExifReaderWrapper (outside EXIF reader library): working replacement, EXIF and size read with System.Drawing.
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Text;
+
+namespace ExifReaderWrapper
+{
+    /// <summary>
+    /// Reads the EXIF block and the stored pixel size of the files System.Drawing opens (JPEG, PNG,
+    /// TIFF, ...).
+    /// </summary>
+    public static class ERWrapper
+    {
+        /// <summary>
+        /// Returns null for a missing file or one System.Drawing cannot read.
+        /// </summary>
+        public static ERMetadataWrapper ReadExifData(string path)
+        {
+            try
+            {
+                using (var stream = File.OpenRead(path))
+                using (var image = ExifTags.OpenImage(stream))
+                {
+                    var metadata = new ERMetadataWrapper(ExifTags.GetString(image, ExifTags.DateTimeOriginal))
+                    {
+                        Width = image.Width,
+                        Height = image.Height,
+                        Orientation = (int)ExifTags.GetNumber(image, ExifTags.Orientation),
+                        Aperture = ExifTags.GetNumber(image, ExifTags.FNumber),
+                        CameraModel = ExifTags.GetString(image, ExifTags.Model),
+                        Iso = ExifTags.GetNumber(image, ExifTags.Iso),
+                        LensModel = ExifTags.GetString(image, ExifTags.LensModel),
+                        ShutterSpeed = ExifTags.GetNumber(image, ExifTags.ExposureTime),
+                        FocalLength = ExifTags.GetNumber(image, ExifTags.FocalLength),
+                        FocalLength35mm = ExifTags.GetNumber(image, ExifTags.FocalLength35mm),
+                        WhiteBalance = (int)ExifTags.GetNumber(image, ExifTags.WhiteBalance),
+                        MeteringMode = (int)ExifTags.GetNumber(image, ExifTags.MeteringMode),
+                        ExposureBias = ExifTags.GetNumber(image, ExifTags.ExposureBias),
+                        CameraName = ExifTags.GetString(image, ExifTags.Make),
+                        LensMaker = ExifTags.GetString(image, ExifTags.LensMake),
+                        FocusDistance = ExifTags.GetNumber(image, ExifTags.SubjectDistance),
+                        LightSource = (int)ExifTags.GetNumber(image, ExifTags.LightSource),
+                        MinFocalLength = ExifTags.GetNumber(image, ExifTags.LensSpecification),
+                        MaxFocalLength = ExifTags.GetNumber(image, ExifTags.LensSpecification, 1)
+                    };
+                    // A camera writes at least its model and the exposure time.
+                    metadata.IsFull = metadata.CameraModel != null && metadata.ShutterSpeed > 0;
+                    return metadata;
+                }
+            }
+            catch (Exception e) when (e is IOException || e is ArgumentException || e is UnauthorizedAccessException
+                                      || e is ExternalException)
+            {
+                return null;
+            }
+        }
+    }
+
+    /// <summary>
+    /// One file's readings; a missing tag reads as 0 or null.
+    /// </summary>
+    public class ERMetadataWrapper
+    {
+        private readonly string _captureDate;
+
+        internal ERMetadataWrapper(string captureDate)
+        {
+            _captureDate = captureDate;
+        }
+
+        public bool IsFull { get; internal set; }
+
+        public int Width { get; internal set; }
+
+        public int Height { get; internal set; }
+
+        /// <summary>
+        /// EXIF orientation 1 to 8; values above 4 turn the image by a quarter.
+        /// </summary>
+        public int Orientation { get; internal set; }
+
+        public float Aperture { get; internal set; }
+
+        public string CameraModel { get; internal set; }
+
+        public float Iso { get; internal set; }
+
+        public string LensModel { get; internal set; }
+
+        /// <summary>
+        /// Exposure time in seconds.
+        /// </summary>
+        public float ShutterSpeed { get; internal set; }
+
+        public float FocalLength { get; internal set; }
+
+        public float FocalLength35mm { get; internal set; }
+
+        public int WhiteBalance { get; internal set; }
+
+        public int MeteringMode { get; internal set; }
+
+        public float ExposureBias { get; internal set; }
+
+        // Read also by the IExifLoader replacement (Common.Core.Interfaces.ExifLoader).
+        internal string CameraName { get; set; }
+
+        internal string LensMaker { get; set; }
+
+        internal float FocusDistance { get; set; }
+
+        internal int LightSource { get; set; }
+
+        internal float MinFocalLength { get; set; }
+
+        internal float MaxFocalLength { get; set; }
+
+        /// <summary>
+        /// DateTimeOriginal as EXIF writes it ("yyyy:MM:dd HH:mm:ss"), or null.
+        /// </summary>
+        public string GetCaptureDateString()
+        {
+            return _captureDate;
+        }
+    }
+
+    /// <summary>
+    /// The EXIF tags read here and the reading of System.Drawing property items; also used by the
+    /// MiplWrapper replacement for the orientation.
+    /// </summary>
+    internal static class ExifTags
+    {
+        internal const int Make = 0x010F;
+        internal const int Model = 0x0110;
+        internal const int Orientation = 0x0112;
+        internal const int ExposureTime = 0x829A;
+        internal const int FNumber = 0x829D;
+        internal const int Iso = 0x8827;
+        internal const int DateTimeOriginal = 0x9003;
+        internal const int ExposureBias = 0x9204;
+        internal const int SubjectDistance = 0x9206;
+        internal const int MeteringMode = 0x9207;
+        internal const int LightSource = 0x9208;
+        internal const int FocalLength = 0x920A;
+        internal const int WhiteBalance = 0xA403;
+        internal const int FocalLength35mm = 0xA405;
+        internal const int LensSpecification = 0xA432;
+        internal const int LensMake = 0xA433;
+        internal const int LensModel = 0xA434;
+
+        /// <summary>
+        /// Reads the header and tags only; pixels are decoded when first drawn. The stream must
+        /// stay open while the image is used.
+        /// </summary>
+        internal static Image OpenImage(Stream stream)
+        {
+            return Image.FromStream(stream, false, false);
+        }
+
+        internal static string GetString(Image image, int id)
+        {
+            var item = Find(image, id);
+            var text = item == null ? null : Encoding.UTF8.GetString(item.Value).TrimEnd('\0', ' ');
+            return string.IsNullOrEmpty(text) ? null : text;
+        }
+
+        /// <summary>
+        /// The value at index of a SHORT, LONG, RATIONAL or SRATIONAL tag; 0 when absent.
+        /// </summary>
+        internal static float GetNumber(Image image, int id, int index = 0)
+        {
+            var item = Find(image, id);
+            var value = item?.Value;
+            switch (item?.Type)
+            {
+                case 3 when value.Length >= (index + 1) * 2:
+                    return BitConverter.ToUInt16(value, index * 2);
+                case 4 when value.Length >= (index + 1) * 4:
+                    return BitConverter.ToUInt32(value, index * 4);
+                case 5 when value.Length >= (index + 1) * 8:
+                    uint denominator = BitConverter.ToUInt32(value, index * 8 + 4);
+                    return denominator == 0 ? 0 : (float)BitConverter.ToUInt32(value, index * 8) / denominator;
+                case 10 when value.Length >= (index + 1) * 8:
+                    int signedDenominator = BitConverter.ToInt32(value, index * 8 + 4);
+                    return signedDenominator == 0 ? 0 : (float)BitConverter.ToInt32(value, index * 8) / signedDenominator;
+                default:
+                    return 0;
+            }
+        }
+
+        private static PropertyItem Find(Image image, int id)
+        {
+            return image.PropertyIdList.Contains(id) ? image.GetPropertyItem(id) : null;
+        }
+    }
+}

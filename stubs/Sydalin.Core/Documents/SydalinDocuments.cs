@@ -1,0 +1,49 @@
+// Stand-in for Sydalin.Core.Documents (outside editor): plain stand-in, the editor's document info, serialisation hook and load result.
+using System;
+using Common.Core.Interfaces;
+using Common.Infrastructure.Enums;
+
+namespace Sydalin.Core.Documents
+{
+    public class SydalinDocumentInfo : IDocumentInfo
+    {
+    }
+
+    public class SydalinDocumentInfoFactory
+    {
+    }
+
+    /// <summary>
+    /// Writes nothing: saving editor documents is the editor's.
+    /// </summary>
+    public class SydalinSerializeSpecific : ISerializeSpecific
+    {
+        private readonly SydalinImageDocument _document;
+
+        public SydalinSerializeSpecific(SydalinImageDocument document)
+        {
+            _document = document;
+        }
+    }
+
+    public class SydalinLoadDocumentResult : ILoadDocumentResult<ISydalinImageDocument>
+    {
+        public SydalinLoadDocumentResult(bool isSuccess, DocumentErrorsEnum error, string message, ISydalinImageDocument document)
+        {
+            IsSuccess = isSuccess;
+            Error = error;
+            Message = message;
+            Document = document;
+        }
+
+        public bool IsSuccess { get; }
+
+        public DocumentErrorsEnum Error { get; }
+
+        public string Message { get; }
+
+        public ISydalinImageDocument Document { get; }
+
+        public Exception Exception { get; set; }
+    }
+}

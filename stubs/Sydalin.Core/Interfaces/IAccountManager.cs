@@ -1,0 +1,26 @@
+// Stand-in for Sydalin.Core.Interfaces (outside editor host): plain stand-in, the account manager interface as the library's AccountManager implements it.
+using System.Threading.Tasks;
+
+namespace Sydalin.Core.Interfaces
+{
+    public interface IAccountManager
+    {
+        bool Login(string jsonData);
+
+        Task SignOut();
+
+        bool GetCanSignOut();
+
+        void ContinueTrial();
+
+        void FinishPasswordChange();
+
+        Task UpdateActivation(string userDataJson);
+
+        Task CloseAppIfOfflineAsync(string message);
+
+        Task<bool> WaitForExternalLogin();
+
+        void CancelExternalLoginWaiting();
+    }
+}

@@ -1,0 +1,4 @@
+// Stand-in for the namespace Sydalin.Core.RawHandler (outside editor): plain stand-in, an empty namespace that src/ only imports.
+namespace Sydalin.Core.RawHandler
+{
+}

@@ -1,0 +1,4 @@
+// Stand-in for the namespace Sydalin.DAM.Infrastructure.Interfaces.Managers (outside DAM framework): plain stand-in, an empty namespace that src/ only imports.
+namespace Sydalin.DAM.Infrastructure.Interfaces.Managers
+{
+}
