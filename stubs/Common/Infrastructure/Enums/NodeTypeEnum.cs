@@ -14,6 +14,7 @@ namespace Common.Infrastructure.Enums
         RecentSearches,
         OpenedImages,
         UserShortcut,
+        Filter,
         // Names the guards use for the same node kinds (folder nodes, user collections).
         Folder = FolderNode,
         Album = Collection,
