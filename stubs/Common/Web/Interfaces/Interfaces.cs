@@ -8,6 +8,14 @@ namespace Common.Web.Interfaces
         bool IsNetworkAvailable();
     }
 
+    public class SpecialWebHelper : ISpecialWebHelper
+    {
+        public bool IsNetworkAvailable()
+        {
+            return System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable();
+        }
+    }
+
     /// <summary>
     /// The callbacks of the survey web page.
     /// </summary>

@@ -4,4 +4,8 @@ namespace Common.WebBrowser.Helpers
     public interface ICefHelper
     {
     }
+
+    public class CefHelper : ICefHelper
+    {
+    }
 }

@@ -4,4 +4,8 @@ namespace Sydalin.Core.Interfaces.Tutorial
     public interface IHintExecutor
     {
     }
+
+    public class HintExecutor : IHintExecutor
+    {
+    }
 }

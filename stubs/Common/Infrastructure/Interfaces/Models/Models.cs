@@ -48,4 +48,17 @@ namespace Common.Infrastructure.Interfaces.Models
 
         void SetFirstActivatedView();
     }
+
+    /// <summary>The host's account view; it shows nothing here.</summary>
+    public class NavigationModel : INavigationModel
+    {
+        public Task UpdateActivation(string userDataJson)
+        {
+            return Task.CompletedTask;
+        }
+
+        public void SetFirstActivatedView()
+        {
+        }
+    }
 }
