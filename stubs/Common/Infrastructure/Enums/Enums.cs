@@ -91,8 +91,8 @@ namespace Common.Infrastructure.Enums
         Miniatures = 650,
         Low = 700,
         QueryBackgroundTask = 800,
-        Lowest = 900,
-        BackgroundOperation = 1000
+        BackgroundOperation = 900,
+        Lowest = 1000
     }
 
     public enum ViewModesEnum
