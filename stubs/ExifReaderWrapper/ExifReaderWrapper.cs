@@ -22,8 +22,7 @@ namespace ExifReaderWrapper
         {
             try
             {
-                using (var stream = File.OpenRead(path))
-                using (var image = ExifTags.OpenImage(stream))
+                using (var image = ExifTags.OpenImage(path))
                 {
                     var metadata = new ERMetadataWrapper(ExifTags.GetString(image, ExifTags.DateTimeOriginal))
                     {
@@ -53,7 +52,7 @@ namespace ExifReaderWrapper
                 }
             }
             catch (Exception e) when (e is IOException || e is ArgumentException || e is UnauthorizedAccessException
-                                      || e is ExternalException)
+                                      || e is ExternalException || e is OutOfMemoryException)
             {
                 return null;
             }
@@ -153,12 +152,12 @@ namespace ExifReaderWrapper
         internal const int LensModel = 0xA434;
 
         /// <summary>
-        /// Reads the header and tags only; pixels are decoded when first drawn. The stream must
-        /// stay open while the image is used.
+        /// Opened by path: libgdiplus (Mono) reads the EXIF block only for images loaded from a
+        /// file. A file that is not an image throws OutOfMemoryException.
         /// </summary>
-        internal static Image OpenImage(Stream stream)
+        internal static Image OpenImage(string path)
         {
-            return Image.FromStream(stream, false, false);
+            return Image.FromFile(path);
         }
 
         internal static string GetString(Image image, int id)

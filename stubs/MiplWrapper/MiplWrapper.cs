@@ -101,8 +101,7 @@ namespace MiplWrapper
 
             try
             {
-                using (var stream = File.OpenRead(path))
-                using (var image = ExifTags.OpenImage(stream))
+                using (var image = ExifTags.OpenImage(path))
                 {
                     var orientation = (ImageOrientationEnum)ExifTags.GetNumber(image, ExifTags.Orientation);
                     var uprightSize = MiplFlipRotateHelper.GetFlipRotateSize(image.Size, orientation);
@@ -115,7 +114,7 @@ namespace MiplWrapper
                 }
             }
             catch (Exception e) when (e is IOException || e is ArgumentException || e is UnauthorizedAccessException
-                                      || e is ExternalException)
+                                      || e is ExternalException || e is OutOfMemoryException)
             {
                 return new MiplImageLoadResult(MiplReaderErrorCode.IR_UNSUPPORTED_FORMAT, null);
             }

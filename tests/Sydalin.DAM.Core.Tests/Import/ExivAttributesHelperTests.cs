@@ -1,0 +1,64 @@
+using System;
+using System.IO;
+using Common.Core.Helpers;
+using Common.Core.Interfaces;
+using Sydalin.DAM.Core.Converters;
+using Xunit;
+
+namespace Sydalin.DAM.Tests.Import
+{
+    public class ExivAttributesHelperTests : IDisposable
+    {
+        private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+
+        public void Dispose()
+        {
+            Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public void ImportReadsCaptureDateAndTurnedSizeFromExif()
+        {
+            var path = Path.Combine(_folder, "a.jpg");
+            TestJpeg.Write(path, 60, 40, "2021:03:07 10:20:30", 6);
+
+            var metadata = ExivAttributesHelper.GetImageMetadataDTO(new ExifLoader(), new FileInfo(path));
+
+            Assert.Equal(DateTimeHelper.GetUnixTimeSeconds(new DateTime(2021, 3, 7, 10, 20, 30)), metadata.Attributes.DateTime);
+            Assert.Equal(40, metadata.Width);
+            Assert.Equal(60, metadata.Height);
+            Assert.Equal(path, metadata.FileInfo.FullName);
+        }
+
+        [Theory]
+        [InlineData(1, 60, 40)]
+        [InlineData(4, 60, 40)]
+        [InlineData(5, 40, 60)]
+        [InlineData(8, 40, 60)]
+        public void OnlyOrientationsFiveToEightSwapWidthAndHeight(short orientation, int width, int height)
+        {
+            var path = Path.Combine(_folder, "o.jpg");
+            TestJpeg.Write(path, 60, 40, null, orientation);
+
+            var metadata = ExivAttributesHelper.GetImageMetadataDTO(new ExifLoader(), new FileInfo(path));
+
+            Assert.Equal(width, metadata.Width);
+            Assert.Equal(height, metadata.Height);
+        }
+
+        [Fact]
+        public void WithoutExifDateTheFileDateIsUsedAndUnreadableFilesGiveNoMetadata()
+        {
+            var path = Path.Combine(_folder, "plain.jpg");
+            TestJpeg.Write(path, 8, 8);
+            var broken = Path.Combine(_folder, "broken.jpg");
+            File.WriteAllText(broken, "not an image");
+            var fileInfo = new FileInfo(path);
+
+            var metadata = ExivAttributesHelper.GetImageMetadataDTO(new ExifLoader(), fileInfo);
+
+            Assert.Equal(DateTimeHelper.GetUnixTimeSeconds(fileInfo.CreationTime), metadata.Attributes.DateTime);
+            Assert.Null(ExivAttributesHelper.GetImageMetadataDTO(new ExifLoader(), new FileInfo(broken)));
+        }
+    }
+}
