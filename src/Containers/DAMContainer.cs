@@ -286,7 +286,7 @@ namespace Sydalin.DAM.Core.Containers
         private void OnCatalogChanged(string catalogFilePath)
         {
             BackupManager.BackupResources();
-            BackupManager.UpdateBackupStorage(catalogFilePath);
+            BackupManager.UpdateBackupStorage(Path.GetDirectoryName(catalogFilePath));
             FileSystemWatcherEventsManager?.Restart();
             TaskManager.Restart();
             CacheManager.Init();

@@ -15,7 +15,7 @@ namespace Sydalin.DAM.Core.Helpers
 
         private const int DayIntervalSeconds = 24 * 60 * 60;
         private static long CurrentDateTime => DateTimeHelper.GetTimeStamp();
-        private static DateTimeOffset CurrentDate => DateTimeOffset.UtcNow.Date;
+        private static DateTimeOffset CurrentDate => DateTimeOffset.UtcNow.UtcDateTime.Date;
         /// <summary>
         /// This is the number of seconds elapsed since UTC midnight today. For example, 06:00 gives
         /// 21600.

@@ -153,7 +153,7 @@ namespace Sydalin.DAM.Core.Managers
             {
                 var catalogDirectory = Path.GetDirectoryName(catalogFilePath);
                 var backupsDirectory = BackupHelper.GetBackupDirectoryPath(catalogDirectory);
-                var resourcesBackups = BackupHelper.GetFilesBackups(backupsDirectory, _pathProvider.SydalinBackupExtension);
+                var resourcesBackups = GetValidBackupModels(BackupHelper.GetFilesBackups(backupsDirectory, _pathProvider.SydalinBackupExtension));
 
                 // The last entry from the backups list is treated as the newest catalog backup.
                 var lastBackup = resourcesBackups.LastOrDefault();
@@ -177,7 +177,7 @@ namespace Sydalin.DAM.Core.Managers
                         // Resource and state folders created at or after the backup's creation
                         // time are returned to the cache, since they belong to that catalog
                         // snapshot.
-                        RestoreResourcesAndStates(catalogDirectory, lastBackup.CreationDate.DateTime);
+                        RestoreResourcesAndStates(catalogDirectory, lastBackup.CreationDate.UtcDateTime);
                         isRestored = true;
                     }
                 }
@@ -319,12 +319,12 @@ namespace Sydalin.DAM.Core.Managers
 
         private List<FolderBackupModel> GetRecentResourcesBackups(string pathToFolder, DateTime fromDateTime)
         {
-            return _backupStorage.ResourceFoldersList.Where(backup => backup.CreationDate >= fromDateTime).ToList();
+            return GetFoldersBackups(pathToFolder, _pathProvider.ResourcesBackupExtension).Where(backup => backup.CreationDate >= fromDateTime).ToList();
         }
 
         private List<FolderBackupModel> GetRecentStatesBackups(string pathToFolder, DateTime fromDateTime)
         {
-            return _backupStorage.StatesFoldersList.Where(backup => backup.CreationDate >= fromDateTime).ToList();
+            return GetFoldersBackups(pathToFolder, _pathProvider.StatesBackupExtension).Where(backup => backup.CreationDate >= fromDateTime).ToList();
         }
 
         private List<FolderBackupModel> GetFoldersBackups(string pathToFolder, string searchExtension)
