@@ -201,6 +201,9 @@ namespace Sydalin.DAM.Example
             container.RegisterFactory<IDAMCommandMediatorContainer>(c => c.Resolve<DAMCommandMediatorContainer>());
             container.RegisterFactory<ICommonCommandMediatorContainer>(c => c.Resolve<DAMCommandMediatorContainer>());
             container.RegisterSingleton<IBindManager, BindManager>();
+            container.RegisterSingleton<IImageImportingManager, ImageUpdatingManager>();
+            container.RegisterSingleton<IVideoAttributesManager, VideoAttributesManager>();
+            container.RegisterSingleton<IStateManager, StateManager>();
             container.RegisterSingleton<IAccountManager, AccountManager>();
             container.RegisterSingleton<ISurveyWebClient, SurveyWebClient>();
             container.RegisterSingleton<IMigrator, DAMMigrator>();
