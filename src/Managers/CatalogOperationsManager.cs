@@ -113,11 +113,7 @@ namespace Sydalin.DAM.Core.Managers
 
         public void ShowInExplorer()
         {
-            var catalogFilePath = _pathsProvider.CatalogPathsProvider.CurrentCatalogFilePath;
-            if (File.Exists(catalogFilePath))
-            {
-                CommonHelper.ShowInExplorer(catalogFilePath);
-            }
+            CommonHelper.ShowInExplorer(_pathsProvider.CatalogPathsProvider.CurrentCatalogFilePath);
         }
     }
 }

@@ -451,15 +451,13 @@ namespace Sydalin.DAM.Core.Managers
             {
                 image.DBImage.PathId = pathModel.Id;
                 image.GetPath().FolderPathModel = pathModel;
-                image.SetIsLost(false);
                 image.SetMarkedToDelete(false);
                 image.UpdateAccessibility(true);
                 image.RefreshKey();
                 _storage.ImageCache.TryAdd(image);
             }
 
-            SaveImagesAttributes(lostImages);
-            _imageModelEvents.LostUpdated.Push(lostImages);
+            SetImagesLostAttribute(lostImages, false);
         }
 
         public bool HasImages()
@@ -551,15 +549,12 @@ namespace Sydalin.DAM.Core.Managers
 
             var states = _dbManager.CreateImageStates(historySteps);
             imageModel.AddStates(states);
-            imageModel.SetCurrentStateAsync(new ImageStateArgs(states[activeStepIndex], true, false, false)).Wait();
+            imageModel.SetCurrentState(new ImageStateArgs(states[activeStepIndex], true, false, false));
         }
 
         private void SaveImagesAttributes(IEnumerable<IDAMImageModel> imageModels)
         {
-            foreach (var image in imageModels)
-            {
-                _dbManager.SetImageAttributes(image.DBImage, image.DBImage.UserAttributes);
-            }
+            _dbManager.UpdateImagesAttributes(imageModels.Select(x => x.DBImage.UserAttributes).ToList());
         }
 
         /// <summary>

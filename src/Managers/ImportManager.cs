@@ -36,7 +36,6 @@ namespace Sydalin.DAM.Core.Managers
         private readonly IExifLoader _exifLoader;
         private readonly DAMStorage _storage;
         private readonly IEventAggregator _eventAggregator;
-        private volatile bool _isFolderImport;
 
         public ImportManager(IImagesManager imagesManager, IDBManager dbManager, IExifLoader exifLoader, DAMStorage storage, IEventAggregator eventAggregator)
         {
@@ -46,8 +45,7 @@ namespace Sydalin.DAM.Core.Managers
             _storage = storage.OrThrowIfNull(nameof(storage));
             _eventAggregator = eventAggregator.OrThrowIfNull(nameof(eventAggregator));
 
-            _eventAggregator.GetEvent<StartImportFolder>().Subscribe(OnStartImportFolder, ThreadOption.PublisherThread, true);
-            _eventAggregator.GetEvent<FinishImportFolder>().Subscribe(() => _isFolderImport = false, ThreadOption.PublisherThread, true);
+            _eventAggregator.GetEvent<StartImportFolder>().Subscribe(IncrementImport, ThreadOption.PublisherThread, true);
             // The import counter belongs to the open catalog.
             _eventAggregator.GetEvent<DAMEvents.CatalogChanged>().Subscribe(_ => _storage.LastImportInfo = null, ThreadOption.PublisherThread, true);
         }
@@ -101,24 +99,23 @@ namespace Sydalin.DAM.Core.Managers
         /// <summary>
         /// Reads the images' metadata and adds the supported ones, ticking the reporter per file.
         /// Documents are counted only: a document needs the editor to unpack it, so it is added
-        /// when it is opened (ImportForQuickEditsManager). With updateGallery false the caller
-        /// refreshes the gallery once the whole import is done.
+        /// when it is opened (ImportForQuickEditsManager). The work is done before it returns,
+        /// because with updateGallery false the caller refreshes the gallery right after.
         /// </summary>
         public Task AddImagesToFolderAsync(FolderNodeModel folderModel, CancellationToken token, List<FileInfo> images, List<FileInfo> documents, bool updateGallery, ProgressReporter progressReporter)
         {
-            return Task.Run(() =>
+            try
             {
-                try
-                {
-                    var imagesMetadata = images.Select(ReadMetadata)
-                                               .Where(x => IsSupportedWithProgress(x, progressReporter));
-                    AddImages(folderModel, imagesMetadata, progressReporter, token, updateGallery);
-                    documents?.ForEach(x => progressReporter?.ReportProgress());
-                }
-                catch (OperationCanceledException)
-                {
-                }
-            });
+                var imagesMetadata = images.Select(ReadMetadata)
+                                           .Where(x => IsSupportedWithProgress(x, progressReporter));
+                AddImages(folderModel, imagesMetadata, progressReporter, token, updateGallery);
+                documents?.ForEach(x => progressReporter?.ReportProgress());
+            }
+            catch (OperationCanceledException)
+            {
+            }
+
+            return Task.CompletedTask;
         }
 
         /// <summary>
@@ -201,15 +198,9 @@ namespace Sydalin.DAM.Core.Managers
             return isSupported;
         }
 
-        private void OnStartImportFolder()
-        {
-            IncrementImport();
-            _isFolderImport = true;
-        }
-
         private void StartImport()
         {
-            if (!_isFolderImport)
+            if (!_imagesManager.IsFoldersImporting)
             {
                 IncrementImport();
             }

@@ -22,13 +22,11 @@ namespace Sydalin.DAM.Core.Models
     public class GetHistoryStepsModel
     {
         private readonly IDBManager _dbManager;
-        private readonly IUIController _uiController;
 
         public GetHistoryStepsModel(IDBManager dbManager, IRenderManager renderManager, ILayersManager layersManager,
             IBrushService brushService, IUIController uiController, IDebugSettingsProvider debugSettingsProvider)
         {
             _dbManager = dbManager.OrThrowIfNull(nameof(dbManager));
-            _uiController = uiController.OrThrowIfNull(nameof(uiController));
         }
 
         /// <summary>
@@ -38,26 +36,18 @@ namespace Sydalin.DAM.Core.Models
         public async Task<bool> LoadHistory(ISydalinImageDocument document, DAMDeserializeSpecific deserializeSpecific,
             IDAMImageModel model, CancellationToken cancellationToken)
         {
-            _uiController.StartDocumentLoad();
-            try
-            {
-                var states = await _dbManager.GetImageStatesAsync(model).ConfigureAwait(false);
-                cancellationToken.ThrowIfCancellationRequested();
+            var states = await _dbManager.GetImageStatesAsync(model).ConfigureAwait(false);
+            cancellationToken.ThrowIfCancellationRequested();
 
-                // Without a current state the newest stored one is taken.
-                var currentState = model.CurrentState ?? states.LastOrDefault();
-                if (currentState != null)
-                {
-                    await document.HistoryService.ToStepAsync(document, deserializeSpecific, currentState.Guid, cancellationToken).ConfigureAwait(false);
-                }
-
-                EventContainer.EventInstance.EventAggregator.GetEvent<HistoryEvents.HistoryLoaded>().Publish();
-                return true;
-            }
-            finally
+            // Without a current state the newest stored one is taken.
+            var currentState = model.CurrentState ?? states.LastOrDefault();
+            if (currentState != null)
             {
-                _uiController.StopDocumentLoad();
+                await document.HistoryService.ToStepAsync(document, deserializeSpecific, currentState.Guid, cancellationToken).ConfigureAwait(false);
             }
+
+            EventContainer.EventInstance.EventAggregator.GetEvent<HistoryEvents.HistoryLoaded>().Publish();
+            return true;
         }
 
         /// <summary>

@@ -16,12 +16,9 @@ namespace Sydalin.DAM.Core.FileSystem.Commands
         private readonly IIgnorePathsProvider _ignorePathsProvider;
         private readonly List<string> _lockedPaths = new List<string>();
 
-        protected ITaskManager TaskManager { get; }
-
         protected FileSystemCommand(IIgnorePathsProvider ignorePathsProvider, ITaskManager taskManager)
         {
             _ignorePathsProvider = ignorePathsProvider.OrThrowIfNull(nameof(ignorePathsProvider));
-            TaskManager = taskManager.OrThrowIfNull(nameof(taskManager));
         }
 
         protected void LockPaths(IEnumerable<string> paths)

@@ -51,7 +51,7 @@ namespace Sydalin.DAM.Core.FileSystem.EventsProcessors
                 _imagesManager.RemoveImagesFromCatalogImmediately(new List<IDAMImageModel> { imageModel });
             }
 
-            if (newFolder != null && isSupported && SearchModelHelper.FindImageModel(newFolder, newPath) == null)
+            if (newFolder != null)
             {
                 _nodeManager.ImportManager.AddImagesToFolderAsync(newFolder, new FileInfo(newPath)).DontAwait();
             }

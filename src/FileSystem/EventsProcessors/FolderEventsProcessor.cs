@@ -1,4 +1,5 @@
 using System.IO;
+using Common.Infrastructure.Common.Extensions;
 using Common.Infrastructure.Extensions;
 using Sydalin.DAM.Core.Helpers;
 using Sydalin.DAM.Core.Models.Import;
@@ -35,7 +36,7 @@ namespace Sydalin.DAM.Core.FileSystem.EventsProcessors
                 var parentModel = SearchModelHelper.FindFolderModel(rootFolder, newParentPath);
                 if (parentModel != null && SearchModelHelper.FindFolderModel(rootFolder, newPath) == null)
                 {
-                    _folderImporter.AddNewRefFolder(newPath, parentModel);
+                    _folderImporter.AddSilentNewFolderAsync(newPath, parentModel).DontAwait();
                 }
 
                 return;
