@@ -10,8 +10,6 @@ namespace DBCoreWinWrapper
     /// </summary>
     public class DBImageSelectClause
     {
-        public ClauseAttributesEnum Attributes { get; }
-
         public string Condition { get; }
 
         /// <summary>
@@ -21,7 +19,6 @@ namespace DBCoreWinWrapper
 
         public DBImageSelectClause(ClauseAttributesEnum attributes, string condition, bool isAnd)
         {
-            Attributes = attributes;
             Condition = condition;
             IsAnd = isAnd;
         }

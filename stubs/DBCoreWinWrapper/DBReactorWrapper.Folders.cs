@@ -36,7 +36,7 @@ namespace DBCoreWinWrapper
                     throw new DBCoreException("A folder for " + path.WinPath + " is already in the catalog.");
                 }
 
-                var folder = new DBRefFolderWrapper { Id = NextId(), ParentId = parentId, PathId = dbPath.Id, Name = name };
+                var folder = new DBRefFolderWrapper { Id = NextId(), ParentId = parentId, PathId = dbPath.Id };
                 Tables.Folders[folder.Id] = folder;
                 return new DBFolderWithPath { DBFolder = ReadEntity(folder), DbPath = Clone(dbPath) };
             });
@@ -263,7 +263,7 @@ namespace DBCoreWinWrapper
                 if (folder == null)
                 {
                     var parentId = node.Parent?.RefFolder?.Id ?? Tables.Folders.Values.First(x => x.ParentId == NoParentId).Id;
-                    folder = new DBRefFolderWrapper { Id = NextId(), ParentId = parentId, PathId = dbPath.Id, Name = node.Name ?? node.Directory?.Name };
+                    folder = new DBRefFolderWrapper { Id = NextId(), ParentId = parentId, PathId = dbPath.Id };
                     Tables.Folders[folder.Id] = folder;
                 }
 

@@ -225,10 +225,7 @@ namespace DBCoreWinWrapper
                     Id = ++Previews.LastId,
                     Path = fullPath.WinPath,
                     PreviewId = previewId,
-                    ImageGuid = imageGuid,
-                    Width = width,
                     FileSize = fileSize,
-                    Type = type,
                     ModificationDate = modificationDate
                 };
                 Previews.Previews.Add(preview);

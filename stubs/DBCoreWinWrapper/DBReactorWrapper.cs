@@ -161,7 +161,7 @@ namespace DBCoreWinWrapper
 
                 if (tables.Folders.Values.All(x => x.ParentId != NoParentId))
                 {
-                    var rootFolder = new DBRefFolderWrapper { Id = NextId(), ParentId = NoParentId, PathId = -1, Name = string.Empty };
+                    var rootFolder = new DBRefFolderWrapper { Id = NextId(), ParentId = NoParentId, PathId = -1 };
                     tables.Folders[rootFolder.Id] = rootFolder;
                 }
 

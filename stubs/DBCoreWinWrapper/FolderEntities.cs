@@ -43,8 +43,6 @@ namespace DBCoreWinWrapper
     public abstract class DBFolderWrapper : DBBaseEntity
     {
         public long ParentId { get; set; }
-
-        public string Name { get; set; }
     }
 
     /// <summary>
@@ -167,8 +165,6 @@ namespace DBCoreWinWrapper
         DirectoryInfo Directory { get; set; }
 
         OSPath RelativePath { get; set; }
-
-        string Name { get; set; }
 
         IFolderTreeNode Parent { get; set; }
     }

@@ -136,13 +136,7 @@ namespace DBCoreWinWrapper
 
         public string PreviewId { get; set; }
 
-        public string ImageGuid { get; set; }
-
-        public int Width { get; set; }
-
         public long FileSize { get; set; }
-
-        public int Type { get; set; }
 
         public long ModificationDate { get; set; }
     }

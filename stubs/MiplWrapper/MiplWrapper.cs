@@ -70,18 +70,12 @@ namespace MiplWrapper
         private MiplImage(Bitmap bitmap, ImageOrientationEnum orientation)
         {
             Bitmap = bitmap;
-            Orientation = orientation;
         }
 
         /// <summary>
         /// The upright pixels; null for a RAW file.
         /// </summary>
         public Bitmap Bitmap { get; }
-
-        /// <summary>
-        /// The file's EXIF orientation, already applied to Bitmap.
-        /// </summary>
-        public ImageOrientationEnum Orientation { get; }
 
         /// <summary>
         /// Decodes the file; a non-empty maxSize scales the upright image down to fit in it.

@@ -106,10 +106,7 @@ namespace Common.Plugin
     {
         public ClosePluginTaskProvider(PluginInteractionTypeEnum interactionType)
         {
-            InteractionType = interactionType;
         }
-
-        public PluginInteractionTypeEnum InteractionType { get; }
 
         public string Source { get; set; }
 

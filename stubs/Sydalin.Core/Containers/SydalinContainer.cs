@@ -24,10 +24,7 @@ namespace Sydalin.Core.Containers
             UIController = uiController;
             UIDispatcher = dispatcher;
             TaskManager = taskManager;
-            FiltersInfo = filtersInfo;
-            WorkspacesList = workspacesList;
             HistoryStepNamesProvider = historyStepNamesProvider;
-            HistoryStateLoader = historyStateLoader;
         }
 
         /// <summary>
@@ -41,13 +38,7 @@ namespace Sydalin.Core.Containers
 
         public ITaskManager TaskManager { get; }
 
-        public IFiltersInfo FiltersInfo { get; }
-
-        public IWorkspacesList WorkspacesList { get; }
-
         public IHistoryStepNamesProvider HistoryStepNamesProvider { get; }
-
-        public IHistoryStateLoader HistoryStateLoader { get; }
 
         public IOperationManager OperationManager { get; set; }
 

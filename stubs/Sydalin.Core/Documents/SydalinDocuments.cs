@@ -18,11 +18,8 @@ namespace Sydalin.Core.Documents
     /// </summary>
     public class SydalinSerializeSpecific : ISerializeSpecific
     {
-        private readonly SydalinImageDocument _document;
-
         public SydalinSerializeSpecific(SydalinImageDocument document)
         {
-            _document = document;
         }
     }
 
@@ -30,19 +27,7 @@ namespace Sydalin.Core.Documents
     {
         public SydalinLoadDocumentResult(bool isSuccess, DocumentErrorsEnum error, string message, ISydalinImageDocument document)
         {
-            IsSuccess = isSuccess;
-            Error = error;
-            Message = message;
-            Document = document;
         }
-
-        public bool IsSuccess { get; }
-
-        public DocumentErrorsEnum Error { get; }
-
-        public string Message { get; }
-
-        public ISydalinImageDocument Document { get; }
 
         public Exception Exception { get; set; }
     }

@@ -5,22 +5,5 @@ namespace Sydalin.Core.Interfaces
 {
     public interface IAccountManager
     {
-        bool Login(string jsonData);
-
-        Task SignOut();
-
-        bool GetCanSignOut();
-
-        void ContinueTrial();
-
-        void FinishPasswordChange();
-
-        Task UpdateActivation(string userDataJson);
-
-        Task CloseAppIfOfflineAsync(string message);
-
-        Task<bool> WaitForExternalLogin();
-
-        void CancelExternalLoginWaiting();
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Common.Core.Interfaces implementations the host registers (outside editor host): ImageLoader is a working replacement (decodes through MiplWrapper.MiplImage); the others are plain stand-ins (renderer, UI controller, layers, workspaces, document unpacking, preview factory) that keep state and do nothing else.
+// Stand-in for the Common.Core.Interfaces implementations the host registers (outside editor host): ImageLoader is a working replacement (decodes through MiplWrapper.MiplImage); the others are plain stand-ins (renderer, UI controller, layers, workspaces, preview factory) that keep state and do nothing else.
 using System.Drawing;
 using System.IO;
 using System.Threading;
@@ -25,28 +25,6 @@ namespace Common.Core.Interfaces
             return new ImageInfo { ImageSize = size, CurrentImageSize = size, FileInfo = new FileInfo(path) };
         }
 
-        public IMiplImage LoadImage(string path, string imageGuid, Size size, CancellationToken cancellationToken,
-            bool isRawDevelopApply, bool isPreview = false, bool isFastRawPreview = false, long loaderId = -1)
-        {
-            var result = OpenImage(path, imageGuid, size, cancellationToken, isRawDevelopApply, isPreview, isFastRawPreview, loaderId);
-            return result.LoadResult == MiplReaderErrorCode.IR_OK ? result.Image : null;
-        }
-
-        public IMiplImage LoadImage(string fileName, string imageGuid, CancellationToken cancellationToken, long loaderId = -1)
-        {
-            return LoadImage(fileName, imageGuid, Size.Empty, cancellationToken, false, false, false, loaderId);
-        }
-
-        public IMiplImage LoadImage(string fileName, CancellationToken cancellationToken, long loaderId = -1)
-        {
-            return LoadImage(fileName, string.Empty, Size.Empty, cancellationToken, false, false, false, loaderId);
-        }
-
-        public Size GetCanvasSize()
-        {
-            return Size.Empty;
-        }
-
         public MiplImageLoadResult OpenImage(string path, string imageGuid, Size size, CancellationToken cancellationToken,
             bool isRawDevelopApply, bool isPreview = false, bool isFastRawPreview = false, long loaderId = -1)
         {
@@ -55,20 +33,13 @@ namespace Common.Core.Interfaces
         }
     }
 
-    /// <summary>The editor's renderer: keeps the image state and the last preview it was given.</summary>
+    /// <summary>The editor's renderer: keeps the image state; renders nothing.</summary>
     public class RenderManager : IRenderManager
     {
         public ImageState ImageState { get; } = new ImageState(new ImageSizeCalculator(), null);
 
-        public string LoadingImageGuid { get; private set; }
-
-        public IntSize RenderSize { get; private set; }
-
-        public RenderImageArgs Preview { get; private set; }
-
         public void ClearRender()
         {
-            Preview = null;
         }
 
         public void UpdateImageStateInfo()
@@ -93,17 +64,14 @@ namespace Common.Core.Interfaces
 
         public void SetStartLoadingImage(string imageGuid)
         {
-            LoadingImageGuid = imageGuid;
         }
 
         public void InitRender(IntSize size)
         {
-            RenderSize = size;
         }
 
         public void SetPreview(RenderImageArgs args)
         {
-            Preview = args;
         }
 
         /// <summary>Nothing is rendered here.</summary>
@@ -137,24 +105,8 @@ namespace Common.Core.Interfaces
 
     public class LayersManager : ILayersManager
     {
-        public IImageDocument Document { get; private set; }
-
-        public void InitImage(IImageDocument document, string name, string path, IMiplImage image, CancellationToken cancellationToken)
-        {
-            Document = document;
-        }
-
-        public void SetCurrentLayer(IImageDocument document, string layerId)
-        {
-        }
-
-        public void ChangeCanvasSize(IImageDocument document, Size canvasSize)
-        {
-        }
-
         public void Dispose()
         {
-            Document = null;
         }
     }
 
@@ -194,16 +146,6 @@ namespace Common.Core.Interfaces
 
     public class ImageWriterWrapper : IImageWriterWrapper
     {
-    }
-
-    /// <summary>Unpacking editor document files is the editor's: every unpack fails.</summary>
-    public class LoadManager<T> : ILoadManager<T>
-    {
-        public Task<UnpackedDocument> UnpackDocumentAsync(string documentPath, IDocumentManager documentManager, ITaskManager taskManager,
-            ICacheManager cacheManager, object documentInfoFactory)
-        {
-            return Task.FromResult(new UnpackedDocument { IsSuccess = false, CacheManager = cacheManager });
-        }
     }
 
     /// <summary>Makes bitmap previews from encoded bytes or bitmaps.</summary>

@@ -14,8 +14,6 @@ namespace Common.Core.Interfaces
 
         Task ScheduleAsync(Action action, PriorityEnum priority, SubPriorityEnum subPriority);
 
-        Task<T> ScheduleAsync<T>(Func<T> function, PriorityEnum priority, SubPriorityEnum subPriority);
-
         /// <summary>Returns false when no action with the key is waiting in the queue.</summary>
         bool ChangeOperationSubPriority(string key, SubPriorityEnum subPriority);
 

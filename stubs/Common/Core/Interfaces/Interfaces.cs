@@ -130,11 +130,6 @@ namespace Common.Core.Interfaces
 
     public interface ILayersManager : ICommonLayersManager
     {
-        void InitImage(IImageDocument document, string name, string path, IMiplImage image, CancellationToken cancellationToken);
-
-        void SetCurrentLayer(IImageDocument document, string layerId);
-
-        void ChangeCanvasSize(IImageDocument document, Size canvasSize);
     }
 
     public interface ILayer : IDisposable
@@ -283,10 +278,6 @@ namespace Common.Core.Interfaces
     {
         IImageDocument Document { get; }
 
-        bool IsConstructed { get; }
-
-        string OriginalImagePath { get; }
-
         string ExportFileName { get; }
 
         int OriginalImageWidth { get; }
@@ -298,40 +289,23 @@ namespace Common.Core.Interfaces
         IExportManager GetExportManager();
 
         ICommonLayersManager GetLayersManager();
-
-        BitmapSource GetImageToPrint();
-
-        void SetSaveCheckPoint();
     }
 
     public interface IExportCallback
     {
-        void OnExportStarted(string exportingImagePath);
-
-        void OnExportFinished(string exportedImagePath);
     }
 
     public interface IBindManager
     {
-        void DocumentUpdated(string guid = null);
     }
 
     public interface IRestartable
     {
-        bool IsRunning { get; }
-
-        void Stop();
-
-        void Restart();
     }
 
     /// <summary>The black list of files the library skips.</summary>
     public interface IFilePathsModel : IDisposable
     {
-        void AddFileToHash(string filePath);
-
-        bool IsFileInHash(string filePath);
-
         List<FileInfo> GetFilteredImagePaths(string folderPath, HashSet<string> existingImages = null, SearchOption searchOption = SearchOption.TopDirectoryOnly);
 
         List<string> GetFilteredImagePaths(string[] paths, HashSet<string> existingImages = null);
@@ -341,31 +315,12 @@ namespace Common.Core.Interfaces
         List<string> GetFilteredImagePathsForPlugin(string[] paths);
 
         List<FileInfo> GetFilteredDocumentPaths(string directoryPath, HashSet<string> existingDocumentPaths = null);
-
-        List<FileInfo> GetFilteredDocumentPaths(IEnumerable<FileInfo> documentFiles, HashSet<string> existingDocumentPaths = null);
-
-        void SaveHash();
-
-        int GetHashLength();
-
-        string GetHashSerializationPath();
-
-        void Clear();
     }
 
     /// <summary>Opens image files for the editor.</summary>
     public interface IImageLoader
     {
         ImageInfo CreateImageInfo(IMiplImage image, string path, CancellationToken token);
-
-        IMiplImage LoadImage(string path, string imageGuid, Size size, CancellationToken cancellationToken,
-            bool isRawDevelopApply, bool isPreview = false, bool isFastRawPreview = false, long loaderId = -1);
-
-        IMiplImage LoadImage(string fileName, string imageGuid, CancellationToken cancellationToken, long loaderId = -1);
-
-        IMiplImage LoadImage(string fileName, CancellationToken cancellationToken, long loaderId = -1);
-
-        Size GetCanvasSize();
 
         MiplImageLoadResult OpenImage(string path, string imageGuid, Size size, CancellationToken cancellationToken,
             bool isRawDevelopApply = false, bool isPreview = false, bool isFastRawPreview = false, long loaderId = -1);
@@ -374,24 +329,10 @@ namespace Common.Core.Interfaces
     /// <summary>Document-specific steps of loading an editor document.</summary>
     public interface IDeserializeSpecific<T>
     {
-        Task<ILoadDocumentResult<T>> LoadInitialAsync(DictionaryNode node, T document, string documentName, IRenderManager renderManager,
-            CancellationToken cancellationToken, long loaderId = -1);
-
-        Task<ILoadDocumentResult<T>> LoadInitialPluginSmartAsync(T document, IRenderManager renderManager, CancellationToken cancellationToken,
-            string originalImagePath, string originalImageName, long loaderId = -1);
-
-        FilterType DeserializeFilterIdentifier(string filterIdentifier);
-
-        DictionaryNode GetEffectsListNode(ArrayNode arrayNode, string effectName, bool isEffectRawSpecific);
-
-        string DeserializeEffectOptionalData(ICacheManager cacheManager, string optionalData);
     }
 
     public interface ILoadDocumentResult<out T>
     {
-        bool IsSuccess { get; }
-
-        T Document { get; }
     }
 
     public interface ILoadManager<T>

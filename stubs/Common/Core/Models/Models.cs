@@ -15,8 +15,6 @@ namespace Common.Core.Models
         Rectangle CropRectangle { get; }
 
         Size CropSize { get; }
-
-        Size CanvasSize { get; }
     }
 
     public class CropAdjustment : ICropAdjustment
@@ -24,14 +22,11 @@ namespace Common.Core.Models
         public CropAdjustment(Rectangle cropRectangle, Size canvasSize)
         {
             CropRectangle = cropRectangle;
-            CanvasSize = canvasSize;
         }
 
         public Rectangle CropRectangle { get; }
 
         public Size CropSize => CropRectangle.Size;
-
-        public Size CanvasSize { get; }
     }
 
     /// <summary>
@@ -115,15 +110,6 @@ namespace Common.Core.Models
     {
         public PreviewDeserializeSpecific(IPreviewLoader previewLoader, Size textureSize, Size imageSize)
         {
-            PreviewLoader = previewLoader;
-            TextureSize = textureSize;
-            ImageSize = imageSize;
         }
-
-        public IPreviewLoader PreviewLoader { get; }
-
-        public Size TextureSize { get; }
-
-        public Size ImageSize { get; }
     }
 }

@@ -8,9 +8,6 @@ namespace Common.Core.Operations
     {
         public PauseOperation(Func<IProcessingExtended, T> function)
         {
-            Function = function;
         }
-
-        public Func<IProcessingExtended, T> Function { get; }
     }
 }

@@ -12,12 +12,9 @@ namespace Common.Core.Processing
     {
         public ProcessingManager(IProcessingSettings processingSettings)
         {
-            ProcessingSettings = processingSettings;
         }
 
         public event Action<IPropagateExceptionEventArgs<IDisposable>> OperationFailed;
-
-        public IProcessingSettings ProcessingSettings { get; }
 
         public void EnqueueOperationMain(CropOperation operation)
         {

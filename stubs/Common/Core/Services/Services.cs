@@ -1,4 +1,4 @@
-// Stand-in for Common.Core.Services (outside editor framework): plain stand-in, the document's tool services as the library builds them; they keep what they are given.
+// Stand-in for Common.Core.Services (outside editor framework): plain stand-in, the document's tool services as the library builds them; they keep nothing and do nothing.
 using Common.Core.Interfaces;
 using Common.Core.Interfaces.Filters;
 using Common.Core.Interfaces.History;
@@ -21,22 +21,7 @@ namespace Common.Core.Services
         public FlipRotateImageService(IHistoryService historyService, ILayersManager layersManager, IRenderManager renderManager,
             IBrushService brushService, FlipRotateImageManager flipRotateImageManager)
         {
-            HistoryService = historyService;
-            LayersManager = layersManager;
-            RenderManager = renderManager;
-            BrushService = brushService;
-            FlipRotateImageManager = flipRotateImageManager;
         }
-
-        public IHistoryService HistoryService { get; }
-
-        public ILayersManager LayersManager { get; }
-
-        public IRenderManager RenderManager { get; }
-
-        public IBrushService BrushService { get; }
-
-        public FlipRotateImageManager FlipRotateImageManager { get; }
 
         /// <summary>Any document can be rotated here.</summary>
         public bool GetCanRotateCW()
@@ -75,47 +60,21 @@ namespace Common.Core.Services
     {
         public FiltersService(IHistoryService historyService, ILayersManager layersManager, IHistoryStepNamesProvider historyStepNamesProvider)
         {
-            HistoryService = historyService;
-            LayersManager = layersManager;
-            HistoryStepNamesProvider = historyStepNamesProvider;
         }
-
-        public IHistoryService HistoryService { get; }
-
-        public ILayersManager LayersManager { get; }
-
-        public IHistoryStepNamesProvider HistoryStepNamesProvider { get; }
     }
 
     public class LayersService : ILayersService
     {
         public LayersService(IHistoryService historyService, ILayersManager layersManager)
         {
-            HistoryService = historyService;
-            LayersManager = layersManager;
         }
-
-        public IHistoryService HistoryService { get; }
-
-        public ILayersManager LayersManager { get; }
     }
 
     public class MasksService : IMasksService
     {
         public MasksService(IHistoryService historyService, MaskManager maskManager, ILayersManager layersManager)
         {
-            HistoryService = historyService;
-            MaskManager = maskManager;
-            LayersManager = layersManager;
         }
-
-        public IHistoryService HistoryService { get; }
-
-        public MaskManager MaskManager { get; }
-
-        public ILayersManager LayersManager { get; }
-
-        public bool IsMaskVisible { get; private set; }
 
         public void ClearMask(IImageDocument document, string layoutId)
         {
@@ -139,7 +98,6 @@ namespace Common.Core.Services
 
         public void ShowMask(bool isVisible)
         {
-            IsMaskVisible = isVisible;
         }
     }
 
@@ -147,42 +105,21 @@ namespace Common.Core.Services
     {
         public CloneAndStampService(IHistoryService historyService, CloneAndStampManager cloneAndStampManager)
         {
-            HistoryService = historyService;
-            CloneAndStampManager = cloneAndStampManager;
         }
-
-        public IHistoryService HistoryService { get; }
-
-        public CloneAndStampManager CloneAndStampManager { get; }
     }
 
     public class EraseService
     {
         public EraseService(IHistoryService historyService, EraseManager eraseManager, ILayersManager layersManager)
         {
-            HistoryService = historyService;
-            EraseManager = eraseManager;
-            LayersManager = layersManager;
         }
-
-        public IHistoryService HistoryService { get; }
-
-        public EraseManager EraseManager { get; }
-
-        public ILayersManager LayersManager { get; }
     }
 
     public class PickerService
     {
         public PickerService(PickerManager pickerManager, ILayersManager layersManager)
         {
-            PickerManager = pickerManager;
-            LayersManager = layersManager;
         }
-
-        public PickerManager PickerManager { get; }
-
-        public ILayersManager LayersManager { get; }
     }
 
     public class WorkspacesService
@@ -190,35 +127,14 @@ namespace Common.Core.Services
         public WorkspacesService(IDispatcher dispatcher, IHistoryService historyService, ILayersManager layersManager,
             IWorkspacesManager workspacesManager, IWorkspacesList workspacesList)
         {
-            Dispatcher = dispatcher;
-            HistoryService = historyService;
-            LayersManager = layersManager;
-            WorkspacesManager = workspacesManager;
-            WorkspacesList = workspacesList;
         }
-
-        public IDispatcher Dispatcher { get; }
-
-        public IHistoryService HistoryService { get; }
-
-        public ILayersManager LayersManager { get; }
-
-        public IWorkspacesManager WorkspacesManager { get; }
-
-        public IWorkspacesList WorkspacesList { get; }
     }
 
     public class CropService
     {
         public CropService(IHistoryService historyService, CropManager cropManager)
         {
-            HistoryService = historyService;
-            CropManager = cropManager;
         }
-
-        public IHistoryService HistoryService { get; }
-
-        public CropManager CropManager { get; }
     }
 
     public class NumberGeneratorService : INumberGeneratorService

@@ -6,11 +6,8 @@ namespace Common.ExportDialog.Models
 {
     public class ExtraPluginModel
     {
-        private readonly IExportInformationProvider _provider;
-
         public ExtraPluginModel(IExportInformationProvider provider)
         {
-            _provider = provider;
         }
 
         public Task ExportToExtraPluginAsync()

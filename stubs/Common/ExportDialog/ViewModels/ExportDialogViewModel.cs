@@ -1,4 +1,4 @@
-// Stand-in for Common.ExportDialog.ViewModels (outside export dialog): plain stand-in, keeps what the dialog is given.
+// Stand-in for Common.ExportDialog.ViewModels (outside export dialog): plain stand-in, the export dialog's view model; keeps nothing, shows nothing.
 using System.Collections.Generic;
 using Common.Core.Interfaces;
 
@@ -6,13 +6,8 @@ namespace Common.ExportDialog.ViewModels
 {
     public class ExportDialogViewModel
     {
-        private readonly List<IExportInformationProvider> _providers;
-        private readonly IExportCallback _callback;
-
         public ExportDialogViewModel(IEnumerable<IExportInformationProvider> providers, IExportCallback callback)
         {
-            _providers = new List<IExportInformationProvider>(providers);
-            _callback = callback;
         }
     }
 }

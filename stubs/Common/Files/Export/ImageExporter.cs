@@ -9,11 +9,8 @@ namespace Common.Files.Export
 {
     public class ImageExporter
     {
-        private readonly IApplicationInfo _applicationInfo;
-
         public ImageExporter(IApplicationInfo applicationInfo)
         {
-            _applicationInfo = applicationInfo;
         }
 
         public void Export(ICommonImageInfo imageData, ExportParameters parameters, CancellationToken cancellationToken,

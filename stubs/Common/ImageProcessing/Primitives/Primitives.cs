@@ -41,12 +41,6 @@ namespace Common.ImageProcessing.Primitives
     {
         public StateSettings(string cacheFolderPath, string stateGuid)
         {
-            CacheFolderPath = cacheFolderPath;
-            StateGuid = stateGuid;
         }
-
-        public string CacheFolderPath { get; }
-
-        public string StateGuid { get; }
     }
 }

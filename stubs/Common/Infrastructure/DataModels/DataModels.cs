@@ -1,39 +1,23 @@
-// Stand-in for Common.Infrastructure.DataModels (outside framework): working replacement, progress state read by the progress UI.
+// Stand-in for Common.Infrastructure.DataModels (outside framework): plain stand-in, progress reports; the progress UI is the host's, so nothing is kept.
 using System.Threading;
 
 namespace Common.Infrastructure.DataModels
 {
     /// <summary>
-    /// The state of one long-running operation: its title, percentage and, when it can be
-    /// cancelled, the token source that cancels it.
+    /// The progress of one long-running operation; nothing reads it back here.
     /// </summary>
     public class ProgressInfo
     {
         public ProgressInfo(string title, bool canBeCanceled = false, CancellationTokenSource tokenSource = null)
         {
-            Title = title;
-            CanBeCanceled = canBeCanceled;
-            TokenSource = tokenSource;
         }
-
-        public string Title { get; }
-
-        public bool CanBeCanceled { get; }
-
-        public CancellationTokenSource TokenSource { get; }
-
-        public double ProgressPercent { get; private set; }
-
-        public int TotalItems { get; private set; }
 
         public void UpdateProgressPercent(double progressPercent)
         {
-            ProgressPercent = progressPercent;
         }
 
         public void SetTotalItems(int totalItems)
         {
-            TotalItems = totalItems;
         }
     }
 

@@ -119,9 +119,6 @@ namespace Common.Infrastructure.Enums
 
     public enum FilterType
     {
-        Crop,
-        Erase,
-        Stamp
     }
 
     public enum LayerTypeEnum

@@ -134,8 +134,6 @@ namespace Common.Infrastructure.Mediators
         public abstract CommandMediator ColorPicker { get; protected set; }
 
         public abstract CommandMediator ShowHideClipping { get; protected set; }
-
-        public CommandMediator FinishCrop { get; } = new CommandMediator();
     }
 
     /// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for Common.Infrastructure.Models (outside host program): plain stand-in, a connected phone or tablet; none is ever connected here.
+// Stand-in for Common.Infrastructure.Models (outside host program): plain stand-in, the contract of a connected phone or tablet.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -28,38 +28,5 @@ namespace Common.Infrastructure.Models
         Task SendFileToDeviceAsync(List<string> filePaths);
 
         void AbortCurrentTransfer();
-    }
-
-    /// <summary>
-    /// No device: nothing is sent or received and no event is raised.
-    /// </summary>
-    public class DeviceModel : IDeviceModel
-    {
-        public string ConnectionHash => string.Empty;
-
-        public bool IsDeviceConnected => false;
-
-        public event Action DeviceDisconnected;
-
-        public event Action<string> FilesReceiveStart;
-
-        public event Action<string> FileReceiveStart;
-
-        public event Action<string> FileReceived;
-
-        public event Action AllFilesReceived;
-
-        public event Action FilesReceiveAborted;
-
-        public event Action<string> FileSent;
-
-        public Task SendFileToDeviceAsync(List<string> filePaths)
-        {
-            return Task.CompletedTask;
-        }
-
-        public void AbortCurrentTransfer()
-        {
-        }
     }
 }

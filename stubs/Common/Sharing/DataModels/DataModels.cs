@@ -12,27 +12,6 @@ namespace Common.Sharing.DataModels
         public ImageExifDataModel(float shutterSpeed, float focalLength, float aperture, float iso, DateTime dateTime,
             string cameraModel, string lensPrettyName)
         {
-            ShutterSpeed = shutterSpeed;
-            FocalLength = focalLength;
-            Aperture = aperture;
-            Iso = iso;
-            DateTime = dateTime;
-            CameraModel = cameraModel;
-            LensPrettyName = lensPrettyName;
         }
-
-        public float ShutterSpeed { get; }
-
-        public float FocalLength { get; }
-
-        public float Aperture { get; }
-
-        public float Iso { get; }
-
-        public DateTime DateTime { get; }
-
-        public string CameraModel { get; }
-
-        public string LensPrettyName { get; }
     }
 }

@@ -6,11 +6,8 @@ namespace Common.Sharing.Models
 {
     public class EmailShareModel
     {
-        private readonly IApplicationInfo _applicationInfo;
-
         public EmailShareModel(IApplicationInfo applicationInfo)
         {
-            _applicationInfo = applicationInfo;
         }
 
         public void ShareImage(IImageDocument document, IExportInformationProvider informationProvider = null)

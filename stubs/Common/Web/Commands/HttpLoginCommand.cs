@@ -5,11 +5,8 @@ namespace Common.Web.Commands
 {
     public class HttpLoginCommand
     {
-        private readonly Func<string, bool> _login;
-
         public HttpLoginCommand(Func<string, bool> login)
         {
-            _login = login;
         }
     }
 }

@@ -7,12 +7,10 @@ namespace Common.Web.Dispatchers
 {
     public class HttpCommandDispatcher
     {
-        private readonly List<HttpLoginCommand> _commands = new List<HttpLoginCommand>();
         private readonly TaskCompletionSource<bool> _commandReceived = new TaskCompletionSource<bool>();
 
         public void AddCommand(HttpLoginCommand command)
         {
-            _commands.Add(command);
         }
 
         public Task<bool> WaitForCommand()

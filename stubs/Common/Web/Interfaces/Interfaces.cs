@@ -21,14 +21,5 @@ namespace Common.Web.Interfaces
     /// </summary>
     public interface ISurveyWebClient
     {
-        event Action Close;
-
-        event Action Success;
-
-        void HandleClose(string param);
-
-        void HandleSkip(string param);
-
-        void HandleSuccessfulFeedback(string param);
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Common.Core.Managers.Special (outside editor framework): plain stand-in, the layers manager of export and preview documents; it keeps the document it was given.
+// Stand-in for Common.Core.Managers.Special (outside editor framework): plain stand-in, the layers manager of export and preview documents; it keeps nothing and does nothing.
 using System.Drawing;
 using System.Threading;
 using Common.Core.Interfaces;
@@ -13,26 +13,11 @@ namespace Common.Core.Managers.Special
         public SimpleLayersManager(IFiltersInfo filtersInfo, IWorkspacesList workspacesList, IFiltersGroupFactory filtersGroupFactory,
             IImageSizeCalculator imageSizeCalculator)
         {
-            FiltersInfo = filtersInfo;
-            WorkspacesList = workspacesList;
-            FiltersGroupFactory = filtersGroupFactory;
-            ImageSizeCalculator = imageSizeCalculator;
         }
-
-        public IFiltersInfo FiltersInfo { get; }
-
-        public IWorkspacesList WorkspacesList { get; }
-
-        public IFiltersGroupFactory FiltersGroupFactory { get; }
-
-        public IImageSizeCalculator ImageSizeCalculator { get; }
-
-        public IImageDocument Document { get; private set; }
 
         public void InitImage(IImageDocument document, string name, string path, IMiplImage image, CancellationToken cancellationToken)
         {
             cancellationToken.ThrowIfCancellationRequested();
-            Document = document;
         }
 
         public void SetCurrentLayer(IImageDocument document, string layerId)
@@ -45,7 +30,6 @@ namespace Common.Core.Managers.Special
 
         public void Dispose()
         {
-            Document = null;
         }
     }
 }

@@ -16,11 +16,8 @@ namespace Common.Core.Models.Document
             ProcessingManager = processingManager;
             CacheManager = cacheManager;
             ImageStorage = imageStorage;
-            Guid = guid;
             CancellationToken = cancellationToken;
         }
-
-        public string Guid { get; }
 
         public string Name { get; set; }
 

@@ -21,10 +21,7 @@ namespace Common.Core.Models.History
 
         public HistoryService(HistoryManager historyManager)
         {
-            HistoryManager = historyManager;
         }
-
-        public HistoryManager HistoryManager { get; }
 
         public virtual string DefaultStep { get; protected set; }
 
@@ -57,13 +54,7 @@ namespace Common.Core.Models.History
     {
         public SetHistoryStepModel(ICommonLayersManager layersManager, IHistoryStateLoader historyStateLoader)
         {
-            LayersManager = layersManager;
-            HistoryStateLoader = historyStateLoader;
         }
-
-        public ICommonLayersManager LayersManager { get; }
-
-        public IHistoryStateLoader HistoryStateLoader { get; }
 
         public SetHistoryStepResult Result { get; private set; }
 

@@ -50,15 +50,9 @@ namespace Common.Core.Models.Image
 
         public ImageState(IImageSizeCalculator imageSizeCalculator, IEventAggregator eventAggregator)
         {
-            ImageSizeCalculator = imageSizeCalculator;
-            EventAggregator = eventAggregator;
         }
 
         public event Action<ImageLoadState> ImageLoadStateChanged;
-
-        public IImageSizeCalculator ImageSizeCalculator { get; }
-
-        public IEventAggregator EventAggregator { get; }
 
         public ImageLoadState GetImageLoadState()
         {
@@ -77,9 +71,6 @@ namespace Common.Core.Models.Image
     {
         public ExportDeserializeSpecific(IImageLoader imageLoader)
         {
-            ImageLoader = imageLoader;
         }
-
-        public IImageLoader ImageLoader { get; }
     }
 }

@@ -8,10 +8,7 @@ namespace Common.Core.Operations.Crop
     {
         public CropOperation(ICropAdjustment cropAdjustment)
         {
-            CropAdjustment = cropAdjustment;
         }
-
-        public ICropAdjustment CropAdjustment { get; }
     }
 
     public static class CropDescriptionDeserializer

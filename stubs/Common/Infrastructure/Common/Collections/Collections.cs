@@ -184,8 +184,6 @@ namespace Common.Infrastructure.Common.Collections
     {
         private readonly ConcurrentDictionary<TKey, Lazy<TValue>> _items = new ConcurrentDictionary<TKey, Lazy<TValue>>();
 
-        public IEnumerable<TValue> Values => _items.Values.Select(x => x.Value);
-
         /// <summary>
         /// Adds the value, or replaces the one stored under the key.
         /// </summary>

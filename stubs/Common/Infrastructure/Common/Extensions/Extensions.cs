@@ -43,11 +43,6 @@ namespace Common.Infrastructure.Common.Extensions
             return task.ConfigureAwait(true);
         }
 
-        public static ConfiguredTaskAwaitable<T> KeepContext<T>(this Task<T> task)
-        {
-            return task.ConfigureAwait(true);
-        }
-
         /// <summary>
         /// Waits for the task's result; a failure is logged and gives the default value.
         /// </summary>

@@ -1,4 +1,4 @@
-// Stand-in for Common.Infrastructure.DataModels.Migration (outside framework): working replacement, the outcome of a catalog migration.
+// Stand-in for Common.Infrastructure.DataModels.Migration (outside framework): plain stand-in, the outcome of a catalog migration; nothing reads it back.
 using Common.Infrastructure.Enums.Migration;
 
 namespace Common.Infrastructure.DataModels.Migration
@@ -7,12 +7,6 @@ namespace Common.Infrastructure.DataModels.Migration
     {
         public MigrationResult(MigrationStatus status, string catalogFilePath = null)
         {
-            Status = status;
-            CatalogFilePath = catalogFilePath;
         }
-
-        public MigrationStatus Status { get; }
-
-        public string CatalogFilePath { get; }
     }
 }

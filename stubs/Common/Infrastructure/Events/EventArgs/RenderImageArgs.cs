@@ -10,12 +10,6 @@ namespace Common.Infrastructure.Events.EventArgs
     {
         public RenderImageArgs(string guid, ICommonImageInfo imageInfo = null)
         {
-            Guid = guid;
-            ImageInfo = imageInfo;
         }
-
-        public string Guid { get; }
-
-        public ICommonImageInfo ImageInfo { get; }
     }
 }

@@ -34,16 +34,9 @@ namespace Common.Infrastructure.Events.ShareEvents
     /// </summary>
     public class GetExportableProviderEvent : EventBase
     {
-        private Func<IExportableProvider> _provider;
-
-        public void Subscribe(Func<IExportableProvider> provider)
-        {
-            _provider = provider;
-        }
-
         public IExportableProvider Publish()
         {
-            return _provider?.Invoke();
+            return null;
         }
     }
 }

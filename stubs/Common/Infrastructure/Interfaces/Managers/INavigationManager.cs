@@ -6,10 +6,6 @@ namespace Common.Infrastructure.Interfaces.Managers
 {
     public interface INavigationManager
     {
-        NavigationToViewEnum GetCurrentModule();
-
         bool IsCurrentModule(NavigationToViewEnum module);
-
-        Task NavigateToModuleAsync(NavigationToViewEnum module);
     }
 }

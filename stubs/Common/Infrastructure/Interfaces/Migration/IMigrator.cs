@@ -6,12 +6,5 @@ namespace Common.Infrastructure.Interfaces.Migration
 {
     public interface IMigrator
     {
-        bool HasMigrationOccurred { get; }
-
-        void MigrateSettings();
-
-        Task<MigrationResult> MigrateInitialCatalogAsync();
-
-        Task<MigrationResult> MigrateCatalogAsync(string newCatalogFilePath);
     }
 }

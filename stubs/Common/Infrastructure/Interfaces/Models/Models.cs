@@ -1,4 +1,4 @@
-// Stand-in for Common.Infrastructure.Interfaces.Models (outside framework): working replacement, the navigation model contracts.
+// Stand-in for Common.Infrastructure.Interfaces.Models (outside framework): navigation model contracts; NavigationModel, the host's account view, is a plain stand-in that shows nothing.
 using System;
 using System.Threading.Tasks;
 using Common.Infrastructure.Enums;
@@ -14,29 +14,14 @@ namespace Common.Infrastructure.Interfaces.Models
 
     public interface ILayersPanelNavigationModel
     {
-        event Action<IView> CurrentViewChanged;
     }
 
     public interface IRightPanelNavigationModel
     {
-        event Action<IView> CurrentViewChanged;
-
-        event Action SetEditsView;
-
-        void SetSettingsView();
-
-        bool IsCurrentMode(NavigationToViewRightPanelEnum mode);
-
-        void SetView(NavigationToViewRightPanelEnum mode);
-
-        void SetDefaultView();
-
-        void ShowEditsView();
     }
 
     public interface IRightPanelStateReporter
     {
-        event Action DefaultViewNavigated;
     }
 
     /// <summary>

@@ -13,7 +13,5 @@ namespace Common.Infrastructure.Interfaces.Plugin
     public interface IPluginHelper
     {
         bool IsPluginMode { get; }
-
-        bool IsPhotoshopPlugin();
     }
 }

@@ -17,8 +17,6 @@ namespace Common.Infrastructure.DataModels.Export.Models
 
         public FlipRotateInfo FlipRotateInfo { get; set; }
 
-        public IntSize ImageSize { get; set; }
-
         /// <summary>
         /// A new parameter set for an image of the given size, taking format, path and orientation
         /// from the saved defaults (which may be null).
@@ -29,8 +27,7 @@ namespace Common.Infrastructure.DataModels.Export.Models
             {
                 ExportFilePath = defaults?.ExportFilePath,
                 FileFormat = defaults?.FileFormat ?? FileFormats.Jpg,
-                FlipRotateInfo = defaults?.FlipRotateInfo,
-                ImageSize = imageSize
+                FlipRotateInfo = defaults?.FlipRotateInfo
             };
         }
     }
