@@ -102,7 +102,7 @@ namespace Sydalin.DAM.Example
         /// Every interface and class the library resolves or injects, in one list: the library's
         /// own classes, and the host's stand-ins from stubs/ for the rest.
         /// </summary>
-        private static void Register(IUnityContainer container, string dataFolder)
+        public static void Register(IUnityContainer container, string dataFolder)
         {
             var catalogPaths = new DAMCatalogPathsProvider();
             var paths = new DAMPathsProvider(dataFolder, catalogPaths);

@@ -72,7 +72,7 @@ namespace Sydalin.DAM.Core.Containers
         }
 
         [Dependency]
-        public IApplicationInfo ApplicationInfo { get; private set; }
+        public IApplicationInfo ApplicationInfo { get; set; }
 
         public DAMController DAMController { get; private set; }
         public IDBManager DBManager { get; private set; }

@@ -144,7 +144,7 @@ namespace Sydalin.DAM.Core.Managers
 
         /// <inheritdoc/>
         [Dependency]
-        public IEventMediatorContainer MediatorContainer { get; protected set; }
+        public IEventMediatorContainer MediatorContainer { get; set; }
 
         /// <summary>
         /// Initializes a new instance of the <see cref="NodeManager"/> class.

@@ -34,7 +34,7 @@ namespace Sydalin.DAM.Core.Managers
         public new IEventMediatorContainer MediatorContainer
         {
             get => base.MediatorContainer;
-            protected set => base.MediatorContainer = value;
+            set => base.MediatorContainer = value;
         }
 
         public NodeManagerWithLog(IDBManager dbManager,

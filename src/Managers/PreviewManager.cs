@@ -29,7 +29,7 @@ namespace Sydalin.DAM.Core.Managers
         private readonly INavigationManager _navigationManager;
 
         [Dependency]
-        public PreviewContext PreviewContext { get; private set; }
+        public PreviewContext PreviewContext { get; set; }
 
         [InjectionConstructor]
         public PreviewManager(ITaskManager taskManager,

@@ -14,19 +14,19 @@ namespace Sydalin.DAM.Core.Models.Factories
 	public class StateUpdateModelFactory : IStateUpdateModelFactory
 	{
 		[Dependency]
-		public IDBManager DBManager { get; private set; }
+		public IDBManager DBManager { get; set; }
 
 		[Dependency]
-		public Common.Infrastructure.ApplicationEnvironment.IPathsProvider PathsProvider { get; private set; }
+		public Common.Infrastructure.ApplicationEnvironment.IPathsProvider PathsProvider { get; set; }
 
 		[Dependency]
-		public IEventAggregator EventAggregator { get; private set; }
+		public IEventAggregator EventAggregator { get; set; }
 
 		[Dependency]
-		public Sydalin.DAM.Core.Settings.IDAMSettings DAMSettings { get; private set; }
+		public Sydalin.DAM.Core.Settings.IDAMSettings DAMSettings { get; set; }
 
 		[Dependency]
-		public IApplicationInfo ApplicationInfo { get; private set; }
+		public IApplicationInfo ApplicationInfo { get; set; }
 
 		public IStateUpdateModel CreateStateUpdateModel(IDAMImageModel model, StateUpdateArgs args)
 		{

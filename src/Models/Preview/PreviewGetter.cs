@@ -78,10 +78,10 @@ namespace Sydalin.DAM.Core.Models.Preview
         private readonly IEventAggregator _eventAggregator;
 
         [Dependency]
-        public IPreviewImageFactory PreviewImageFactory { get; private set; }
+        public IPreviewImageFactory PreviewImageFactory { get; set; }
 
         [Dependency]
-        public PreviewContext PreviewContext { get; private set; }
+        public PreviewContext PreviewContext { get; set; }
 
         #region IPreviewManager
 

@@ -13,7 +13,8 @@ namespace Sydalin.DAM.Infrastructure.Helpers
                 case BackupFrequencyEnum.Weekly:
                     return TimeSpan.FromDays(7);
                 default:
-                    return TimeSpan.FromDays(30);
+                    // A month, capped at the longest interval a DispatcherTimer takes (int.MaxValue ms, about 24.8 days).
+                    return TimeSpan.FromMilliseconds(int.MaxValue);
             }
         }
     }
