@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -19,6 +20,7 @@ using Common.Infrastructure.Interfaces.Managers;
 using Common.Infrastructure.Interfaces.Migration;
 using Common.Infrastructure.Interfaces.Models;
 using Common.Infrastructure.Interfaces.Plugin;
+using Common.Infrastructure.Events.Navigation;
 using Common.Infrastructure.Logics;
 using Common.Infrastructure.Mediators;
 using Common.Native.Helpers;
@@ -36,8 +38,11 @@ using Sydalin.Core.Storages;
 using Sydalin.DAM.Core;
 using Sydalin.DAM.Core.Containers;
 using Sydalin.DAM.Core.Converters;
+using Sydalin.DAM.Core.Enums;
+using Sydalin.DAM.Core.EventArgs;
 using Sydalin.DAM.Core.Interfaces;
 using Sydalin.DAM.Core.Interfaces.Managers;
+using Sydalin.DAM.Core.Interfaces.Tutorial;
 using Sydalin.DAM.Core.Logics;
 using Sydalin.DAM.Core.Logics.Models;
 using Sydalin.DAM.Core.Managers;
@@ -76,12 +81,16 @@ namespace Sydalin.DAM.Example
             var container = IOContainer.Instance;
             Register(container, dataFolder);
             CommandMediatorContainer.Instance.Register(container.Resolve<DAMCommandMediatorContainer>());
+            var settings = LoadSettings(container);
+            Console.WriteLine($"Saved settings: last catalog {settings.LastCatalogPath}, {settings.CatalogsHistory.Count} recent catalogs");
 
             var damContainer = container.Resolve<DAMContainer>();
             Console.WriteLine($"Opening the catalog in {catalogFolder}");
             await damContainer.InitManagersAsync(new CatalogPathCreator(container.Resolve<IDAMPathsProvider>(),
                 container.Resolve<IDebugSettingsProvider>(), container.Resolve<ICatalogDialog>(), catalogFolder));
             Console.WriteLine($"Catalog opened: {container.Resolve<IDAMCatalogPathsProvider>().CurrentCatalogFilePath}");
+            HandOnViewEvents(container);
+            container.Resolve<IEventAggregator>().GetEvent<NavigationToModuleEvent>().Subscribe(container.Resolve<IDAMPanelsVisibilityManager>().OnNavigateToModule);
 
             await damContainer.NodeManager.InitNodesAsync();
             // Resolving the main content model injects its loader, open-images model and command
@@ -96,6 +105,34 @@ namespace Sydalin.DAM.Example
             Console.In.ReadToEnd();
             damContainer.Dispose();
             return 0;
+        }
+
+        /// <summary>
+        /// At start, before the catalog opens: reads the saved settings and migrates an older
+        /// version's data.
+        /// </summary>
+        public static IDAMSettings LoadSettings(IUnityContainer container)
+        {
+            var settings = container.Resolve<IDAMSettings>();
+            settings.Load();
+            container.Resolve<IMigrator>().MigrateSettings();
+            return settings;
+        }
+
+        /// <summary>
+        /// What the host's gallery view hands on: the images the current node publishes go to the
+        /// gallery manager, and the RAW+JPG display option reaches the current node's filter.
+        /// </summary>
+        public static void HandOnViewEvents(IUnityContainer container)
+        {
+            var events = container.Resolve<IEventAggregator>();
+            var gallery = container.Resolve<GalleryManager>();
+            var nodes = container.Resolve<INodeManager>();
+            var rawJpgPairs = container.Resolve<IRawJpgPairManager>();
+            events.GetEvent<DAMEvents.GalleryImagesAdded>().Subscribe(gallery.GalleryImagesUpdated);
+            events.GetEvent<DAMEvents.GalleryImagesRemoved>().Subscribe(images => gallery.GalleryImagesUpdated(new ImagesUpdatedArgs(images, ImagesUpdateModeEnum.Remove)));
+            nodes.NodeNavigator.CurrentNodeChanged += node => node?.SetRawJpgFilterSettings(rawJpgPairs.RawJpgPairDisplayOption);
+            container.Resolve<IEventMediatorContainer>().GetEvents<RawJpgPairEventsGroup>().RawJpgPairDisplayOptionChanged.Subscribe(option => nodes.CurrentNode?.SetRawJpgFilterSettings(option));
         }
 
         /// <summary>
@@ -207,6 +244,7 @@ namespace Sydalin.DAM.Example
             container.RegisterSingleton<IAccountManager, AccountManager>();
             container.RegisterSingleton<ISurveyWebClient, SurveyWebClient>();
             container.RegisterSingleton<IMigrator, DAMMigrator>();
+            container.RegisterSingleton<ITutorialService, TutorialService>();
         }
     }
 
@@ -229,5 +267,22 @@ namespace Sydalin.DAM.Example
         protected override Task LoadSydalinContainerAsync(string containerPath) => Task.CompletedTask;
 
         protected override Task LoadTemplateCollectionAsync(string templateCollectionPath) => Task.CompletedTask;
+    }
+
+    /// <summary>
+    /// Plain stand-in for the host's tutorial service: no scenarios, never in tutorial mode. It
+    /// implements the library's interface, so it is here and not in stubs/.
+    /// </summary>
+    public class TutorialService : ITutorialService
+    {
+        public bool IsTutorialMode => false;
+
+        public event Action<IScenarioViewModel> ScenarioChanged { add { } remove { } }
+
+        public void SetLoadedImage(IDAMImageModel imageModel, IImageDocument document)
+        {
+        }
+
+        public IEnumerable<IScenarioInfo> CopyImagesToTutorialDirectory() => Enumerable.Empty<IScenarioInfo>();
     }
 }

@@ -7,8 +7,6 @@ namespace Common.Infrastructure.Enums
         GalleryPreview,
         NavigatedToGallery,
         NavigatedToSingleImage,
-        VIEW_CATALOG,
-        VIEW_GALLERY,
         Catalog,
         CatalogEdit,
         CatalogSingle,
@@ -42,7 +40,10 @@ namespace Common.Infrastructure.Enums
         Transform,
         Login,
         EmailActivation,
-        PasswordRestore
+        PasswordRestore,
+        // Names the panels manager uses for the same modules.
+        VIEW_CATALOG = Catalog,
+        VIEW_GALLERY = Gallery
     }
 
     public enum NavigationToViewRightPanelEnum
