@@ -1,0 +1,105 @@
+using System;
+using System.Linq;
+using Common.Core.Interfaces;
+using Common.Core.Interfaces.Filters;
+using Common.Core.Interfaces.History;
+using Common.Core.Managers;
+using Common.Core.Utils;
+using Common.Infrastructure.ApplicationEnvironment;
+using Common.Infrastructure.Interfaces;
+using Common.Infrastructure.Interfaces.Image;
+using Common.Infrastructure.Mediators;
+using DBCoreWinWrapper;
+using Prism.Events;
+using Sydalin.DAM.Core;
+using Sydalin.DAM.Core.Interfaces;
+using Sydalin.DAM.Core.Interfaces.Managers;
+using Sydalin.DAM.Core.Managers;
+using Sydalin.DAM.Core.Models.Nodes;
+using Sydalin.DAM.Core.Models.Preview;
+using Sydalin.DAM.Core.Settings;
+using Sydalin.DAM.Core.Storages;
+using Sydalin.DAM.Example;
+using Sydalin.DAM.Infrastructure.Enums;
+using Sydalin.DAM.Infrastructure.Interfaces;
+using Sydalin.DAM.Tests.Catalog;
+using Unity;
+using Xunit;
+
+namespace Sydalin.DAM.Tests.Gallery
+{
+    /// <summary>
+    /// What the example's gallery view hands on from the current node of the NodeManager that the
+    /// example's registrations build: its gallery images, and the RAW+JPG display option.
+    /// </summary>
+    [Collection(SharedDamState.Name)]
+    public sealed class GalleryViewHandOffTests : IDisposable
+    {
+        private static readonly DateTime Noon = new DateTime(2024, 5, 1, 12, 0, 0);
+        private readonly GalleryFolder _folder = new GalleryFolder();
+        private readonly IUnityContainer _container = new UnityContainer();
+        private readonly INodeManager _nodes;
+        private readonly CollectionNodeModel _album;
+
+        public GalleryViewHandOffTests()
+        {
+            SharedDamState.Settings();
+            SharedDamState.Commands();
+            // Collection nodes take the image events from the process-wide container.
+            if (!IOContainer.Instance.IsRegistered<IEventMediatorContainer>())
+            {
+                IOContainer.Instance.RegisterInstance<IEventMediatorContainer>(new EventMediatorContainer());
+            }
+
+            Program.Register(_container, _folder.Folder);
+            _container.RegisterInstance<IDBManager>(new DBManagerFake(new DAMController(new TaskManager())));
+            // Unity reads every property of PreviewGetter, and one of them is of a WPF type that
+            // Mono can't load, so the getter is made here from the same registrations.
+            _container.RegisterFactory<IPreviewGetter>(c => new PreviewGetter(c.Resolve<ICacheManager>(), c.Resolve<IDAMCatalogPathsProvider>(),
+                c.Resolve<IPreviewLoader>(), c.Resolve<IFiltersInfo>(), c.Resolve<IWorkspacesList>(), c.Resolve<IPreviewMemoryCache>(),
+                c.Resolve<IPreviewDiskCacheManager>(), c.Resolve<IResultFactory>(), c.Resolve<IFiltersGroupFactory>(),
+                c.Resolve<IHistoryStateLoader>(), c.Resolve<IImageSizeCalculator>(), c.Resolve<IEventAggregator>()));
+            Program.HandOnViewEvents(_container);
+            _nodes = _container.Resolve<INodeManager>();
+            _album = new CollectionNodeModel(new DBFilterWrapper { Id = 1, Name = "Album" }, null, _nodes);
+        }
+
+        public void Dispose()
+        {
+            SettingsProvider.DAMSettings.SelectedRawJpgPairDisplayOption = RawJpgPairDisplayOptions.ShowAll;
+            _folder.Dispose();
+        }
+
+        [Fact]
+        public void TheImagesTheCurrentNodePublishesFillTheGalleryAndRemovedOnesLeaveIt()
+        {
+            var first = _folder.Add("a.jpg", Noon);
+            var second = _folder.Add("b.jpg", Noon);
+            var gallery = _container.Resolve<DAMStorage>().GalleryImages;
+            _nodes.NodeNavigator.SetCurrentNode(_album);
+
+            _album.RaiseGalleryImagesUpdated(new[] { first, second });
+            Assert.Equal(2, gallery.Count);
+
+            _album.RaiseGalleryImagesRemoved(new[] { first });
+            Assert.Same(second, gallery.Values.Single());
+        }
+
+        [Fact]
+        public void RawOnlyHidesTheJpgOfAPairInTheCurrentNode()
+        {
+            var raw = _folder.Add("IMG_0001.CR2", Noon);
+            var jpg = _folder.Add("IMG_0001.JPG", Noon);
+            var pairs = new RawJpgPairProcessor();
+            pairs.TryPair(raw);
+            pairs.TryPair(jpg);
+            _album.AddChildImageModels(new[] { raw, jpg });
+            _nodes.NodeNavigator.SetCurrentNode(_album);
+            Assert.Equal(2, _album.GetFilteredNodeImages().Count);
+
+            _container.Resolve<IRawJpgPairManager>().RawJpgPairDisplayOption = RawJpgPairDisplayOptions.RawOnly;
+
+            Assert.Same(raw, _album.GetFilteredNodeImages().Single());
+        }
+    }
+}
