@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using System.Threading.Tasks;
 
 namespace Prism.Events
 {
@@ -12,10 +11,7 @@ namespace Prism.Events
         PublisherThread,
 
         /// <summary>The handler runs through the synchronization context of the thread that created the aggregator, or on the publisher's thread when there is none.</summary>
-        UIThread,
-
-        /// <summary>The handler runs on a thread-pool thread.</summary>
-        BackgroundThread
+        UIThread
     }
 
     public interface IEventAggregator
@@ -29,7 +25,7 @@ namespace Prism.Events
     public class EventAggregator : IEventAggregator
     {
         private readonly Dictionary<Type, EventBase> _events = new Dictionary<Type, EventBase>();
-        private readonly SynchronizationContext _synchronizationContext = SynchronizationContext.Current;
+        private readonly SynchronizationContext _uiThread = SynchronizationContext.Current;
 
         public static IEventAggregator Instance { get; } = new EventAggregator();
 
@@ -39,7 +35,7 @@ namespace Prism.Events
             {
                 if (!_events.TryGetValue(typeof(TEventType), out var existing))
                 {
-                    existing = new TEventType { SynchronizationContext = _synchronizationContext };
+                    existing = new TEventType { UIThread = _uiThread };
                     _events.Add(typeof(TEventType), existing);
                 }
 
@@ -55,9 +51,9 @@ namespace Prism.Events
     {
         private readonly List<KeyValuePair<Action<object>, ThreadOption>> _subscribers = new List<KeyValuePair<Action<object>, ThreadOption>>();
 
-        public SynchronizationContext SynchronizationContext { get; set; }
+        internal SynchronizationContext UIThread { private get; set; }
 
-        protected void InternalSubscribe(Action<object> handler, ThreadOption threadOption)
+        private protected void Add(Action<object> handler, ThreadOption threadOption)
         {
             lock (_subscribers)
             {
@@ -65,7 +61,7 @@ namespace Prism.Events
             }
         }
 
-        protected void InternalPublish(object payload)
+        private protected void Raise(object payload)
         {
             KeyValuePair<Action<object>, ThreadOption>[] subscribers;
             lock (_subscribers)
@@ -76,17 +72,13 @@ namespace Prism.Events
             foreach (var subscriber in subscribers)
             {
                 var handler = subscriber.Key;
-                switch (subscriber.Value)
+                if (subscriber.Value == ThreadOption.UIThread && UIThread != null)
                 {
-                    case ThreadOption.UIThread when SynchronizationContext != null:
-                        SynchronizationContext.Post(_ => handler(payload), null);
-                        break;
-                    case ThreadOption.BackgroundThread:
-                        Task.Run(() => handler(payload));
-                        break;
-                    default:
-                        handler(payload);
-                        break;
+                    UIThread.Post(_ => handler(payload), null);
+                }
+                else
+                {
+                    handler(payload);
                 }
             }
         }
@@ -95,27 +87,27 @@ namespace Prism.Events
     public class PubSubEvent : EventBase
     {
         /// <summary>
-        /// Subscribers are held strongly, whatever keepSubscriberReferenceAlive says.
+        /// Handlers are held strongly either way.
         /// </summary>
-        public void Subscribe(Action action, ThreadOption threadOption = ThreadOption.PublisherThread, bool keepSubscriberReferenceAlive = false)
+        public void Subscribe(Action action, ThreadOption threadOption = ThreadOption.PublisherThread, bool holdStrongly = false)
         {
-            InternalSubscribe(_ => action(), threadOption);
+            Add(_ => action(), threadOption);
         }
 
         public void Publish()
         {
-            InternalPublish(null);
+            Raise(null);
         }
     }
 
     public class PubSubEvent<TPayload> : EventBase
     {
         /// <summary>
-        /// Subscribers are held strongly, whatever keepSubscriberReferenceAlive says.
+        /// Handlers are held strongly either way.
         /// </summary>
-        public void Subscribe(Action<TPayload> action, ThreadOption threadOption = ThreadOption.PublisherThread, bool keepSubscriberReferenceAlive = false)
+        public void Subscribe(Action<TPayload> action, ThreadOption threadOption = ThreadOption.PublisherThread, bool holdStrongly = false)
         {
-            InternalSubscribe(payload => action((TPayload)payload), threadOption);
+            Add(payload => action((TPayload)payload), threadOption);
         }
 
         /// <summary>
@@ -123,12 +115,12 @@ namespace Prism.Events
         /// </summary>
         public void Subscribe(Action action, ThreadOption threadOption)
         {
-            InternalSubscribe(_ => action(), threadOption);
+            Add(_ => action(), threadOption);
         }
 
         public void Publish(TPayload payload)
         {
-            InternalPublish(payload);
+            Raise(payload);
         }
     }
 }
