@@ -67,7 +67,7 @@ namespace MiplWrapper
     /// </summary>
     public sealed class MiplImage : IMiplImage
     {
-        private MiplImage(Bitmap bitmap, ImageOrientationEnum orientation)
+        private MiplImage(Bitmap bitmap)
         {
             Bitmap = bitmap;
         }
@@ -90,7 +90,7 @@ namespace MiplWrapper
 
             if (ImageFileTypes.IsRawExtension(fileInfo.Extension))
             {
-                return new MiplImageLoadResult(MiplReaderErrorCode.IR_OK, new MiplImage(null, ImageOrientationEnum.Normal));
+                return new MiplImageLoadResult(MiplReaderErrorCode.IR_OK, new MiplImage(null));
             }
 
             try
@@ -104,7 +104,7 @@ namespace MiplWrapper
                         : Math.Min(1, Math.Min((double)maxSize.Width / uprightSize.Width, (double)maxSize.Height / uprightSize.Height));
                     var bitmap = new Bitmap(image, Math.Max(1, (int)(image.Width * scale)), Math.Max(1, (int)(image.Height * scale)));
                     bitmap.RotateFlip(MiplFlipRotateHelper.GetRotateFlipType(orientation));
-                    return new MiplImageLoadResult(MiplReaderErrorCode.IR_OK, new MiplImage(bitmap, orientation));
+                    return new MiplImageLoadResult(MiplReaderErrorCode.IR_OK, new MiplImage(bitmap));
                 }
             }
             catch (Exception e) when (e is IOException || e is ArgumentException || e is UnauthorizedAccessException

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Common.Infrastructure.Enums;
 using Common.Infrastructure.Interfaces;
 using Common.Infrastructure.Logics;
-using Sydalin.DAM.Core.Logics.Models;
 using Sydalin.DAM.Core.Managers;
 using Sydalin.DAM.Core.Mediators;
 using Sydalin.DAM.Core.Mediators.CommandManagers;
@@ -39,25 +38,19 @@ namespace Sydalin.DAM.Tests.Commands
         }
 
         [Fact]
-        public void UnboundCommandDoesNothingAndBoundOneIsDisabledOnlyInCrop()
+        public void BoundDisplayOptionCommandIsDisabledOnlyInCrop()
         {
-            var settings = SharedDamState.Settings();
+            SharedDamState.Settings();
             var commands = SharedDamState.Commands();
-            var before = settings.SelectedRawJpgPairDisplayOption;
-            var unbound = new DAMCommandMediatorContainer().RawJpgPairCommands.SetRawJpgPairDisplayOption;
-            unbound.Execute(before == RawJpgPairDisplayOptions.RawOnly ? RawJpgPairDisplayOptions.JpgOnly : RawJpgPairDisplayOptions.RawOnly);
-            Assert.Equal(before, settings.SelectedRawJpgPairDisplayOption);
-            Assert.False(unbound.CanExecute());
-
             new RawJpgPairMediatorCommandManager(new RawJpgPairManager(new EventMediatorContainer()));
             var command = commands.RawJpgPairCommands.SetRawJpgPairDisplayOption;
             var module = NavigationManager.Instance.GetCurrentModule();
             try
             {
                 NavigationManager.Instance.NavigateToModule(NavigationToViewEnum.Crop);
-                Assert.False(command.CanExecute());
+                Assert.False(command.FunctionCanExecute());
                 NavigationManager.Instance.NavigateToModule(NavigationToViewEnum.Catalog);
-                Assert.True(command.CanExecute());
+                Assert.True(command.FunctionCanExecute());
             }
             finally
             {

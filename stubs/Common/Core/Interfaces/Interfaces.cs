@@ -240,10 +240,6 @@ namespace Common.Core.Interfaces
         void ShowMask(bool isVisible);
     }
 
-    public interface IMaskManager
-    {
-    }
-
     public interface IFlipRotateImageService
     {
         bool GetCanRotateCW();

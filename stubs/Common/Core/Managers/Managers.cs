@@ -39,7 +39,7 @@ namespace Common.Core.Managers
         public event Action ExportProsessingFinished;
     }
 
-    public class MaskManager : IMaskManager
+    public class MaskManager
     {
         public MaskManager(IProcessingManager processingManager, IImageStorage imageStorage)
         {

@@ -4,7 +4,6 @@ namespace Common.Infrastructure.Enums
     public enum NavigationToViewEnum
     {
         Gallery,
-        GalleryPreview,
         NavigatedToGallery,
         NavigatedToSingleImage,
         Catalog,
@@ -16,7 +15,6 @@ namespace Common.Infrastructure.Enums
         EditTagsView,
         ViewInDAM,
         ImageViewer,
-        Image,
         ImageEditor2,
         Develop,
         Develop_Worksapce,
@@ -33,7 +31,6 @@ namespace Common.Infrastructure.Enums
         Erase,
         CloneAndStamp,
         CloneNStamp,
-        StampTool,
         Gradient,
         Radial,
         Move,
@@ -124,7 +121,6 @@ namespace Common.Infrastructure.Enums
 
     public enum LayerTypeEnum
     {
-        Background,
         ADJUSTMENT
     }
 

@@ -59,7 +59,6 @@ namespace Common.Infrastructure.Logics
                 case NavigationToViewEnum.Erase:
                 case NavigationToViewEnum.CloneAndStamp:
                 case NavigationToViewEnum.CloneNStamp:
-                case NavigationToViewEnum.StampTool:
                 case NavigationToViewEnum.Gradient:
                 case NavigationToViewEnum.Radial:
                 case NavigationToViewEnum.Move:

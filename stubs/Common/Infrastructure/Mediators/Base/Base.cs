@@ -40,13 +40,5 @@ namespace Common.Infrastructure.Mediators.Base
         {
             ActionExecute?.Invoke(parameter);
         }
-
-        /// <summary>
-        /// The answer of FunctionCanExecute; without one, whether a handler is bound.
-        /// </summary>
-        public bool CanExecute()
-        {
-            return FunctionCanExecute?.Invoke() ?? ActionExecute != null;
-        }
     }
 }
