@@ -24,7 +24,6 @@ namespace Sydalin.DAM.Core.Managers
     public class PreviewDiskCacheManager : IPreviewDiskCacheManager
     {
         private const string CleanOldPreviewsKey = "PreviewDiskCacheManager.CleanOldPreviews";
-        private const string PreviewCacheFolderName = "PreviewCache";
 
         /// <summary>
         /// How many of the oldest records are read per removal pass.
@@ -84,7 +83,7 @@ namespace Sydalin.DAM.Core.Managers
 
             // Preview files sit in two levels of sub-folders; the preview database file beside
             // them is kept.
-            var previewFolder = new DirectoryInfo(Path.Combine(catalogFolderPath, PreviewCacheFolderName));
+            var previewFolder = new DirectoryInfo(Path.Combine(catalogFolderPath, Helpers.CatalogHelper.DAMCacheFolderName));
             if (previewFolder.Exists)
             {
                 foreach (var directory in previewFolder.GetDirectories())

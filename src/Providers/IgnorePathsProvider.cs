@@ -17,7 +17,6 @@ namespace Sydalin.DAM.Core.Providers
     /// </summary>
     public class IgnorePathsProvider : IIgnorePathsProvider
     {
-        private const string PreviewCacheFolderName = "PreviewCache";
         private const string PreviewDBFileName = "cache_db.db";
 
         private readonly object _syncRoot = new object();
@@ -90,7 +89,7 @@ namespace Sydalin.DAM.Core.Providers
         /// </summary>
         public void ValidateDirectoryForSydalinCatalog(DirectoryInfo directoryInfo)
         {
-            var previewFolder = Path.Combine(directoryInfo.FullName, PreviewCacheFolderName);
+            var previewFolder = Path.Combine(directoryInfo.FullName, Helpers.CatalogHelper.DAMCacheFolderName);
             if (File.Exists(Path.Combine(previewFolder, PreviewDBFileName)) && !IsIgnoreListContainsPath(previewFolder))
             {
                 lock (_syncRoot)
