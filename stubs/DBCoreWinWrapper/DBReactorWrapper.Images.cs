@@ -166,6 +166,7 @@ namespace DBCoreWinWrapper
                     if (Tables.Images.TryGetValue(image.Id, out var stored))
                     {
                         stored.PathId = destPath.Id;
+                        stored.FileName = image.FileName;
                         image.PathId = destPath.Id;
                     }
                 }
@@ -211,8 +212,10 @@ namespace DBCoreWinWrapper
             {
                 foreach (var dto in imagesExivAttributes)
                 {
-                    if (Tables.Images.ContainsKey(dto.Image.Id))
+                    if (Tables.Images.TryGetValue(dto.Image.Id, out var stored))
                     {
+                        stored.Width = dto.Image.Width;
+                        stored.Height = dto.Image.Height;
                         Tables.ExivAttributes[dto.Image.Id] = Clone(dto.ExivAttributes) ?? new DBExivImgAttribWrapper();
                     }
                 }
