@@ -427,6 +427,7 @@ namespace Sydalin.DAM.Core.Managers
 
             SaveImagesAttributes(lostImages);
             _imageModelEvents.LostUpdated.Push(lostImages);
+            _imageModelEvents.ImagesChanged.Push(lostImages);
         }
 
         #endregion
@@ -443,11 +444,21 @@ namespace Sydalin.DAM.Core.Managers
                 return;
             }
 
-            // Removed first, while the cache still files the images under their old path.
-            _storage.ImageCache.Remove(lostImages);
-            _dbManager.ChangeImagesFolderSync(lostImages, pathModel);
+            ChangeImagesFolder(lostImages, pathModel);
+            SetImagesLostAttribute(lostImages, false);
+        }
 
-            foreach (var image in lostImages)
+        /// <summary>
+        /// Points the images (their files already in the folder) at the folder's path in the
+        /// catalog, the models and the cache.
+        /// </summary>
+        public void ChangeImagesFolder(List<IDAMImageModel> images, FolderPathModel pathModel)
+        {
+            // Removed first, while the cache still files the images under their old path.
+            _storage.ImageCache.Remove(images);
+            _dbManager.ChangeImagesFolderSync(images, pathModel);
+
+            foreach (var image in images)
             {
                 image.DBImage.PathId = pathModel.Id;
                 image.GetPath().FolderPathModel = pathModel;
@@ -456,8 +467,6 @@ namespace Sydalin.DAM.Core.Managers
                 image.RefreshKey();
                 _storage.ImageCache.TryAdd(image);
             }
-
-            SetImagesLostAttribute(lostImages, false);
         }
 
         public bool HasImages()

@@ -958,7 +958,7 @@ namespace Sydalin.DAM.Core.Managers
 
             // destinationFolder was null-checked above, so the conditional access always reaches
             // the path model here.
-            _dbManager.ChangeImagesFolder(movedImages, destinationFolder?.FolderPathModel);
+            _imagesManager.ChangeImagesFolder(movedImages, destinationFolder?.FolderPathModel);
 
             originalFolder.RemoveImagesFromNode(movedImages);
             destinationFolder.AddChildImageModels(movedImages, true);
@@ -969,7 +969,7 @@ namespace Sydalin.DAM.Core.Managers
         /// <inheritdoc/>
         public void ChangeImagesRefFolder(List<IDAMImageModel> images, FolderNodeModel sourceFolder, FolderNodeModel destinationFolder)
         {
-            _dbManager.ChangeImagesFolder(images, destinationFolder.FolderPathModel);
+            _imagesManager.ChangeImagesFolder(images, destinationFolder.FolderPathModel);
             sourceFolder.RemoveImagesFromNode(images);
             destinationFolder.AddChildImageModels(images, true);
             RaiseNodesChanged();

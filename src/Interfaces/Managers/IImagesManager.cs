@@ -113,6 +113,10 @@ namespace Sydalin.DAM.Core.Interfaces.Managers
         /// Moves lost images under the given folder so they resolve again.
         /// </summary>
         void LocateImages(List<IDAMImageModel> lostImages, FolderNodeModel folderNodeModel);
+        /// <summary>
+        /// Points images whose files were moved into the folder at its path.
+        /// </summary>
+        void ChangeImagesFolder(List<IDAMImageModel> images, FolderPathModel pathModel);
         bool HasImages();
         int GetTotalImagesCount();
         /// <summary>
