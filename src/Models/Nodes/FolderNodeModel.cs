@@ -593,6 +593,7 @@ namespace Sydalin.DAM.Core.Models.Nodes
                 result = ChangeParent(folderModel, raiseEvent);
             }
 
+            CurrentFileSystemOperation = FileSystemOperationEnum.None;
             return result;
         }
 
