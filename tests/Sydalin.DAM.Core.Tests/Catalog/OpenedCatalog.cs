@@ -1,0 +1,111 @@
+using System;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Reflection;
+using Common.Infrastructure.ApplicationEnvironment;
+using Common.Infrastructure.Interfaces;
+using Common.Infrastructure.Mediators;
+using DBCoreWinWrapper;
+using Sydalin.DAM.Core;
+using Sydalin.DAM.Core.Interfaces;
+using Sydalin.DAM.Core.Interfaces.Managers;
+using Sydalin.DAM.Core.Managers;
+using Sydalin.DAM.Core.Models;
+using Sydalin.DAM.Example;
+using Unity;
+
+namespace Sydalin.DAM.Tests.Catalog
+{
+    /// <summary>
+    /// A catalog in a temp folder, worked through the example's registrations: the library's
+    /// DBManager and DBContext over the catalog database. DBContext opens a catalog only in a
+    /// method that shows WPF message boxes, so the database is opened here as that method opens it
+    /// and handed to DBContext.
+    /// </summary>
+    internal sealed class OpenedCatalog : IDisposable
+    {
+        private readonly DBReactorWrapper _reactor;
+
+        public OpenedCatalog()
+        {
+            Folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+            SharedDamState.Settings();
+            lock (IOContainer.Instance)
+            {
+                if (!IOContainer.Instance.IsRegistered<IEventMediatorContainer>())
+                {
+                    IOContainer.Instance.RegisterInstance<IEventMediatorContainer>(new EventMediatorContainer());
+                }
+            }
+
+            Container = new UnityContainer();
+            Program.Register(Container, Path.Combine(Folder, "data"));
+            // Nodes take the image events from the application's container.
+            Container.RegisterInstance(IOContainer.Instance.Resolve<IEventMediatorContainer>());
+            _reactor = NewReactor();
+            _reactor.InitializeOpenedCatalog();
+            var context = Container.Resolve<DBContext>();
+            typeof(DBContext).GetField("_dbReactorWrapper", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(context, _reactor);
+            Context = context;
+            Container.Resolve<IPathManager>().Init();
+        }
+
+        public string Folder { get; }
+
+        public IUnityContainer Container { get; }
+
+        public DBContext Context { get; }
+
+        public IImagesManager Images => Container.Resolve<IImagesManager>();
+
+        /// <summary>
+        /// A small JPEG at the path under the folder, imported as ImagesManager imports a file.
+        /// </summary>
+        public IDAMImageModel AddImage(string relativePath, int width = 40, int height = 30)
+        {
+            var path = WriteJpeg(relativePath, width, height);
+            return Images.CreateNewImage(path, null, PathModel(Path.GetDirectoryName(path)), null, 0, null);
+        }
+
+        public FolderPathModel PathModel(string folder)
+        {
+            return Container.Resolve<IPathManager>().GetPathModelWithoutFolder(Path.Combine(folder, "x"));
+        }
+
+        public string WriteJpeg(string relativePath, int width, int height)
+        {
+            var path = Path.Combine(Folder, relativePath);
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            using (var bitmap = new Bitmap(width, height))
+            {
+                bitmap.Save(path, ImageFormat.Jpeg);
+            }
+
+            return path;
+        }
+
+        /// <summary>
+        /// The catalog as stored on disk, opened anew.
+        /// </summary>
+        public DBReactorWrapper Reopen()
+        {
+            // A queued write has run once a later read comes back.
+            Container.Resolve<IDBManager>().GetVolumes();
+            return NewReactor();
+        }
+
+        public void Dispose()
+        {
+            _reactor.Dispose();
+            Directory.Delete(Folder, true);
+        }
+
+        private DBReactorWrapper NewReactor()
+        {
+            var reactor = new DBReactorWrapper(Container.Resolve<IRuntimeInfoProvider>().GetCurrentVersion().Major);
+            reactor.Open(Path.Combine(Folder, "catalog.db"), Path.Combine(Folder, "preview.db"));
+            return reactor;
+        }
+    }
+}
