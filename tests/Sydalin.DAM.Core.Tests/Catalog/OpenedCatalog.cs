@@ -31,18 +31,14 @@ namespace Sydalin.DAM.Tests.Catalog
         {
             Folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
             SharedDamState.Settings();
-            lock (IOContainer.Instance)
-            {
-                if (!IOContainer.Instance.IsRegistered<IEventMediatorContainer>())
-                {
-                    IOContainer.Instance.RegisterInstance<IEventMediatorContainer>(new EventMediatorContainer());
-                }
-            }
-
+            SharedDamState.Commands();
             Container = new UnityContainer();
             Program.Register(Container, Path.Combine(Folder, "data"));
-            // Nodes take the image events from the application's container.
-            Container.RegisterInstance(IOContainer.Instance.Resolve<IEventMediatorContainer>());
+            // Nodes take the image events from the application's container; each catalog has its
+            // own, so nodes of an earlier catalog hear none of its events.
+            var events = new EventMediatorContainer();
+            IOContainer.Instance.RegisterInstance<IEventMediatorContainer>(events);
+            Container.RegisterInstance<IEventMediatorContainer>(events);
             _reactor = NewReactor();
             _reactor.InitializeOpenedCatalog();
             var context = Container.Resolve<DBContext>();

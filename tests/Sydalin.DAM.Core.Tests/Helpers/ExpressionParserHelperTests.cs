@@ -34,14 +34,14 @@ namespace Sydalin.DAM.Tests.Helpers
                         new RuntimeInfoProvider(new Version(1, 0)), new CatalogsHistoryManager(new EventAggregator()));
 
                     var before = DateTimeHelper.GetTimeStamp();
-                    var recent = context.GetSmartFilterQuery(reactor.GetSmartFilter(DefaultSmartFiltersEnum.RecentAdded)).GetFilterExpression();
+                    var recent = context.GetSmartFilterQuery(reactor.GetSmartFilter(DefaultSmartFiltersEnum.RecentEdits)).GetFilterExpression();
                     var after = DateTimeHelper.GetTimeStamp();
                     var onThisDay = context.GetSmartFilterQuery(reactor.GetSmartFilter(DefaultSmartFiltersEnum.OnThisDay)).GetFilterExpression();
 
-                    const string prefix = "(Trash = false AND ImportDate > ";
+                    const string prefix = "(Trash = false AND IsLost = false AND EditDate > ";
                     Assert.StartsWith(prefix, recent);
                     Assert.InRange(long.Parse(recent.Substring(prefix.Length).TrimEnd(')')), before - 30 * Day, after - 30 * Day);
-                    Assert.Equal("(Trash = false) AND (CaptureMonthDay = CurrentMonthDay AND CaptureYear <> CurrentYear)", onThisDay);
+                    Assert.Equal("(Trash = false AND IsLost = false) AND (CaptureMonthDay = CurrentMonthDay AND CaptureYear <> CurrentYear)", onThisDay);
                     Assert.Null(context.GetSmartFilterQuery(reactor.GetSmartFilter(DefaultSmartFiltersEnum.Search)));
                 }
             }

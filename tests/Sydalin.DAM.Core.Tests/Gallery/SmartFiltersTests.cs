@@ -1,0 +1,76 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using DBCoreWinWrapper;
+using Sydalin.DAM.Core.Interfaces;
+using Sydalin.DAM.Core.Managers.Nodes;
+using Sydalin.DAM.Core.Models;
+using Sydalin.DAM.Core.Models.Nodes;
+using Sydalin.DAM.Core.Storages;
+using Sydalin.DAM.Tests.Catalog;
+using Unity;
+using Xunit;
+using DefaultSmartFiltersEnum = Sydalin.DAM.Core.Enums.DefaultSmartFiltersEnum;
+
+namespace Sydalin.DAM.Tests.Gallery
+{
+    /// <summary>
+    /// The smart filters as the library builds them at start-up, over the catalog database and its
+    /// default smart-filter conditions, with ImagesManager changing the images.
+    /// </summary>
+    [Collection(SharedDamState.Name)]
+    public sealed class SmartFiltersTests : IDisposable
+    {
+        private readonly OpenedCatalog _catalog = new OpenedCatalog();
+
+        public void Dispose()
+        {
+            _catalog.Dispose();
+        }
+
+        [Fact]
+        public async Task ALostImageMovesToLostEditsAndBackToAllPhotosWhenFound()
+        {
+            var image = new List<IDAMImageModel> { _catalog.AddImage("a.jpg") };
+            var storage = _catalog.Container.Resolve<DAMStorage>();
+            await new SmartFilterNodeManager(storage, _catalog.Container.Resolve<IDBManager>(), _catalog.Container.Resolve<INodeManager>(),
+                _catalog.Images, _catalog.Container.Resolve<ISmartFilterNameConverter>()).InitSmartFiltersAsync(image);
+            var allPhotos = storage.AllPhotosNodeModel;
+            storage.SmartFilterCache.TryGetValue(SmartFilterNodeManager.GetDefaultSmartFilterId(DefaultSmartFiltersEnum.LostEdits), out var lostEdits);
+            Assert.Equal(image, allPhotos.GetAllVisibleNodeImages());
+
+            _catalog.Images.SetImagesLostAttribute(image, true);
+            Assert.True(SpinWait.SpinUntil(() => lostEdits.Images.SequenceEqual(image) && !allPhotos.GetAllVisibleNodeImages().Any(), 30000));
+
+            _catalog.Images.SetImagesLostAttribute(image, false);
+            Assert.True(SpinWait.SpinUntil(() => !lostEdits.Images.Any() && allPhotos.GetAllVisibleNodeImages().SequenceEqual(image), 30000));
+        }
+
+        [Fact]
+        public async Task AnOlderImportStaysInRecentlyAddedAndALostImageIsOnlyInLostEdits()
+        {
+            var old = _catalog.AddImage("old.jpg");
+            // Imported 40 days ago, and still among the last imports the node shows.
+            old.DBImage.ImportDate -= 40 * 24 * 60 * 60;
+            var lost = _catalog.AddImage("lost.jpg");
+            _catalog.Images.SetImagesLostAttribute(new List<IDAMImageModel> { lost }, true);
+            var records = new List<IDBImageWrapper> { old.DBImage, lost.DBImage };
+
+            Assert.Equal(new[] { old.Id }, await InQueryAsync(DefaultSmartFiltersEnum.RecentAdded, records));
+            Assert.Equal(new[] { old.Id }, await InQueryAsync(DefaultSmartFiltersEnum.AllPhotos, records));
+            Assert.Equal(new[] { lost.Id }, await InQueryAsync(DefaultSmartFiltersEnum.LostEdits, records));
+        }
+
+        /// <summary>
+        /// The records the smart filter's query takes, as a node's re-query asks the catalog.
+        /// </summary>
+        private async Task<long[]> InQueryAsync(DefaultSmartFiltersEnum type, List<IDBImageWrapper> records)
+        {
+            var db = _catalog.Container.Resolve<IDBManager>();
+            var query = await db.GetSmartFilterQueryAsync(await db.GetSmartFilterAsync(type));
+            return _catalog.Context.GetImagesInQuery(query, records).Select(x => x.Id).ToArray();
+        }
+    }
+}
