@@ -74,15 +74,15 @@ namespace Sydalin.DAM.Core.Models.FilesWatcher
         {
             while (IsRunning)
             {
+                // The wait times out after 300 ms so the loop rechecks IsRunning; it waits outside
+                // the lock, so the watcher callbacks can queue and signal meanwhile.
+                if (_resetEvent.Wait(_idleSpinTimeout) == false || IsRunning == false)
+                {
+                    continue;
+                }
+
                 lock (_sync)
                 {
-                    // The wait times out after 300 ms. That lets the loop recheck IsRunning, but
-                    // it also keeps the lock held for the length of each wait.
-                    if (_resetEvent.Wait(_idleSpinTimeout) == false || IsRunning == false)
-                    {
-                        continue;
-                    }
-
                     _resetEvent.Reset();
                     ExecuteOperations();
                 }
