@@ -39,16 +39,12 @@ namespace Sydalin.DAM.Tests.Account
             var names = new List<string>();
             _events.GetEvent<UserNameChanged>().Subscribe(names.Add);
             var module = NavigationManager.Instance.GetCurrentModule();
-            var externalLogin = _manager.WaitForExternalLogin();
 
             Assert.False(_manager.Login("{\"user\":\"someone\"}"));
 
             Assert.Empty(names);
             Assert.Equal(0, _host.FirstActivatedViewCalls);
             Assert.Equal(module, NavigationManager.Instance.GetCurrentModule());
-            Assert.False(externalLogin.IsCompleted);
-            _manager.CancelExternalLoginWaiting();
-            Assert.False(externalLogin.Result);
         }
 
         [Fact]

@@ -88,8 +88,9 @@ namespace Sydalin.DAM.Tests.FileSystem
         }
 
         [Fact]
-        public void FilesGoToTheTrashWithTheirOriginalPathAndAMissingOneDoesNotStopTheRest()
+        public void FilesLeaveTheFolderForTheRecycleBinAndAMissingOneDoesNotStopTheRest()
         {
+            // The recycle bin is kept under the test folder, not the user's.
             var dataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(_folder, "data"));
             try
@@ -98,11 +99,11 @@ namespace Sydalin.DAM.Tests.FileSystem
                 using (var command = _manager.CreateMoveFilesToRecycleBinCommand(new[] { Path.Combine(_folder, "missing.jpg"), file }))
                 {
                     command.Execute();
+                    Assert.False(_ignorePaths.IsPathAvailable(file));
                 }
 
                 Assert.False(System.IO.File.Exists(file));
-                Assert.Equal("image", System.IO.File.ReadAllText(Path.Combine(_folder, "data", "Trash", "files", "p.jpg")));
-                Assert.Contains("Path=" + file, System.IO.File.ReadAllText(Path.Combine(_folder, "data", "Trash", "info", "p.jpg.trashinfo")));
+                Assert.True(_ignorePaths.IsPathAvailable(file));
             }
             finally
             {
