@@ -27,7 +27,7 @@ namespace Sydalin.DAM.Tests.Images
 {
     /// <summary>
     /// ImagesManager over DBManagerFake, with image models it creates itself on JPEG files of a
-    /// temp folder: attributes (J14), trash (J15) and lost edits (J16).
+    /// temp folder: ratings, flags and colours, the trash, and lost edits.
     /// </summary>
     [Collection(SharedDamState.Name)]
     public sealed class ImagesManagerTests : IDisposable

@@ -17,7 +17,7 @@ using Xunit;
 namespace Sydalin.DAM.Tests.Images
 {
     /// <summary>
-    /// Previews on disk (J19) with DBManagerFake: the write and read of a preview file. The
+    /// Previews on disk with DBManagerFake: the write and read of a preview file. The
     /// removal of the oldest previews is not reachable, as the fake reports no preview records.
     /// </summary>
     [Collection(SharedDamState.Name)]
