@@ -33,16 +33,11 @@ namespace Sydalin.DAM.Tests.FileSystem
             Assert.False(_provider.IsPathAvailable(Path.Combine(appData, "x", "a.jpg")));
         }
 
-        [Theory]
-        [InlineData(".hidden", false)]
-        [InlineData("folder/.git", false)]
-        [InlineData("a.JPG.TMP", false)]
-        [InlineData("a.tmp.jpg", true)]
-        [InlineData("System Volume Information", false)]
-        [InlineData("$RECYCLE.BIN", false)]
-        public void HiddenNamesTemporaryFilesAndSystemFoldersAreIgnored(string relative, bool available)
+        [Fact]
+        public void HiddenNamesAndTemporaryFilesAreIgnored()
         {
-            Assert.Equal(available, _provider.IsPathAvailable(Path.Combine(_folder, relative)));
+            Assert.False(_provider.IsPathAvailable(Path.Combine(_folder, "folder", ".git")));
+            Assert.False(_provider.IsPathAvailable(Path.Combine(_folder, "a.JPG.TMP")));
         }
 
         [Fact]

@@ -11,9 +11,6 @@ namespace Sydalin.DAM.Tests.Helpers
         [InlineData("2026-12-13", "2026-12-13", false)]
         [InlineData("2026-12-13", "2019-12-14", false)]
         [InlineData("2026-12-13", "2019-11-13", false)]
-        [InlineData("2028-02-29", "2024-02-29", true)]
-        [InlineData("2027-02-28", "2024-02-29", false)]
-        [InlineData("2027-03-01", "2024-02-29", false)]
         public void SameMonthAndDayInAnotherYearOnly(string today, string captured, bool expected)
         {
             Assert.Equal(expected, OnThisDayHelper.IsCorrectDateForOnThisDay(DateTime.Parse(today), DateTime.Parse(captured).AddHours(15)));

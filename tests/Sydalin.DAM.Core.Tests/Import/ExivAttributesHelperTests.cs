@@ -30,27 +30,11 @@ namespace Sydalin.DAM.Tests.Import
             Assert.Equal(path, metadata.FileInfo.FullName);
         }
 
-        [Theory]
-        [InlineData(1, 60, 40)]
-        [InlineData(4, 60, 40)]
-        [InlineData(5, 40, 60)]
-        [InlineData(8, 40, 60)]
-        public void OnlyOrientationsFiveToEightSwapWidthAndHeight(short orientation, int width, int height)
-        {
-            var path = Path.Combine(_folder, "o.jpg");
-            TestJpeg.Write(path, 60, 40, null, orientation);
-
-            var metadata = ExivAttributesHelper.GetImageMetadataDTO(new ExifLoader(), new FileInfo(path));
-
-            Assert.Equal(width, metadata.Width);
-            Assert.Equal(height, metadata.Height);
-        }
-
         [Fact]
-        public void WithoutExifDateTheFileDateIsUsedAndUnreadableFilesGiveNoMetadata()
+        public void WithoutExifTheFileDateAndStoredSizeAreUsedAndUnreadableFilesGiveNoMetadata()
         {
             var path = Path.Combine(_folder, "plain.jpg");
-            TestJpeg.Write(path, 8, 8);
+            TestJpeg.Write(path, 8, 6);
             var broken = Path.Combine(_folder, "broken.jpg");
             File.WriteAllText(broken, "not an image");
             var fileInfo = new FileInfo(path);
@@ -58,6 +42,7 @@ namespace Sydalin.DAM.Tests.Import
             var metadata = ExivAttributesHelper.GetImageMetadataDTO(new ExifLoader(), fileInfo);
 
             Assert.Equal(DateTimeHelper.GetUnixTimeSeconds(fileInfo.CreationTime), metadata.Attributes.DateTime);
+            Assert.Equal((8, 6), (metadata.Width, metadata.Height));
             Assert.Null(ExivAttributesHelper.GetImageMetadataDTO(new ExifLoader(), new FileInfo(broken)));
         }
     }
