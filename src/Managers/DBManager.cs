@@ -248,9 +248,8 @@ namespace Sydalin.DAM.Core.Managers
         public void RenameImage(IDAMImageModel imageModel, String newFileName)
         {
             RenameImageOperation op = new RenameImageOperation(imageModel, newFileName);
-            // This is fire-and-forget. The database rename may still be pending when the method
-            // returns.
-            EnqueueAsync(op, SubPriorityEnum.BackgroundOperation);
+            // Waited for, so the record has the new name when the caller re-keys the image.
+            EnqueueSync(op, SubPriorityEnum.BackgroundOperation);
         }
 
         public void RemoveCollection(DBFilterWrapper dbCollection)

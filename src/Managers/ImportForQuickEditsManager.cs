@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using Common.Core.DataModels.History;
+using Common.Files.Helpers;
 using Common.Infrastructure.Extensions;
 using Common.Infrastructure.Logics.Loggers;
 using Sydalin.DAM.Core.Helpers;
@@ -33,15 +34,16 @@ namespace Sydalin.DAM.Core.Managers
         }
 
         /// <summary>
-        /// Missing files and files that cannot be added are skipped, so only images actually
-        /// opened are returned.
+        /// Missing files, files that are not supported images (a document that failed to unpack)
+        /// and files that cannot be added are skipped, so only images actually opened are returned;
+        /// they are announced so their files are watched.
         /// </summary>
         public async Task<List<IDAMImageModel>> AddImagesWithoutFolderAsync(List<string> imagePaths)
         {
             var result = new List<IDAMImageModel>();
             foreach (var imagePath in imagePaths ?? new List<string>())
             {
-                if (!File.Exists(imagePath))
+                if (!File.Exists(imagePath) || !ImageFileTypes.IsFileSupported(imagePath))
                 {
                     continue;
                 }
@@ -56,6 +58,7 @@ namespace Sydalin.DAM.Core.Managers
                 }
             }
 
+            RaiseImagesWithoutFolderAdded(result);
             return result;
         }
 

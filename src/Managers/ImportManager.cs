@@ -55,7 +55,7 @@ namespace Sydalin.DAM.Core.Managers
         /// linked back to that image instead of being added twice. Cancellation ends the import
         /// quietly.
         /// </summary>
-        public void AddValidatedDataToFolder(FolderNodeModel folderModel, List<FileInfo> files, CancellationToken token)
+        public void AddValidatedDataToFolder(FolderNodeModel folderModel, List<FileInfo> files, CancellationToken token, bool startImport = true)
         {
             if (folderModel == null || !files.HasItems())
             {
@@ -80,7 +80,7 @@ namespace Sydalin.DAM.Core.Managers
 
                 _imagesManager.LocateImages(lostImages, folderModel);
                 var imagesMetadata = newFiles.Select(ReadMetadata).Where(ImportHelper.IsFileSupported);
-                AddImages(folderModel, imagesMetadata, null, token, true);
+                AddImages(folderModel, imagesMetadata, null, token, true, startImport);
             }
             catch (OperationCanceledException)
             {
@@ -120,20 +120,20 @@ namespace Sydalin.DAM.Core.Managers
 
         /// <summary>
         /// Adds one file (an exported or received image) unless it is not a supported image or
-        /// the folder already holds it.
+        /// the folder already holds it; without startImport it joins the import already started.
         /// </summary>
-        public Task AddImagesToFolderAsync(FolderNodeModel folderModel, FileInfo file)
+        public Task AddImagesToFolderAsync(FolderNodeModel folderModel, FileInfo file, bool startImport = true)
         {
             return Task.Run(() =>
             {
                 if (ImageFileTypes.IsFileSupported(file) && SearchModelHelper.FindImageModel(folderModel, file.FullName) == null)
                 {
-                    AddValidatedDataToFolder(folderModel, file.ToSingleItemList(), CancellationToken.None);
+                    AddValidatedDataToFolder(folderModel, file.ToSingleItemList(), CancellationToken.None, startImport);
                 }
             });
         }
 
-        private List<IDAMImageModel> AddImages(FolderNodeModel folderModel, IEnumerable<ImageMetadata> imagesMetadata, ProgressReporter progressReporter, CancellationToken token, bool updateGallery)
+        private List<IDAMImageModel> AddImages(FolderNodeModel folderModel, IEnumerable<ImageMetadata> imagesMetadata, ProgressReporter progressReporter, CancellationToken token, bool updateGallery, bool startImport = true)
         {
             var pathModel = folderModel?.FolderPathModel;
             var addImageArgs = new List<AddNewImageArgs>();
@@ -145,7 +145,7 @@ namespace Sydalin.DAM.Core.Managers
             foreach (var imageMetadata in imagesMetadata)
             {
                 token.ThrowIfCancellationRequested();
-                if (addImageArgs.Count == 0)
+                if (addImageArgs.Count == 0 && startImport)
                 {
                     StartImport();
                 }
@@ -198,7 +198,7 @@ namespace Sydalin.DAM.Core.Managers
             return isSupported;
         }
 
-        private void StartImport()
+        internal void StartImport()
         {
             if (!_imagesManager.IsFoldersImporting)
             {

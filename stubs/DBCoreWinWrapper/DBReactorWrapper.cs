@@ -338,7 +338,7 @@ namespace DBCoreWinWrapper
         /// <summary>
         /// Columns: every simple property of IDBImageWrapper, IDBUserImgAttribWrapper and
         /// DBExivImgAttribWrapper by its name, plus CaptureYear and CaptureMonthDay (month * 100 +
-        /// day of the EXIF DateTime, local time) and CurrentYear and CurrentMonthDay of today. An
+        /// day of the EXIF DateTime, read as UTC) and CurrentYear and CurrentMonthDay of today. An
         /// image without attributes of its own is read with the stored ones.
         /// </summary>
         private DataTable CreateAttributesTable(IEnumerable<IDBImageWrapper> images)
@@ -373,7 +373,7 @@ namespace DBCoreWinWrapper
                     }
                 }
 
-                var capture = DateTimeOffset.FromUnixTimeSeconds(exiv.DateTime).LocalDateTime;
+                var capture = DateTimeOffset.FromUnixTimeSeconds(exiv.DateTime).UtcDateTime;
                 row["CaptureYear"] = capture.Year;
                 row["CaptureMonthDay"] = capture.Month * 100 + capture.Day;
                 row["CurrentYear"] = today.Year;

@@ -25,6 +25,7 @@ namespace Sydalin.DAM.Core.Models.Export
 		private readonly ImportManager _importManager;
 		
 		private IEnumerable<string> _lockedPaths;
+		private bool _isImportStarted;
 
 		internal ExportCallback(DAMStorage storage, IIgnorePathsProvider ignorePathsProvider, ImportManager importManager)
 		{
@@ -64,7 +65,13 @@ namespace Sydalin.DAM.Core.Models.Export
 				FolderNodeModel folderModel = SearchModelHelper.GetExistingRefFolder((FolderNodeModel)_storage.RootFolder, directoryPath);
 				if (folderModel != null)
 				{
-					await _importManager.AddImagesToFolderAsync(folderModel, new FileInfo(exportedFilePath)).ConfigureAwait(false);
+					// The files of one export are one import: the first file starts it, the others join it.
+					if (!_isImportStarted)
+					{
+						_importManager.StartImport();
+						_isImportStarted = true;
+					}
+					await _importManager.AddImagesToFolderAsync(folderModel, new FileInfo(exportedFilePath), false).ConfigureAwait(false);
 				}
 			}
 		}

@@ -144,13 +144,22 @@ namespace Sydalin.DAM.Core.Models.Import
         {
             Analytics.SendAsync(AnalyticsEventsEnum.OpenImportFolder, null, "").DontAwait();
             var organizer = _importOrganizersFactory.GetImagesOrganizer(organizeType, importType, includeSubfolders);
-            using (var addFolderCommand = _fileSystemManager.CreateOrganizeImagesCommand(organizer, sourcePath, folderModel))
+            // Marked as running, as AddNewFolderBase does, so all its destination folders are one import.
+            _eventAggregator.GetEvent<StartImportFolder>().Publish();
+            try
             {
-                await addFolderCommand.ExecuteAsync();
+                using (var addFolderCommand = _fileSystemManager.CreateOrganizeImagesCommand(organizer, sourcePath, folderModel))
+                {
+                    await addFolderCommand.ExecuteAsync();
+                }
+                // The gallery refresh happens only after the command is disposed, so it sees the
+                // finished organize result.
+                _imagesManager.UpdateImagesInGallery(true);
             }
-            // The gallery refresh happens only after the command is disposed, so it sees the
-            // finished organize result.
-            _imagesManager.UpdateImagesInGallery(true);
+            finally
+            {
+                _eventAggregator.GetEvent<FinishImportFolder>().Publish();
+            }
         }
 
         public Task<FolderNodeModel> AddNewFolderAsync(IEnumerable<AddFolderParameters> parameters, ProgressReporter progressReporter)

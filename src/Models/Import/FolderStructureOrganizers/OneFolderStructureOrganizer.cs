@@ -26,8 +26,8 @@ namespace Sydalin.DAM.Core.Models.Import.FolderStructureOrganizers
         protected override void OrganizeInFileSystem(IEnumerable<ImageMetadata> sourceImages, DirectoryInfo source, DirectoryInfo destination, FolderNodeModel destinationFolder)
         {
             // Lazy: files are copied or moved only while AddImagesToFolder enumerates them. A null
-            // result here is passed on unfiltered, unlike in the other organizers.
-            IEnumerable<ImageMetadata> imageMetadatas = sourceImages.Select(x => this.CreateImageData(x, destination));
+            // result (the file is already there, or failed) is dropped, as in the other organizers.
+            IEnumerable<ImageMetadata> imageMetadatas = sourceImages.Select(x => this.CreateImageData(x, destination)).Where(x => x != null);
             
             NodeManager.ImportManager.AddImagesToFolder(destinationFolder, imageMetadatas, ProgressReporter, Token);
         }

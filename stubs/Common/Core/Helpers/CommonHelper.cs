@@ -10,9 +10,10 @@ namespace Common.Core.Helpers
     public static class CommonHelper
     {
         /// <summary>
-        /// Identifies a file by content facts that survive a rename or move: its length and its
-        /// creation time. With <paramref name="isFileExist"/> false (a lost file) the identifier
-        /// is built from the full path only. Null when an existing file cannot be read.
+        /// Identifies a file by the file system's own id, which a rename or a move within its volume
+        /// keeps and no other file shares: its device and inode numbers. With
+        /// <paramref name="isFileExist"/> false (a lost file) the identifier is built from the full
+        /// path only. Null when an existing file cannot be read.
         /// </summary>
         public static string GetFileIdentifier(FileInfo fileInfo, bool isFileExist)
         {
@@ -24,12 +25,14 @@ namespace Common.Core.Helpers
             try
             {
                 fileInfo.Refresh();
-                if (!fileInfo.Exists)
+                var buffer = new byte[256];
+                if (!fileInfo.Exists || stat(fileInfo.FullName, buffer) != 0)
                 {
                     return null;
                 }
 
-                return BuildIdentifier(fileInfo.Length, DateTimeHelper.GetUnixTimeSeconds(fileInfo.CreationTimeUtc));
+                // st_dev and st_ino are the first two 64-bit fields of struct stat on 64-bit Linux.
+                return BuildIdentifier(BitConverter.ToInt64(buffer, 0), BitConverter.ToInt64(buffer, 8));
             }
             catch (Exception exception) when (exception is IOException || exception is UnauthorizedAccessException)
             {
@@ -137,9 +140,12 @@ namespace Common.Core.Helpers
             }
         }
 
-        private static string BuildIdentifier(long fileSize, long creationDate)
+        [System.Runtime.InteropServices.DllImport("libc", SetLastError = true)]
+        private static extern int stat(string path, byte[] buffer);
+
+        private static string BuildIdentifier(long first, long second)
         {
-            return fileSize.ToString(CultureInfo.InvariantCulture) + "_" + creationDate.ToString(CultureInfo.InvariantCulture);
+            return first.ToString(CultureInfo.InvariantCulture) + "_" + second.ToString(CultureInfo.InvariantCulture);
         }
 
         private static string GetLostFileIdentifier(string filePath)

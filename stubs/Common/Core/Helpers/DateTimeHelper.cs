@@ -17,21 +17,25 @@ namespace Common.Core.Helpers
             "yyyy-MM-ddTHH:mm:ss"
         };
 
-        /// <summary>Seconds since 1970-01-01 UTC; a Local or Unspecified value is taken as local time.</summary>
+        /// <summary>
+        /// Seconds since 1970-01-01 UTC; a Local value is taken as local time, an Unspecified one (an
+        /// EXIF time, which has no zone) as UTC, as the library reads the seconds back.
+        /// </summary>
         public static long GetUnixTimeSeconds(DateTime dateTime)
         {
-            return new DateTimeOffset(dateTime).ToUnixTimeSeconds();
+            return new DateTimeOffset(dateTime.Kind == DateTimeKind.Unspecified ? DateTime.SpecifyKind(dateTime, DateTimeKind.Utc) : dateTime).ToUnixTimeSeconds();
         }
 
         /// <summary>
-        /// Local time of the Unix seconds; 0 (no date) gives the creation time of the file at
-        /// <paramref name="filePath"/>, or DateTime.MinValue when it does not exist.
+        /// The time of the Unix seconds as written (read as UTC); 0 (no date) gives the creation
+        /// time of the file at <paramref name="filePath"/>, or DateTime.MinValue when it does not
+        /// exist.
         /// </summary>
         public static DateTime GetDateTimeFromUnixSeconds(long seconds, string filePath)
         {
             if (seconds != 0)
             {
-                return DateTimeOffset.FromUnixTimeSeconds(seconds).LocalDateTime;
+                return DateTimeOffset.FromUnixTimeSeconds(seconds).DateTime;
             }
 
             return !string.IsNullOrEmpty(filePath) && File.Exists(filePath)
@@ -51,7 +55,7 @@ namespace Common.Core.Helpers
             return GetTimeStamp().ToString(CultureInfo.InvariantCulture);
         }
 
-        /// <summary>Parses an EXIF date ("2020:09:13 14:30:00") or a plain date text; null if neither.</summary>
+        /// <summary>Parses an EXIF date ("2020:09:13 14:30:00", no zone) or a plain date text; null if neither.</summary>
         public static DateTime? ParseDateTimeString(string text)
         {
             if (string.IsNullOrWhiteSpace(text))
@@ -60,12 +64,12 @@ namespace Common.Core.Helpers
             }
 
             var trimmed = text.Trim().TrimEnd('\0');
-            if (DateTime.TryParseExact(trimmed, ExifDateFormats, CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal, out var exifDate))
+            if (DateTime.TryParseExact(trimmed, ExifDateFormats, CultureInfo.InvariantCulture, DateTimeStyles.None, out var exifDate))
             {
                 return exifDate;
             }
 
-            if (DateTime.TryParse(trimmed, CultureInfo.InvariantCulture, DateTimeStyles.AssumeLocal, out var date))
+            if (DateTime.TryParse(trimmed, CultureInfo.InvariantCulture, DateTimeStyles.None, out var date))
             {
                 return date;
             }
