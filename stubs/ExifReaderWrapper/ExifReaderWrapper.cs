@@ -1,58 +1,61 @@
-// Stand-in for ExifReaderWrapper (outside EXIF reader library): working replacement, EXIF and size read with System.Drawing.
+// Stand-in for ExifReaderWrapper (outside EXIF reader library): working replacement, EXIF, size and capture date read with MetadataExtractor (JPEG, TIFF, PNG, camera RAW, ...); pixels with System.Drawing.
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Text;
+using MetadataExtractor;
+using MetadataExtractor.Formats.Exif;
 
 namespace ExifReaderWrapper
 {
     /// <summary>
-    /// Reads the EXIF block and the stored pixel size of the files System.Drawing opens (JPEG, PNG,
-    /// TIFF, ...).
+    /// Reads the EXIF block and the stored pixel size of the files MetadataExtractor knows (JPEG,
+    /// PNG, TIFF, the common camera RAW formats, ...).
     /// </summary>
     public static class ERWrapper
     {
         /// <summary>
-        /// Returns null for a missing file or one System.Drawing cannot read.
+        /// Returns null for a missing file or one MetadataExtractor cannot read.
         /// </summary>
         public static ERMetadataWrapper ReadExifData(string path)
         {
             try
             {
-                using (var image = ExifTags.OpenImage(path))
+                var directories = ImageMetadataReader.ReadMetadata(path);
+                var exif = directories.OfType<ExifDirectoryBase>().ToList();
+                // The largest size stored: a RAW file holds its small previews too.
+                var size = directories.Select(ExifTags.GetSize).OrderByDescending(x => x.Width * x.Height).FirstOrDefault();
+                var metadata = new ERMetadataWrapper(ExifTags.GetString(exif, ExifTags.DateTimeOriginal))
                 {
-                    var metadata = new ERMetadataWrapper(ExifTags.GetString(image, ExifTags.DateTimeOriginal))
-                    {
-                        Width = image.Width,
-                        Height = image.Height,
-                        Orientation = (int)ExifTags.GetNumber(image, ExifTags.Orientation),
-                        Aperture = ExifTags.GetNumber(image, ExifTags.FNumber),
-                        CameraModel = ExifTags.GetString(image, ExifTags.Model),
-                        Iso = ExifTags.GetNumber(image, ExifTags.Iso),
-                        LensModel = ExifTags.GetString(image, ExifTags.LensModel),
-                        ShutterSpeed = ExifTags.GetNumber(image, ExifTags.ExposureTime),
-                        FocalLength = ExifTags.GetNumber(image, ExifTags.FocalLength),
-                        FocalLength35mm = ExifTags.GetNumber(image, ExifTags.FocalLength35mm),
-                        WhiteBalance = (int)ExifTags.GetNumber(image, ExifTags.WhiteBalance),
-                        MeteringMode = (int)ExifTags.GetNumber(image, ExifTags.MeteringMode),
-                        ExposureBias = ExifTags.GetNumber(image, ExifTags.ExposureBias),
-                        CameraName = ExifTags.GetString(image, ExifTags.Make),
-                        LensMaker = ExifTags.GetString(image, ExifTags.LensMake),
-                        FocusDistance = ExifTags.GetNumber(image, ExifTags.SubjectDistance),
-                        LightSource = (int)ExifTags.GetNumber(image, ExifTags.LightSource),
-                        MinFocalLength = ExifTags.GetNumber(image, ExifTags.LensSpecification),
-                        MaxFocalLength = ExifTags.GetNumber(image, ExifTags.LensSpecification, 1)
-                    };
-                    // A camera writes at least its model and the exposure time.
-                    metadata.IsFull = metadata.CameraModel != null && metadata.ShutterSpeed > 0;
-                    return metadata;
-                }
+                    Width = size.Width,
+                    Height = size.Height,
+                    Orientation = (int)ExifTags.GetNumber(exif, ExifTags.Orientation),
+                    Aperture = ExifTags.GetNumber(exif, ExifTags.FNumber),
+                    CameraModel = ExifTags.GetString(exif, ExifTags.Model),
+                    Iso = ExifTags.GetNumber(exif, ExifTags.Iso),
+                    LensModel = ExifTags.GetString(exif, ExifTags.LensModel),
+                    ShutterSpeed = ExifTags.GetNumber(exif, ExifTags.ExposureTime),
+                    FocalLength = ExifTags.GetNumber(exif, ExifTags.FocalLength),
+                    FocalLength35mm = ExifTags.GetNumber(exif, ExifTags.FocalLength35mm),
+                    WhiteBalance = (int)ExifTags.GetNumber(exif, ExifTags.WhiteBalance),
+                    MeteringMode = (int)ExifTags.GetNumber(exif, ExifTags.MeteringMode),
+                    ExposureBias = ExifTags.GetNumber(exif, ExifTags.ExposureBias),
+                    CameraName = ExifTags.GetString(exif, ExifTags.Make),
+                    LensMaker = ExifTags.GetString(exif, ExifTags.LensMake),
+                    FocusDistance = ExifTags.GetNumber(exif, ExifTags.SubjectDistance),
+                    LightSource = (int)ExifTags.GetNumber(exif, ExifTags.LightSource),
+                    MinFocalLength = ExifTags.GetNumber(exif, ExifTags.LensSpecification),
+                    MaxFocalLength = ExifTags.GetNumber(exif, ExifTags.LensSpecification, 1)
+                };
+                // A camera writes at least its model and the exposure time.
+                metadata.IsFull = metadata.CameraModel != null && metadata.ShutterSpeed > 0;
+                return metadata;
             }
             catch (Exception e) when (e is IOException || e is ArgumentException || e is UnauthorizedAccessException
-                                      || e is ExternalException || e is OutOfMemoryException)
+                                      || e is ImageProcessingException)
             {
                 return null;
             }
@@ -128,8 +131,8 @@ namespace ExifReaderWrapper
     }
 
     /// <summary>
-    /// The EXIF tags read here and the reading of System.Drawing property items; also used by the
-    /// MiplWrapper replacement for the orientation.
+    /// The EXIF tags read here and their reading from MetadataExtractor's EXIF directories; the
+    /// MiplWrapper replacement reads the orientation of the pixels it decodes from System.Drawing.
     /// </summary>
     internal static class ExifTags
     {
@@ -160,11 +163,42 @@ namespace ExifReaderWrapper
             return Image.FromFile(path);
         }
 
-        internal static string GetString(Image image, int id)
+        /// <summary>
+        /// The value of the first directory that holds the tag; null when none does.
+        /// </summary>
+        internal static string GetString(IReadOnlyList<ExifDirectoryBase> directories, int id)
         {
-            var item = Find(image, id);
-            var text = item == null ? null : Encoding.UTF8.GetString(item.Value).TrimEnd('\0', ' ');
+            var text = directories.FirstOrDefault(x => x.ContainsTag(id))?.GetString(id, Encoding.UTF8)?.TrimEnd('\0', ' ');
             return string.IsNullOrEmpty(text) ? null : text;
+        }
+
+        /// <summary>
+        /// The value at index of a number or rational tag of the first directory that holds it; 0
+        /// when absent.
+        /// </summary>
+        internal static float GetNumber(IReadOnlyList<ExifDirectoryBase> directories, int id, int index = 0)
+        {
+            var directory = directories.FirstOrDefault(x => x.ContainsTag(id));
+            var rationals = directory?.GetObject(id) is Rational[] array ? array : null;
+            if (rationals != null)
+            {
+                return rationals.Length > index ? rationals[index].ToSingle() : 0;
+            }
+
+            return directory != null && index == 0 && directory.TryGetSingle(id, out var value) ? value : 0;
+        }
+
+        /// <summary>
+        /// The "Image Width" and "Image Height" of a directory (JPEG, PNG, TIFF or RAW image, ...);
+        /// empty when it has none.
+        /// </summary>
+        internal static Size GetSize(MetadataExtractor.Directory directory)
+        {
+            var width = directory.Tags.FirstOrDefault(x => x.Name == "Image Width");
+            var height = directory.Tags.FirstOrDefault(x => x.Name == "Image Height");
+            return width != null && height != null && directory.TryGetInt32(width.Type, out var w) && directory.TryGetInt32(height.Type, out var h)
+                ? new Size(w, h)
+                : Size.Empty;
         }
 
         /// <summary>

@@ -1,4 +1,4 @@
-// Stand-in for Common.Core.Interfaces.IExifLoader (outside framework): working replacement, EXIF through ExifReaderWrapper's System.Drawing reading.
+// Stand-in for Common.Core.Interfaces.IExifLoader (outside framework): working replacement, EXIF through ExifReaderWrapper's MetadataExtractor reading.
 using System.Drawing;
 using ExifReaderWrapper;
 using MiplWrapper;
