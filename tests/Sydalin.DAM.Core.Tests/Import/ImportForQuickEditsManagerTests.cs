@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Threading.Tasks;
+using Common.Infrastructure.ApplicationEnvironment;
+using Common.Infrastructure.Interfaces;
+using DBCoreWinWrapper;
+using Sydalin.DAM.Core;
+using Sydalin.DAM.Core.Interfaces;
+using Sydalin.DAM.Core.Managers;
+using Sydalin.DAM.Core.Models;
+using Sydalin.DAM.Core.Storages;
+using Sydalin.DAM.Example;
+using Sydalin.DAM.Tests.Catalog;
+using Unity;
+using Xunit;
+
+namespace Sydalin.DAM.Tests.Import
+{
+    /// <summary>
+    /// Images opened outside the catalog for a quick edit, through ImportForQuickEditsManager and
+    /// the file watcher as the example's registrations build them, over the catalog database.
+    /// </summary>
+    [Collection(SharedDamState.Name)]
+    public sealed class ImportForQuickEditsManagerTests : IDisposable
+    {
+        private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+        private readonly IUnityContainer _container = new UnityContainer();
+        private readonly DBReactorWrapper _catalog = new DBReactorWrapper(1);
+        private readonly ImportForQuickEditsManager _manager;
+        private readonly FileSystemWatcherEventsManager _watcher;
+        private readonly DAMStorage _storage;
+
+        public ImportForQuickEditsManagerTests()
+        {
+            SharedDamState.Settings();
+            // The backup service reads the event mediators from the process-wide container.
+            if (!IOContainer.Instance.IsRegistered<IEventMediatorContainer>())
+            {
+                IOContainer.Instance.RegisterInstance<IEventMediatorContainer>(new EventMediatorContainer());
+            }
+
+            Program.Register(_container, Path.Combine(_folder, "data"));
+            // Opening a catalog through DBContext crosses WPF's MessageBox, which Mono lacks, so the
+            // catalog is opened here and handed to the context as a successful open does.
+            _catalog.Open(Path.Combine(_folder, "catalog.db"), Path.Combine(_folder, "preview.db"));
+            _catalog.InitializeOpenedCatalog();
+            typeof(DBContext).GetField("_dbReactorWrapper", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(_container.Resolve<DBContext>(), _catalog);
+            _container.Resolve<IPathManager>().Init();
+            // Resolved as the open catalog has it: it watches the files of images opened outside the catalog.
+            _manager = _container.Resolve<ImportForQuickEditsManager>();
+            _watcher = _container.Resolve<FileSystemWatcherEventsManager>();
+            _storage = _container.Resolve<DAMStorage>();
+        }
+
+        public void Dispose()
+        {
+            _watcher.Stop();
+            _container.Dispose();
+            _catalog.Dispose();
+            Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public async Task OpenedImagesAreAddedAndAnnouncedForWatchingAndAFailedDocumentIsNotOpenedAsAnImage()
+        {
+            var image = Write("a.jpg");
+            var document = Path.Combine(_folder, "edit.sydalin");
+            File.WriteAllText(document, "a document that did not unpack");
+            var watched = new List<IDAMImageModel>();
+            _manager.ImagesWithoutFolderAdded += x => watched.AddRange(x);
+
+            var opened = await _manager.AddImagesWithoutFolderAsync(new List<string> { image, document });
+
+            var model = Assert.Single(opened);
+            Assert.Equal(image, model.GetImagePath());
+            Assert.True(model.IsOpened);
+            Assert.Equal(opened, watched);
+        }
+
+        [Fact]
+        public async Task CopiesOfOneImageMadeInTheSameSecondAreDistinctImages()
+        {
+            var original = Write("a.jpg");
+            var copies = new List<string> { original };
+            foreach (var name in new[] { "b.jpg", "c.jpg" })
+            {
+                copies.Add(Path.Combine(_folder, name));
+                File.Copy(original, copies.Last());
+                File.SetCreationTimeUtc(copies.Last(), File.GetCreationTimeUtc(original));
+            }
+
+            var opened = await _manager.AddImagesWithoutFolderAsync(copies);
+
+            Assert.Equal(copies, opened.Select(x => x.GetImagePath()));
+            Assert.Equal(3, opened.Select(x => x.Guid).Distinct().Count());
+        }
+
+        [Fact]
+        public async Task AWatchedImageRenamedOnDiskKeepsItsModelAndLeavesTheCatalogWhenDeleted()
+        {
+            var image = (await _manager.AddImagesWithoutFolderAsync(new List<string> { Write("a.jpg") })).Single();
+            var renamed = Path.Combine(_folder, "b.jpg");
+
+            Assert.Equal(0, rename(image.GetImagePath(), renamed));
+            WaitUntil(() => image.GetImagePath() == renamed);
+
+            Assert.True(_storage.ImageCache.TryGetImageByFileInfo(new FileInfo(renamed), out var found));
+            Assert.Same(image, found);
+            Assert.Same(image, (await _manager.AddImagesWithoutFolderAsync(new List<string> { renamed })).Single());
+
+            File.Delete(renamed);
+            WaitUntil(() => !_storage.ImageCache.TryGetImageModelByGuid(image.Guid, out _));
+        }
+
+        /// <summary>
+        /// A rename as a file manager does it: Mono's File.Move links and unlinks.
+        /// </summary>
+        [DllImport("libc", SetLastError = true)]
+        private static extern int rename(string oldPath, string newPath);
+
+        private string Write(string name)
+        {
+            var path = Path.Combine(_folder, name);
+            TestJpeg.Write(path, 8, 8, "2021:03:07 12:00:00");
+            return path;
+        }
+
+        private static void WaitUntil(Func<bool> condition)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!condition() && watch.Elapsed < TimeSpan.FromSeconds(10))
+            {
+                Thread.Sleep(20);
+            }
+
+            Assert.True(condition());
+        }
+    }
+}

@@ -1,0 +1,98 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using Common.Core.Helpers;
+using Common.Core.Interfaces;
+using Common.Core.Managers;
+using DBCoreWinWrapper;
+using Sydalin.DAM.Core;
+using Sydalin.DAM.Core.Converters;
+using Sydalin.DAM.Core.Helpers;
+using Sydalin.DAM.Core.Interfaces;
+using Sydalin.DAM.Core.Interfaces.Managers;
+using Sydalin.DAM.Core.Managers;
+using Sydalin.DAM.Core.Models;
+using Sydalin.DAM.Core.Models.Nodes;
+using Sydalin.DAM.Example;
+using Sydalin.DAM.Infrastructure.Enums;
+using Sydalin.DAM.Tests.Catalog;
+using Unity;
+using Xunit;
+
+namespace Sydalin.DAM.Tests.Import
+{
+    /// <summary>
+    /// A camera RAW file (TIFF-based, as DNG, NEF, CR2 and ARW are) is read for import with its
+    /// size and capture date, and its image pairs with the JPEG of the same shot; the images are
+    /// made by the ImagesManager of the example's registrations over the first commit's
+    /// DBManagerFake.
+    /// </summary>
+    [Collection(SharedDamState.Name)]
+    public sealed class RawImportTests : IDisposable
+    {
+        private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+
+        public void Dispose()
+        {
+            Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public void ARawFileIsImportedWithItsSizeAndExifDateAndPairsWithItsJpeg()
+        {
+            var raw = Path.Combine(_folder, "IMG_0001.dng");
+            WriteRaw(raw, 4000, 3000, "2024:05:01 12:00:00");
+            var jpg = Path.Combine(_folder, "IMG_0001.jpg");
+            TestJpeg.Write(jpg, 300, 300, "2024:05:01 12:00:01");
+
+            var metadata = ExivAttributesHelper.GetImageMetadataDTO(new ExifLoader(), new FileInfo(raw));
+
+            Assert.Equal((4000, 3000), (metadata.Width, metadata.Height));
+            Assert.Equal(DateTimeHelper.GetUnixTimeSeconds(new DateTime(2024, 5, 1, 12, 0, 0)), metadata.Attributes.DateTime);
+            Assert.True(ImportHelper.IsFileSupported(metadata));
+
+            var container = new UnityContainer();
+            SharedDamState.Settings();
+            Program.Register(container, Path.Combine(_folder, "data"));
+            var db = new DBManagerFake(new DAMController(new TaskManager()));
+            container.RegisterInstance<IDBManager>(db);
+            var images = container.Resolve<IImagesManager>();
+            var path = new FolderPathModel(db, null, db.AddPath(new OSPath(_folder), null), null);
+            var rawImage = images.CreateNewImage(raw, null, path, null, 0, null);
+            var jpgImage = images.CreateNewImage(jpg, null, path, null, 0, null);
+            var processor = new RawJpgPairProcessor();
+
+            processor.TryPair(rawImage);
+            processor.TryPair(jpgImage);
+
+            Assert.Equal(RawJpgType.Raw, rawImage.RawJpgType);
+            Assert.Equal(RawJpgType.JpgWithRaw, jpgImage.RawJpgType);
+        }
+
+        /// <summary>
+        /// A little-endian TIFF: IFD0 with the image size and the Exif IFD pointer, the Exif IFD
+        /// with DateTimeOriginal, then the date text. No pixels: nothing here decodes RAW pixels.
+        /// </summary>
+        private static void WriteRaw(string path, uint width, uint height, string captureDate)
+        {
+            var tiff = new List<byte> { 0x49, 0x49, 0x2A, 0x00, 8, 0, 0, 0, 3, 0 };
+            Entry(tiff, 0x0100, 4, 1, width);
+            Entry(tiff, 0x0101, 4, 1, height);
+            Entry(tiff, 0x8769, 4, 1, 50);
+            tiff.AddRange(new byte[4]);
+            tiff.AddRange(new byte[] { 1, 0 });
+            Entry(tiff, 0x9003, 2, captureDate.Length + 1, 68);
+            tiff.AddRange(new byte[4]);
+            tiff.AddRange(Encoding.ASCII.GetBytes(captureDate + "\0"));
+            File.WriteAllBytes(path, tiff.ToArray());
+        }
+
+        private static void Entry(List<byte> tiff, int id, int type, int count, uint value)
+        {
+            tiff.AddRange(new[] { (byte)id, (byte)(id >> 8), (byte)type, (byte)0 });
+            tiff.AddRange(BitConverter.GetBytes(count));
+            tiff.AddRange(BitConverter.GetBytes(value));
+        }
+    }
+}
