@@ -93,6 +93,7 @@ namespace Sydalin.DAM.Tests.Catalog
 
         public void Dispose()
         {
+            Container.Dispose();
             _reactor.Dispose();
             Directory.Delete(Folder, true);
         }

@@ -3,19 +3,14 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
-using Common.Infrastructure.ApplicationEnvironment;
-using Common.Infrastructure.Interfaces;
-using DBCoreWinWrapper;
 using Sydalin.DAM.Core;
 using Sydalin.DAM.Core.Interfaces;
 using Sydalin.DAM.Core.Managers;
 using Sydalin.DAM.Core.Models;
 using Sydalin.DAM.Core.Storages;
-using Sydalin.DAM.Example;
 using Sydalin.DAM.Tests.Catalog;
 using Unity;
 using Xunit;
@@ -29,49 +24,30 @@ namespace Sydalin.DAM.Tests.Import
     [Collection(SharedDamState.Name)]
     public sealed class ImportForQuickEditsManagerTests : IDisposable
     {
-        private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
-        private readonly IUnityContainer _container = new UnityContainer();
-        private readonly DBReactorWrapper _catalog = new DBReactorWrapper(1);
+        private readonly OpenedCatalog _catalog = new OpenedCatalog();
         private readonly ImportForQuickEditsManager _manager;
         private readonly FileSystemWatcherEventsManager _watcher;
         private readonly DAMStorage _storage;
 
         public ImportForQuickEditsManagerTests()
         {
-            SharedDamState.Settings();
-            // The backup service reads the event mediators from the process-wide container.
-            if (!IOContainer.Instance.IsRegistered<IEventMediatorContainer>())
-            {
-                IOContainer.Instance.RegisterInstance<IEventMediatorContainer>(new EventMediatorContainer());
-            }
-
-            Program.Register(_container, Path.Combine(_folder, "data"));
-            // Opening a catalog through DBContext crosses WPF's MessageBox, which Mono lacks, so the
-            // catalog is opened here and handed to the context as a successful open does.
-            _catalog.Open(Path.Combine(_folder, "catalog.db"), Path.Combine(_folder, "preview.db"));
-            _catalog.InitializeOpenedCatalog();
-            typeof(DBContext).GetField("_dbReactorWrapper", BindingFlags.NonPublic | BindingFlags.Instance)
-                .SetValue(_container.Resolve<DBContext>(), _catalog);
-            _container.Resolve<IPathManager>().Init();
             // Resolved as the open catalog has it: it watches the files of images opened outside the catalog.
-            _manager = _container.Resolve<ImportForQuickEditsManager>();
-            _watcher = _container.Resolve<FileSystemWatcherEventsManager>();
-            _storage = _container.Resolve<DAMStorage>();
+            _manager = _catalog.Container.Resolve<ImportForQuickEditsManager>();
+            _watcher = _catalog.Container.Resolve<FileSystemWatcherEventsManager>();
+            _storage = _catalog.Container.Resolve<DAMStorage>();
         }
 
         public void Dispose()
         {
             _watcher.Stop();
-            _container.Dispose();
             _catalog.Dispose();
-            Directory.Delete(_folder, true);
         }
 
         [Fact]
         public async Task OpenedImagesAreAddedAndAnnouncedForWatchingAndAFailedDocumentIsNotOpenedAsAnImage()
         {
             var image = Write("a.jpg");
-            var document = Path.Combine(_folder, "edit.sydalin");
+            var document = Path.Combine(_catalog.Folder, "edit.sydalin");
             File.WriteAllText(document, "a document that did not unpack");
             var watched = new List<IDAMImageModel>();
             _manager.ImagesWithoutFolderAdded += x => watched.AddRange(x);
@@ -91,7 +67,7 @@ namespace Sydalin.DAM.Tests.Import
             var copies = new List<string> { original };
             foreach (var name in new[] { "b.jpg", "c.jpg" })
             {
-                copies.Add(Path.Combine(_folder, name));
+                copies.Add(Path.Combine(_catalog.Folder, name));
                 File.Copy(original, copies.Last());
                 File.SetCreationTimeUtc(copies.Last(), File.GetCreationTimeUtc(original));
             }
@@ -106,7 +82,7 @@ namespace Sydalin.DAM.Tests.Import
         public async Task AWatchedImageRenamedOnDiskKeepsItsModelAndLeavesTheCatalogWhenDeleted()
         {
             var image = (await _manager.AddImagesWithoutFolderAsync(new List<string> { Write("a.jpg") })).Single();
-            var renamed = Path.Combine(_folder, "b.jpg");
+            var renamed = Path.Combine(_catalog.Folder, "b.jpg");
 
             Assert.Equal(0, rename(image.GetImagePath(), renamed));
             WaitUntil(() => image.GetImagePath() == renamed);
@@ -127,7 +103,7 @@ namespace Sydalin.DAM.Tests.Import
 
         private string Write(string name)
         {
-            var path = Path.Combine(_folder, name);
+            var path = Path.Combine(_catalog.Folder, name);
             TestJpeg.Write(path, 8, 8, "2021:03:07 12:00:00");
             return path;
         }

@@ -51,7 +51,7 @@ namespace Sydalin.DAM.Core.Models.Import.FolderStructureOrganizers
         /// The capture time is read as Unix seconds and taken as a UTC date, so a shot shortly
         /// after local midnight can land on the previous or next day.
         /// </summary>
-        private (int, int, int) GetYearMonthDay(ImageMetadata imageMetadata)
+        internal (int, int, int) GetYearMonthDay(ImageMetadata imageMetadata)
         {
             var dt = DateTimeOffset.FromUnixTimeSeconds(imageMetadata.Attributes.DateTime);
             return (dt.Date.Year, dt.Date.Month, dt.Date.Day);

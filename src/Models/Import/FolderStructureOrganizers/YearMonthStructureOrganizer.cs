@@ -49,7 +49,7 @@ namespace Sydalin.DAM.Core.Models.Import.FolderStructureOrganizers
         /// <summary>
         /// Unix seconds are read as UTC, so the month boundary follows UTC and not local time.
         /// </summary>
-        private static (int, int) GetYearMonth(ImageMetadata x)
+        internal static (int, int) GetYearMonth(ImageMetadata x)
         {
             var dt = DateTimeOffset.FromUnixTimeSeconds(x.Attributes.DateTime);
             return (dt.Date.Year, dt.Date.Month);
