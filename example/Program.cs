@@ -223,6 +223,7 @@ namespace Sydalin.DAM.Example
             container.RegisterSingleton<AdjustmentManager>();
             container.RegisterSingleton<FileSystemManager>();
             container.RegisterSingleton<IImagesManager, ImagesManager>();
+            container.RegisterSingleton<IImageModelToDocumentBridge, Sydalin.DAM.Core.Documents.ImageModelToDocumentBridge>();
             container.RegisterSingleton<ImportManager>();
             container.RegisterSingleton<ImportForQuickEditsManager>();
             container.RegisterSingleton<INodeManager, NodeManager>();

@@ -465,7 +465,7 @@ namespace Sydalin.DAM.Core.Managers
             if(newState == null)
                 return;
 
-            await imageModel.AddStateAsync(new ImageStateArgs(newState, false, true, true)).ConfigureAwait(false);
+            await imageModel.AddStateAsync(new ImageStateArgs(newState, true, true, false)).ConfigureAwait(false);
 
             var imageDocument = _sydalinStorage.CurrentImageDocument;
             var stateLoader = new GetHistoryStepsModel(_dbManager, _renderManager, _layersManager, _brushService, _uiController, _debugSettingsProvider);

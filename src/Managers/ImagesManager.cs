@@ -60,10 +60,6 @@ namespace Sydalin.DAM.Core.Managers
         /// </summary>
         public bool IsFoldersImporting => _isFoldersImporting;
 
-        /// <summary>
-        /// The document bridge belongs to the host's editor; without one, gallery-level undo of a
-        /// state change does not reach an open document.
-        /// </summary>
         public ImagesManager(
             IDBManager dbManager,
             DAMStorage storage,
@@ -73,7 +69,7 @@ namespace Sydalin.DAM.Core.Managers
             IDAMPathsProvider pathsProvider,
             IEventMediatorContainer mediatorContainer,
             IEventAggregator eventAggregator,
-            [OptionalDependency] IImageModelToDocumentBridge imageDocumentBridge = null)
+            IImageModelToDocumentBridge imageDocumentBridge)
         {
             _dbManager = dbManager.OrThrowIfNull(nameof(dbManager));
             _storage = storage.OrThrowIfNull(nameof(storage));
@@ -83,7 +79,7 @@ namespace Sydalin.DAM.Core.Managers
             _pathsProvider = pathsProvider.OrThrowIfNull(nameof(pathsProvider));
             _eventAggregator = eventAggregator.OrThrowIfNull(nameof(eventAggregator));
             _imageModelEvents = mediatorContainer.OrThrowIfNull(nameof(mediatorContainer)).GetEvents<ImageModelEventsGroup>();
-            _imageDocumentBridge = imageDocumentBridge;
+            _imageDocumentBridge = imageDocumentBridge.OrThrowIfNull(nameof(imageDocumentBridge));
 
             _eventAggregator.GetEvent<StartImportFolder>().Subscribe(() => _isFoldersImporting = true, ThreadOption.PublisherThread, true);
             _eventAggregator.GetEvent<FinishImportFolder>().Subscribe(() => _isFoldersImporting = false, ThreadOption.PublisherThread, true);

@@ -28,6 +28,8 @@ namespace Sydalin.DAM.Core.Models
             _damImages = new List<IDAMImageModel>();
         }
 
+        public IEnumerable<IDAMImageModel> Images => _damImages;
+
         public void AddImage(IDAMImageModel image)
         {
             _damImages.Add(image);

@@ -76,15 +76,15 @@ namespace Sydalin.DAM.Core.Models
         }
 
         /// <summary>
-        /// An original state (the default step, no adjustments) that keeps the crop and the
-        /// orientation of the given state.
+        /// A state without adjustments (the default step) that keeps the crop and the orientation
+        /// of the given state; it is original only when it has neither.
         /// </summary>
         public Task<IDBImageStateWrapper> MakeOriginalWithCropAsync(IDBImageStateWrapper state, ParsedDocumentState defaultState)
         {
             var cropInfo = state?.CropInfo;
             var orientation = state?.ImageOrientation ?? NormalOrientation;
             return _dbManager.CreateImageStateAsync(Guid.NewGuid().ToString(), _args.NewStateName, null,
-                GetHash(null, cropInfo, orientation), true, cropInfo, orientation);
+                GetHash(null, cropInfo, orientation), orientation == NormalOrientation && string.IsNullOrEmpty(cropInfo), cropInfo, orientation);
         }
 
         private async Task<IDBImageStateWrapper> CreateStateAsync(IDBImageStateWrapper source, IDBImageStateWrapper target, long? baseStateId)
@@ -101,7 +101,8 @@ namespace Sydalin.DAM.Core.Models
                 orientation = Flip(orientation, _args.FlipDirection == FlipDirection.Vertical);
             }
 
-            var isOriginal = IsStateOriginal(source) && !_args.ChangeRotateDirection && !_args.ChangeFlipDirection;
+            var isOriginal = IsStateOriginal(source) && !_args.ChangeRotateDirection && !_args.ChangeFlipDirection
+                && orientation == NormalOrientation && string.IsNullOrEmpty(cropInfo);
             var state = await _dbManager.CreateImageStateAsync(Guid.NewGuid().ToString(), _args.NewStateName ?? source?.Name,
                 source?.Data, GetHash(source?.Data, cropInfo, orientation), isOriginal, cropInfo, orientation).ConfigureAwait(false);
 

@@ -10,8 +10,10 @@ using Common.Infrastructure.Interfaces;
 using Common.Native.Helpers;
 using DBCoreWinWrapper;
 using Prism.Events;
+using Sydalin.Core.Storages;
 using Sydalin.DAM.Core;
 using Sydalin.DAM.Core.DataModels;
+using Sydalin.DAM.Core.Documents;
 using Sydalin.DAM.Core.EventArgs;
 using Sydalin.DAM.Core.Managers;
 using Sydalin.DAM.Core.Mediators;
@@ -44,7 +46,8 @@ namespace Sydalin.DAM.Tests.Images
             var mediators = new EventMediatorContainer();
             _events = mediators.GetEvents<ImageModelEventsGroup>();
             _manager = new ImagesManager(_db, _storage, new PathManager(_storage, _db, new DeviceNotificationListener()),
-                new ExifLoader(), new OperationManager(), new DAMPathsProvider(_folder.Folder), mediators, EventAggregator.Instance);
+                new ExifLoader(), new OperationManager(), new DAMPathsProvider(_folder.Folder), mediators, EventAggregator.Instance,
+                new ImageModelToDocumentBridge(new SydalinStorage(), new ImageLoader()));
             _pathModel = new FolderPathModel(_db, null, _db.AddPath(new OSPath(_folder.Folder), null), null);
         }
 

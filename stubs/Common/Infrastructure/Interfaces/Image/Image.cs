@@ -1,6 +1,10 @@
-// Stand-in for Common.Infrastructure.Interfaces.Image (outside editor engine): plain stand-in, preview loading and image size rules.
+// Stand-in for Common.Infrastructure.Interfaces.Image (outside editor engine): working replacement for preview loading (files decoded with System.Drawing); plain stand-in for image size rules.
 using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Windows.Media.Imaging;
 using Common.Core.Images.Base;
+using Common.Core.Interfaces;
 using MiplWrapper;
 
 namespace Common.Infrastructure.Interfaces.Image
@@ -23,14 +27,31 @@ namespace Common.Infrastructure.Interfaces.Image
     }
 
     /// <summary>
-    /// Decodes thumbnails with MiplImage. Previews are the editor renderer's work, which this host
-    /// does not have, so GetPreview makes none.
+    /// Decodes thumbnails and previews of the file with MiplImage; a preview is made from the
+    /// JPEG-encoded pixels.
     /// </summary>
     public class PreviewLoader : IPreviewLoader
     {
+        private readonly IPreviewImageFactory _previewImageFactory;
+
+        public PreviewLoader(IPreviewImageFactory previewImageFactory)
+        {
+            _previewImageFactory = previewImageFactory;
+        }
+
         public IPreviewImage GetPreview(string path, Size size)
         {
-            return null;
+            using (var image = (MiplImage)MiplImage.Load(path, size).Image)
+            using (var stream = new MemoryStream())
+            {
+                if (image?.Bitmap == null)
+                {
+                    return null;
+                }
+
+                image.Bitmap.Save(stream, ImageFormat.Jpeg);
+                return _previewImageFactory.CreatePreview(stream.ToArray(), BitmapCacheOption.OnLoad);
+            }
         }
 
         public IMiplImage GetThumbnail(string path, string guid, Size size, ImageOpenFlagWrapper openFlag)
