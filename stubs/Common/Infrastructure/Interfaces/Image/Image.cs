@@ -1,4 +1,5 @@
 // Stand-in for Common.Infrastructure.Interfaces.Image (outside editor engine): working replacement for preview loading (files decoded with System.Drawing); plain stand-in for image size rules.
+using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
@@ -32,9 +33,12 @@ namespace Common.Infrastructure.Interfaces.Image
     /// </summary>
     public class PreviewLoader : IPreviewLoader
     {
-        private readonly IPreviewImageFactory _previewImageFactory;
+        private readonly Lazy<IPreviewImageFactory> _previewImageFactory;
 
-        public PreviewLoader(IPreviewImageFactory previewImageFactory)
+        /// <summary>
+        /// The factory makes WPF bitmaps, so it is created only when the first preview is made.
+        /// </summary>
+        public PreviewLoader(Lazy<IPreviewImageFactory> previewImageFactory)
         {
             _previewImageFactory = previewImageFactory;
         }
@@ -50,7 +54,7 @@ namespace Common.Infrastructure.Interfaces.Image
                 }
 
                 image.Bitmap.Save(stream, ImageFormat.Jpeg);
-                return _previewImageFactory.CreatePreview(stream.ToArray(), BitmapCacheOption.OnLoad);
+                return _previewImageFactory.Value.CreatePreview(stream.ToArray(), BitmapCacheOption.OnLoad);
             }
         }
 
