@@ -1,20 +1,29 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using System.Threading.Tasks;
+using Common.Core.DataModels.History;
 using Common.Core.Interfaces;
 using Common.Core.Interfaces.Filters;
 using Common.Core.Interfaces.History;
 using Common.Core.Managers;
 using Common.Core.Utils;
+using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Enums.FlipRotate;
 using Common.Infrastructure.Interfaces.Image;
+using DBCoreWinWrapper;
 using Prism.Events;
 using Sydalin.DAM.Core;
+using Sydalin.DAM.Core.EventArgs;
 using Sydalin.DAM.Core.Interfaces;
 using Sydalin.DAM.Core.Interfaces.Managers;
 using Sydalin.DAM.Core.Managers;
 using Sydalin.DAM.Core.Models;
 using Sydalin.DAM.Core.Models.Preview;
+using Sydalin.DAM.Core.Storages;
 using Sydalin.DAM.Infrastructure.Interfaces;
 using Sydalin.DAM.Example;
 using Sydalin.DAM.Tests.Catalog;
@@ -25,8 +34,9 @@ using Xunit;
 namespace Sydalin.DAM.Tests.Adjustments
 {
     /// <summary>
-    /// Rotating images in the gallery through the AdjustmentManager that the example's
-    /// registrations build, over the first commit's DBManagerFake.
+    /// Rotating, pasting and undoing edits of gallery images through the AdjustmentManager, image
+    /// models and operation manager that the example's registrations build, over the first
+    /// commit's DBManagerFake or over the catalog database opened directly.
     /// </summary>
     [Collection(SharedDamState.Name)]
     public sealed class AdjustmentManagerTests : System.IDisposable
@@ -47,6 +57,10 @@ namespace Sydalin.DAM.Tests.Adjustments
                 c.Resolve<IPreviewLoader>(), c.Resolve<IFiltersInfo>(), c.Resolve<IWorkspacesList>(), c.Resolve<IPreviewMemoryCache>(),
                 c.Resolve<IPreviewDiskCacheManager>(), c.Resolve<IResultFactory>(), c.Resolve<IFiltersGroupFactory>(),
                 c.Resolve<IHistoryStateLoader>(), c.Resolve<IImageSizeCalculator>(), c.Resolve<IEventAggregator>()));
+            // Undo and redo steps take the catalog and the preview manager from the program's
+            // container, as the example registers them there.
+            IOContainer.Instance.RegisterInstance<IDBManager>(_db);
+            IOContainer.Instance.RegisterInstance(_container.Resolve<PreviewManager>());
         }
 
         public void Dispose()
@@ -64,6 +78,89 @@ namespace Sydalin.DAM.Tests.Adjustments
 
             Assert.Equal("Change orientation", image.CurrentState.Name);
             Assert.Contains(image.CurrentState, await _db.GetImageStatesAsync(image));
+        }
+
+        [Fact]
+        public async Task UndoOfABatchRotateGivesEveryImageItsOldStateInMemoryAndInTheCatalog()
+        {
+            var catalog = OpenCatalog();
+            var images = new[] { "a.jpg", "b.jpg", "c.jpg" }.Select(NewImage).ToList();
+            var manager = _container.Resolve<AdjustmentManager>();
+            var before = images.Select(x => x.CurrentState.Guid).ToList();
+
+            await manager.ChangeStateRotationAsync(images, RotateDirection.Right);
+            Assert.Equal(images.Select(x => x.CurrentState.Guid), images.Select(x => catalog.GetImageCurrentState(x.DBImage)?.Guid));
+            Assert.Empty(before.Intersect(images.Select(x => x.CurrentState.Guid)));
+
+            _container.Resolve<IOperationManager>().Undo();
+
+            Assert.True(SpinWait.SpinUntil(() => images.Select(x => x.CurrentState.Guid).SequenceEqual(before)
+                && images.Select(x => catalog.GetImageCurrentState(x.DBImage)?.Guid).SequenceEqual(before), 30000));
+        }
+
+        [Fact]
+        public async Task APasteOntoARotatedImageKeepsItsRotationAndIsNotOriginal()
+        {
+            var rotated = _folder.Add("a.jpg", DateTime.Now);
+            var plain = _folder.Add("b.jpg", DateTime.Now);
+            var manager = _container.Resolve<AdjustmentManager>();
+            await manager.ChangeStateRotationAsync(new List<IDAMImageModel> { rotated }, RotateDirection.Right);
+
+            _container.Resolve<DAMStorage>().SelectedModel = plain;
+            manager.CopyAdjustmentFromSelectedImage();
+            await manager.PasteAdjustmentAsync(new List<IDAMImageModel> { rotated }, CancellationToken.None);
+
+            Assert.Equal((6L, false), (rotated.CurrentState.ImageOrientation, rotated.CurrentState.IsOriginal));
+            Assert.NotEqual("Change orientation", rotated.CurrentState.Name);
+        }
+
+        [Fact]
+        public async Task UndoAndRedoMoveAnImageBetweenItsEditStates()
+        {
+            var image = NewImage("a.jpg");
+            var states = await image.GetImageStatesAsync();
+            var operations = _container.Resolve<IOperationManager>();
+
+            await image.SetCurrentStateAsync(new ImageStateArgs(states[0], true));
+            operations.Undo();
+            Assert.True(SpinWait.SpinUntil(() => image.CurrentState == states[1], 30000));
+            operations.Redo();
+            Assert.True(SpinWait.SpinUntil(() => image.CurrentState == states[0], 30000));
+        }
+
+        /// <summary>
+        /// An image the ImagesManager adds to the catalog, with an original and an edited state,
+        /// the edited one current.
+        /// </summary>
+        private IDAMImageModel NewImage(string fileName)
+        {
+            _folder.Add(fileName, DateTime.Now);
+            var db = _container.Resolve<IDBManager>();
+            var path = db is DBManagerFake fake ? fake.AddPath(new OSPath(_folder.Folder), null)
+                : _container.Resolve<DBContext>().AddPath(new OSPath(_folder.Folder), _container.Resolve<DBContext>().GetVolumesFromDB()[0]);
+            var steps = new List<HistoryStepInfo>
+            {
+                new HistoryStepInfo { Guid = Guid.NewGuid().ToString(), StepName = "Original", IsOriginal = true },
+                new HistoryStepInfo { Guid = Guid.NewGuid().ToString(), StepName = "Exposure" }
+            };
+            return _container.Resolve<IImagesManager>().CreateNewImage(Path.Combine(_folder.Folder, fileName), null,
+                new FolderPathModel(db, null, path, null), steps, 1, null);
+        }
+
+        /// <summary>
+        /// The catalog database opened the way DBContext opens it, less its message boxes (WPF),
+        /// and the library's DBManager over it in place of the fake.
+        /// </summary>
+        private DBReactorWrapper OpenCatalog()
+        {
+            var catalog = new DBReactorWrapper(1);
+            catalog.Open(Path.Combine(_folder.Folder, "catalog.db"), Path.Combine(_folder.Folder, "previews.db"));
+            catalog.InitializeOpenedCatalog();
+            var context = _container.Resolve<DBContext>();
+            typeof(DBContext).GetField("_dbReactorWrapper", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(context, catalog);
+            _container.RegisterSingleton<IDBManager, DBManager>();
+            IOContainer.Instance.RegisterInstance(_container.Resolve<IDBManager>());
+            return catalog;
         }
     }
 }
