@@ -88,6 +88,8 @@ namespace Sydalin.DAM.Tests.Adjustments
             var manager = _container.Resolve<AdjustmentManager>();
             var before = images.Select(x => x.CurrentState.Guid).ToList();
 
+            // The rotation gives each image a new current state, in memory and in the catalog;
+            // one undo takes all three back to the state they had, in both.
             await manager.ChangeStateRotationAsync(images, RotateDirection.Right);
             Assert.Equal(images.Select(x => x.CurrentState.Guid), images.Select(x => catalog.GetImageCurrentState(x.DBImage)?.Guid));
             Assert.Empty(before.Intersect(images.Select(x => x.CurrentState.Guid)));
@@ -105,13 +107,16 @@ namespace Sydalin.DAM.Tests.Adjustments
             var plain = _folder.Add("b.jpg", DateTime.Now);
             var manager = _container.Resolve<AdjustmentManager>();
             await manager.ChangeStateRotationAsync(new List<IDAMImageModel> { rotated }, RotateDirection.Right);
+            var rotation = rotated.CurrentState;
 
             _container.Resolve<DAMStorage>().SelectedModel = plain;
             manager.CopyAdjustmentFromSelectedImage();
             await manager.PasteAdjustmentAsync(new List<IDAMImageModel> { rotated }, CancellationToken.None);
 
+            // The paste makes a new state that keeps the target's orientation (6: turned right), so
+            // it is an edit.
             Assert.Equal((6L, false), (rotated.CurrentState.ImageOrientation, rotated.CurrentState.IsOriginal));
-            Assert.NotEqual("Change orientation", rotated.CurrentState.Name);
+            Assert.NotEqual(rotation.Guid, rotated.CurrentState.Guid);
         }
 
         [Fact]
@@ -121,6 +126,8 @@ namespace Sydalin.DAM.Tests.Adjustments
             var states = await image.GetImageStatesAsync();
             var operations = _container.Resolve<IOperationManager>();
 
+            // Undo goes back to the edited state and redo forward again: neither adds an undo step
+            // of its own, which would clear the redo.
             await image.SetCurrentStateAsync(new ImageStateArgs(states[0], true));
             operations.Undo();
             Assert.True(SpinWait.SpinUntil(() => image.CurrentState == states[1], 30000));
@@ -129,15 +136,14 @@ namespace Sydalin.DAM.Tests.Adjustments
         }
 
         /// <summary>
-        /// An image the ImagesManager adds to the catalog, with an original and an edited state,
-        /// the edited one current.
+        /// An image the ImagesManager adds to the catalog (in the default volume), with an original
+        /// and an edited state, the edited one current.
         /// </summary>
         private IDAMImageModel NewImage(string fileName)
         {
             _folder.Add(fileName, DateTime.Now);
             var db = _container.Resolve<IDBManager>();
-            var path = db is DBManagerFake fake ? fake.AddPath(new OSPath(_folder.Folder), null)
-                : _container.Resolve<DBContext>().AddPath(new OSPath(_folder.Folder), _container.Resolve<DBContext>().GetVolumesFromDB()[0]);
+            var path = db.AddPath(new OSPath(_folder.Folder), new VolumeModel(new DBVolumeWrapper { Id = 1 }, true));
             var steps = new List<HistoryStepInfo>
             {
                 new HistoryStepInfo { Guid = Guid.NewGuid().ToString(), StepName = "Original", IsOriginal = true },
