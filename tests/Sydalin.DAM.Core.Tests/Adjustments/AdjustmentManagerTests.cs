@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -10,12 +11,15 @@ using Common.Core.Interfaces;
 using Common.Core.Interfaces.Filters;
 using Common.Core.Interfaces.History;
 using Common.Core.Managers;
+using Common.Core.Models.History;
 using Common.Core.Utils;
 using Common.Infrastructure.ApplicationEnvironment;
 using Common.Infrastructure.Enums.FlipRotate;
 using Common.Infrastructure.Interfaces.Image;
 using DBCoreWinWrapper;
 using Prism.Events;
+using Sydalin.Core.Documents;
+using Sydalin.Core.Storages;
 using Sydalin.DAM.Core;
 using Sydalin.DAM.Core.EventArgs;
 using Sydalin.DAM.Core.Interfaces;
@@ -87,9 +91,12 @@ namespace Sydalin.DAM.Tests.Adjustments
             var images = new[] { "a.jpg", "b.jpg", "c.jpg" }.Select(NewImage).ToList();
             var manager = _container.Resolve<AdjustmentManager>();
             var before = images.Select(x => x.CurrentState.Guid).ToList();
+            var history = new StepsHistory();
+            _container.Resolve<SydalinStorage>().CurrentImageDocument = new SydalinImageDocument(images[1].Guid, null, null) { HistoryService = history };
 
             // The rotation gives each image a new current state, in memory and in the catalog;
-            // one undo takes all three back to the state they had, in both.
+            // one undo takes all three back to the state they had, in both, and the document open
+            // in the editor to that step.
             await manager.ChangeStateRotationAsync(images, RotateDirection.Right);
             Assert.Equal(images.Select(x => x.CurrentState.Guid), images.Select(x => catalog.GetImageCurrentState(x.DBImage)?.Guid));
             Assert.Empty(before.Intersect(images.Select(x => x.CurrentState.Guid)));
@@ -97,7 +104,8 @@ namespace Sydalin.DAM.Tests.Adjustments
             _container.Resolve<IOperationManager>().Undo();
 
             Assert.True(SpinWait.SpinUntil(() => images.Select(x => x.CurrentState.Guid).SequenceEqual(before)
-                && images.Select(x => catalog.GetImageCurrentState(x.DBImage)?.Guid).SequenceEqual(before), 30000));
+                && images.Select(x => catalog.GetImageCurrentState(x.DBImage)?.Guid).SequenceEqual(before) && !history.Steps.IsEmpty, 30000));
+            Assert.Equal(new[] { before[1] }, history.Steps);
         }
 
         [Fact]
@@ -151,6 +159,25 @@ namespace Sydalin.DAM.Tests.Adjustments
             };
             return _container.Resolve<IImagesManager>().CreateNewImage(Path.Combine(_folder.Folder, fileName), null,
                 new FolderPathModel(db, null, path, null), steps, 1, null);
+        }
+
+        /// <summary>
+        /// The history of an editor document, keeping the steps the document is moved to.
+        /// </summary>
+        private sealed class StepsHistory : HistoryService
+        {
+            public StepsHistory() : base(null)
+            {
+            }
+
+            public ConcurrentQueue<string> Steps { get; } = new ConcurrentQueue<string>();
+
+            public override Task ToStepAsync(ISydalinImageDocument document, IDeserializeSpecific<ISydalinImageDocument> deserializeSpecific,
+                string stepId, CancellationToken cancellationToken)
+            {
+                Steps.Enqueue(stepId);
+                return Task.CompletedTask;
+            }
         }
 
         /// <summary>
