@@ -109,6 +109,22 @@ namespace Sydalin.DAM.Tests.Adjustments
         }
 
         [Fact]
+        public async Task ARotateOfTheImageOpenInTheEditorIsStoredInTheCatalog()
+        {
+            var catalog = OpenCatalog();
+            var image = NewImage("a.jpg");
+            var history = new StepsHistory();
+            _container.Resolve<DAMStorage>().SelectedModel = image;
+            _container.Resolve<SydalinStorage>().CurrentImageDocument = new SydalinImageDocument(image.Guid, null, null) { HistoryService = history };
+
+            // The open document goes to the new step, and the catalog keeps it as the current state.
+            await _container.Resolve<AdjustmentManager>().ChangeStateRotationAsync(new List<IDAMImageModel> { image }, RotateDirection.Right);
+
+            Assert.Equal(new[] { image.CurrentState.Guid }, history.Steps);
+            Assert.True(SpinWait.SpinUntil(() => catalog.GetImageCurrentState(image.DBImage)?.Guid == image.CurrentState.Guid, 30000));
+        }
+
+        [Fact]
         public async Task APasteOntoARotatedImageKeepsItsRotationAndIsNotOriginal()
         {
             var rotated = _folder.Add("a.jpg", DateTime.Now);
