@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
 using Common.Core.DataModels.History;
@@ -202,11 +201,7 @@ namespace Sydalin.DAM.Tests.Adjustments
         /// </summary>
         private DBReactorWrapper OpenCatalog()
         {
-            var catalog = new DBReactorWrapper(1);
-            catalog.Open(Path.Combine(_folder.Folder, "catalog.db"), Path.Combine(_folder.Folder, "previews.db"));
-            catalog.InitializeOpenedCatalog();
-            var context = _container.Resolve<DBContext>();
-            typeof(DBContext).GetField("_dbReactorWrapper", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(context, catalog);
+            var catalog = OpenedCatalog.Open(_container, _folder.Folder);
             _container.RegisterSingleton<IDBManager, DBManager>();
             IOContainer.Instance.RegisterInstance(_container.Resolve<IDBManager>());
             return catalog;

@@ -39,11 +39,8 @@ namespace Sydalin.DAM.Tests.Catalog
             var events = new EventMediatorContainer();
             IOContainer.Instance.RegisterInstance<IEventMediatorContainer>(events);
             Container.RegisterInstance<IEventMediatorContainer>(events);
-            _reactor = NewReactor();
-            _reactor.InitializeOpenedCatalog();
-            var context = Container.Resolve<DBContext>();
-            typeof(DBContext).GetField("_dbReactorWrapper", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(context, _reactor);
-            Context = context;
+            _reactor = Open(Container, Folder);
+            Context = Container.Resolve<DBContext>();
             Container.Resolve<IPathManager>().Init();
         }
 
@@ -98,10 +95,27 @@ namespace Sydalin.DAM.Tests.Catalog
             Directory.Delete(Folder, true);
         }
 
+        /// <summary>
+        /// Opens the catalog database in the folder as DBContext opens it, less its message boxes,
+        /// and hands it to the container's DBContext.
+        /// </summary>
+        public static DBReactorWrapper Open(IUnityContainer container, string folder)
+        {
+            var reactor = NewReactor(container, folder);
+            reactor.InitializeOpenedCatalog();
+            typeof(DBContext).GetField("_dbReactorWrapper", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(container.Resolve<DBContext>(), reactor);
+            return reactor;
+        }
+
         private DBReactorWrapper NewReactor()
         {
-            var reactor = new DBReactorWrapper(Container.Resolve<IRuntimeInfoProvider>().GetCurrentVersion().Major);
-            reactor.Open(Path.Combine(Folder, "catalog.db"), Path.Combine(Folder, "preview.db"));
+            return NewReactor(Container, Folder);
+        }
+
+        private static DBReactorWrapper NewReactor(IUnityContainer container, string folder)
+        {
+            var reactor = new DBReactorWrapper(container.Resolve<IRuntimeInfoProvider>().GetCurrentVersion().Major);
+            reactor.Open(Path.Combine(folder, "catalog.db"), Path.Combine(folder, "preview.db"));
             return reactor;
         }
     }
