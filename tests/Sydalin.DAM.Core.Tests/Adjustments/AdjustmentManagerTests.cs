@@ -45,21 +45,12 @@ namespace Sydalin.DAM.Tests.Adjustments
     public sealed class AdjustmentManagerTests : System.IDisposable
     {
         private readonly GalleryFolder _folder = new GalleryFolder();
-        private readonly IUnityContainer _container = new UnityContainer();
-        private readonly DBManagerFake _db;
+        private readonly IUnityContainer _container;
+        private readonly DBManagerFake _db = new DBManagerFake(new DAMController(new TaskManager()));
 
         public AdjustmentManagerTests()
         {
-            SharedDamState.Settings();
-            Program.Register(_container, _folder.Folder);
-            _db = new DBManagerFake(new DAMController(new TaskManager()));
-            _container.RegisterInstance<IDBManager>(_db);
-            // Unity reads every property of PreviewGetter, and one of them is of a WPF type that
-            // Mono can't load, so the getter is made here from the same registrations.
-            _container.RegisterFactory<IPreviewGetter>(c => new PreviewGetter(c.Resolve<ICacheManager>(), c.Resolve<IDAMCatalogPathsProvider>(),
-                c.Resolve<IPreviewLoader>(), c.Resolve<IFiltersInfo>(), c.Resolve<IWorkspacesList>(), c.Resolve<IPreviewMemoryCache>(),
-                c.Resolve<IPreviewDiskCacheManager>(), c.Resolve<IResultFactory>(), c.Resolve<IFiltersGroupFactory>(),
-                c.Resolve<IHistoryStateLoader>(), c.Resolve<IImageSizeCalculator>(), c.Resolve<IEventAggregator>()));
+            _container = SharedDamState.Registered(_folder.Folder, _db);
             // Undo and redo steps take the catalog and the preview manager from the program's
             // container, as the example registers them there.
             IOContainer.Instance.RegisterInstance<IDBManager>(_db);

@@ -29,21 +29,13 @@ namespace Sydalin.DAM.Tests.Albums
     public sealed class AlbumTests : IDisposable
     {
         private readonly GalleryFolder _folder = new GalleryFolder();
-        private readonly IUnityContainer _container = new UnityContainer();
+        private readonly IUnityContainer _container;
         private readonly DAMStorage _storage;
         private readonly INodeManager _nodeManager;
 
         public AlbumTests()
         {
-            SharedDamState.Settings();
-            SharedDamState.Commands();
-            if (!IOContainer.Instance.IsRegistered<IEventMediatorContainer>())
-            {
-                IOContainer.Instance.RegisterInstance<IEventMediatorContainer>(new EventMediatorContainer());
-            }
-
-            Program.Register(_container, _folder.Folder);
-            _container.RegisterInstance<IDBManager>(new DBManagerFake(new DAMController(new TaskManager())));
+            _container = SharedDamState.Registered(_folder.Folder);
             _storage = _container.Resolve<DAMStorage>();
             _nodeManager = _container.Resolve<INodeManager>();
         }

@@ -37,28 +37,13 @@ namespace Sydalin.DAM.Tests.Gallery
     {
         private static readonly DateTime Noon = new DateTime(2024, 5, 1, 12, 0, 0);
         private readonly GalleryFolder _folder = new GalleryFolder();
-        private readonly IUnityContainer _container = new UnityContainer();
+        private readonly IUnityContainer _container;
         private readonly INodeManager _nodes;
         private readonly CollectionNodeModel _album;
 
         public GalleryViewHandOffTests()
         {
-            SharedDamState.Settings();
-            SharedDamState.Commands();
-            // Collection nodes take the image events from the process-wide container.
-            if (!IOContainer.Instance.IsRegistered<IEventMediatorContainer>())
-            {
-                IOContainer.Instance.RegisterInstance<IEventMediatorContainer>(new EventMediatorContainer());
-            }
-
-            Program.Register(_container, _folder.Folder);
-            _container.RegisterInstance<IDBManager>(new DBManagerFake(new DAMController(new TaskManager())));
-            // Unity reads every property of PreviewGetter, and one of them is of a WPF type that
-            // Mono can't load, so the getter is made here from the same registrations.
-            _container.RegisterFactory<IPreviewGetter>(c => new PreviewGetter(c.Resolve<ICacheManager>(), c.Resolve<IDAMCatalogPathsProvider>(),
-                c.Resolve<IPreviewLoader>(), c.Resolve<IFiltersInfo>(), c.Resolve<IWorkspacesList>(), c.Resolve<IPreviewMemoryCache>(),
-                c.Resolve<IPreviewDiskCacheManager>(), c.Resolve<IResultFactory>(), c.Resolve<IFiltersGroupFactory>(),
-                c.Resolve<IHistoryStateLoader>(), c.Resolve<IImageSizeCalculator>(), c.Resolve<IEventAggregator>()));
+            _container = SharedDamState.Registered(_folder.Folder);
             Program.HandOnViewEvents(_container);
             _nodes = _container.Resolve<INodeManager>();
             _album = new CollectionNodeModel(new DBFilterWrapper { Id = 1, Name = "Album" }, null, _nodes);

@@ -51,15 +51,7 @@ namespace Sydalin.DAM.Tests.Import
         [Fact]
         public async Task AnUnknownLayoutIsRefusedBeforeAnyFileMoves()
         {
-            SharedDamState.Settings();
-            if (!IOContainer.Instance.IsRegistered<IEventMediatorContainer>())
-            {
-                IOContainer.Instance.RegisterInstance<IEventMediatorContainer>(new EventMediatorContainer());
-            }
-
-            var container = new UnityContainer();
-            Program.Register(container, _folder);
-            container.RegisterInstance<IDBManager>(new DBManagerFake(new DAMController(new TaskManager())));
+            var container = SharedDamState.Registered(_folder);
             var source = Image("src/a.jpg");
 
             await Assert.ThrowsAsync<ArgumentOutOfRangeException>(() =>

@@ -52,11 +52,8 @@ namespace Sydalin.DAM.Tests.Import
             Assert.Equal(DateTimeHelper.GetUnixTimeSeconds(new DateTime(2024, 5, 1, 12, 0, 0)), metadata.Attributes.DateTime);
             Assert.True(ImportHelper.IsFileSupported(metadata));
 
-            var container = new UnityContainer();
-            SharedDamState.Settings();
-            Program.Register(container, Path.Combine(_folder, "data"));
             var db = new DBManagerFake(new DAMController(new TaskManager()));
-            container.RegisterInstance<IDBManager>(db);
+            var container = SharedDamState.Registered(Path.Combine(_folder, "data"), db);
             var images = container.Resolve<IImagesManager>();
             var path = new FolderPathModel(db, null, db.AddPath(new OSPath(_folder), null), null);
             var rawImage = images.CreateNewImage(raw, null, path, null, 0, null);

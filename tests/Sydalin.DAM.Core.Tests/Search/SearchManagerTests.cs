@@ -30,21 +30,13 @@ namespace Sydalin.DAM.Tests.Search
     public sealed class SearchManagerTests : IDisposable
     {
         private readonly GalleryFolder _folder = new GalleryFolder();
-        private readonly IUnityContainer _container = new UnityContainer();
+        private readonly IUnityContainer _container;
         private readonly DBManagerFake _db = new DBManagerFake(new DAMController(new TaskManager()));
         private readonly ISearchManager _search;
 
         public SearchManagerTests()
         {
-            SharedDamState.Settings();
-            SharedDamState.Commands();
-            if (!IOContainer.Instance.IsRegistered<IEventMediatorContainer>())
-            {
-                IOContainer.Instance.RegisterInstance<IEventMediatorContainer>(new EventMediatorContainer());
-            }
-
-            Program.Register(_container, _folder.Folder);
-            _container.RegisterInstance<IDBManager>(_db);
+            _container = SharedDamState.Registered(_folder.Folder, _db);
             _search = _container.Resolve<ISearchManager>();
         }
 
