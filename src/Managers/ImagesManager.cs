@@ -27,7 +27,6 @@ using Sydalin.DAM.Core.Models.Nodes;
 using Sydalin.DAM.Core.Storages;
 using Sydalin.DAM.Infrastructure.Enums;
 using Sydalin.DAM.Infrastructure.Interfaces;
-using Unity;
 
 namespace Sydalin.DAM.Core.Managers
 {
