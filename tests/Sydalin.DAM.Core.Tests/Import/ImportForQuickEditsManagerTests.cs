@@ -6,8 +6,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
-using Sydalin.DAM.Core;
-using Sydalin.DAM.Core.Interfaces;
 using Sydalin.DAM.Core.Managers;
 using Sydalin.DAM.Core.Models;
 using Sydalin.DAM.Core.Storages;

@@ -1,15 +1,8 @@
 using System;
 using System.IO;
 using System.Threading.Tasks;
-using Common.Core.Managers;
-using Common.Infrastructure.ApplicationEnvironment;
-using Common.Infrastructure.Interfaces;
-using Sydalin.DAM.Core;
-using Sydalin.DAM.Core.Interfaces;
-using Sydalin.DAM.Core.Managers;
 using Sydalin.DAM.Core.Models.Import;
 using Sydalin.DAM.Core.Models.Import.ImportActions;
-using Sydalin.DAM.Example;
 using Sydalin.DAM.Infrastructure.Enums.Import;
 using Sydalin.DAM.Tests.Catalog;
 using Unity;
