@@ -202,27 +202,12 @@ namespace ExifReaderWrapper
         }
 
         /// <summary>
-        /// The value at index of a SHORT, LONG, RATIONAL or SRATIONAL tag; 0 when absent.
+        /// The value of a SHORT tag (the orientation of decoded pixels); 0 when absent.
         /// </summary>
-        internal static float GetNumber(Image image, int id, int index = 0)
+        internal static int GetShort(Image image, int id)
         {
-            var item = Find(image, id);
-            var value = item?.Value;
-            switch (item?.Type)
-            {
-                case 3 when value.Length >= (index + 1) * 2:
-                    return BitConverter.ToUInt16(value, index * 2);
-                case 4 when value.Length >= (index + 1) * 4:
-                    return BitConverter.ToUInt32(value, index * 4);
-                case 5 when value.Length >= (index + 1) * 8:
-                    uint denominator = BitConverter.ToUInt32(value, index * 8 + 4);
-                    return denominator == 0 ? 0 : (float)BitConverter.ToUInt32(value, index * 8) / denominator;
-                case 10 when value.Length >= (index + 1) * 8:
-                    int signedDenominator = BitConverter.ToInt32(value, index * 8 + 4);
-                    return signedDenominator == 0 ? 0 : (float)BitConverter.ToInt32(value, index * 8) / signedDenominator;
-                default:
-                    return 0;
-            }
+            var value = Find(image, id)?.Value;
+            return value?.Length >= 2 ? BitConverter.ToUInt16(value, 0) : 0;
         }
 
         private static PropertyItem Find(Image image, int id)

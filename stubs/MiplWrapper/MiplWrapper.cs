@@ -97,7 +97,7 @@ namespace MiplWrapper
             {
                 using (var image = ExifTags.OpenImage(path))
                 {
-                    var orientation = (ImageOrientationEnum)ExifTags.GetNumber(image, ExifTags.Orientation);
+                    var orientation = (ImageOrientationEnum)ExifTags.GetShort(image, ExifTags.Orientation);
                     var uprightSize = MiplFlipRotateHelper.GetFlipRotateSize(image.Size, orientation);
                     double scale = maxSize.IsEmpty
                         ? 1
