@@ -110,7 +110,7 @@ namespace Sydalin.DAM.Core.Logics
             this._panelsVisibilityCommands.EditPanelVisibilityChange.FunctionCanExecute = this.GetEditPanelVisibilityChangeCanExecute;
             this._panelsVisibilityCommands.LibraryPanelVisibilityChange.FunctionCanExecute = this.GetPanelVisibilityChangeCanExecute;
             this._panelsVisibilityCommands.FiltersPanelVisibilityChange.FunctionCanExecute = this.GetFiltersPanelVisibilityChangeCanExecute;
-            this._panelsVisibilityCommands.PanelsVisibilityChange.FunctionCanExecute = this.GetPanelVisibilityChangeCanExecute;
+            this._panelsVisibilityCommands.PanelsVisibilityChange.FunctionCanExecute = () => this._isTabKeyEnable && this.GetPanelVisibilityChangeCanExecute();
             this._panelsVisibilityCommands.RightPanelVisibilityChange.FunctionCanExecute = this.GetPanelVisibilityChangeCanExecute;
             this._panelsVisibilityCommands.LeftPanelVisibilityChange.FunctionCanExecute = this.GetPanelVisibilityChangeCanExecute;
             this._panelsVisibilityCommands.ImageAttributesPanelVisibilityChange.FunctionCanExecute = this.GetPanelVisibilityChangeCanExecute;
