@@ -130,19 +130,19 @@ namespace Sydalin.DAM.Core.Converters
 
 	    /// <summary>
 	    /// Uses the EXIF creation time when it parses, otherwise the file creation time, as Unix
-	    /// seconds.
+	    /// seconds; both are stored as written, with no time zone.
 	    /// </summary>
 	    private static long GetImageCaptureTime(ExifDataWrapper metadata, FileInfo fileInfo)
 	    {
 		    DateTime? captureTime = DateTimeHelper.ParseDateTimeString(metadata.CreationTime);
-		    return DateTimeHelper.GetUnixTimeSeconds(captureTime ?? fileInfo.CreationTime);
+		    return DateTimeHelper.GetUnixTimeSeconds(captureTime ?? DateTime.SpecifyKind(fileInfo.CreationTime, DateTimeKind.Unspecified));
 	    }
 
 	    public static long GetImageCaptureTime(ERMetadataWrapper metadata, FileInfo fileInfo)
 	    {
 		    // A null metadata object falls back to the file creation time.
 		    DateTime? captureTime = DateTimeHelper.ParseDateTimeString(metadata?.GetCaptureDateString());
-		    return DateTimeHelper.GetUnixTimeSeconds(captureTime ?? fileInfo.CreationTime);
+		    return DateTimeHelper.GetUnixTimeSeconds(captureTime ?? DateTime.SpecifyKind(fileInfo.CreationTime, DateTimeKind.Unspecified));
 	    }
 
 	    /// <summary>

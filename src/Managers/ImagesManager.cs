@@ -19,6 +19,7 @@ using Sydalin.DAM.Core.Converters;
 using Sydalin.DAM.Core.DataModels;
 using Sydalin.DAM.Core.Enums;
 using Sydalin.DAM.Core.EventArgs;
+using Sydalin.DAM.Core.Helpers;
 using Sydalin.DAM.Core.Interfaces;
 using Sydalin.DAM.Core.Interfaces.Managers;
 using Sydalin.DAM.Core.Mediators;
@@ -429,7 +430,8 @@ namespace Sydalin.DAM.Core.Managers
 
         /// <summary>
         /// Points the lost images at the folder's path (their files were renamed by the caller if
-        /// needed) and clears the lost flag; the folder takes them on LostUpdated.
+        /// needed) and clears the lost flag; their old folders let them go, and the folder takes
+        /// them on LostUpdated.
         /// </summary>
         public void LocateImages(List<IDAMImageModel> lostImages, FolderNodeModel folderNodeModel)
         {
@@ -437,6 +439,14 @@ namespace Sydalin.DAM.Core.Managers
             if (!lostImages.HasItems() || pathModel == null)
             {
                 return;
+            }
+
+            foreach (var oldFolderImages in lostImages.GroupBy(x => x.PathId).Where(x => x.Key != pathModel.Id))
+            {
+                if (NodeManagerHelper.TryGetDirectory(oldFolderImages.Key, _storage, out var oldFolder))
+                {
+                    oldFolder.RemoveImagesFromNode(oldFolderImages.ToList());
+                }
             }
 
             ChangeImagesFolder(lostImages, pathModel);

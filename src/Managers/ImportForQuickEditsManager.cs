@@ -3,9 +3,11 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using Common.Core.DataModels.History;
+using Common.Core.Interfaces;
 using Common.Files.Helpers;
 using Common.Infrastructure.Extensions;
 using Common.Infrastructure.Logics.Loggers;
+using Sydalin.DAM.Core.Converters;
 using Sydalin.DAM.Core.Helpers;
 using Sydalin.DAM.Core.Interfaces.Managers;
 using Sydalin.DAM.Core.Models;
@@ -21,36 +23,47 @@ namespace Sydalin.DAM.Core.Managers
     {
         private readonly IImagesManager _imagesManager;
         private readonly DAMStorage _storage;
+        private readonly IExifLoader _exifLoader;
 
         /// <summary>
         /// Raised for opened images, so their files are watched even outside catalog folders.
         /// </summary>
         public event Action<IReadOnlyCollection<IDAMImageModel>> ImagesWithoutFolderAdded;
 
-        public ImportForQuickEditsManager(IImagesManager imagesManager, DAMStorage storage)
+        public ImportForQuickEditsManager(IImagesManager imagesManager, DAMStorage storage, IExifLoader exifLoader)
         {
             _imagesManager = imagesManager.OrThrowIfNull(nameof(imagesManager));
             _storage = storage.OrThrowIfNull(nameof(storage));
+            _exifLoader = exifLoader.OrThrowIfNull(nameof(exifLoader));
         }
 
         /// <summary>
-        /// Missing files, files that are not supported images (a document that failed to unpack)
-        /// and files that cannot be added are skipped, so only images actually opened are returned;
-        /// they are announced so their files are watched.
+        /// Missing files, files that are not supported images (a document that failed to unpack,
+        /// an image too small to import) and files that cannot be added are skipped, so only
+        /// images actually opened are returned; those newly opened outside catalog folders are
+        /// announced so their files are watched.
         /// </summary>
         public async Task<List<IDAMImageModel>> AddImagesWithoutFolderAsync(List<string> imagePaths)
         {
             var result = new List<IDAMImageModel>();
+            var newlyOpened = new List<IDAMImageModel>();
             foreach (var imagePath in imagePaths ?? new List<string>())
             {
-                if (!File.Exists(imagePath) || !ImageFileTypes.IsFileSupported(imagePath))
+                if (!File.Exists(imagePath) || !ImageFileTypes.IsFileSupported(imagePath)
+                    || !ImportHelper.IsFileSupported(ExivAttributesHelper.GetImageMetadataDTO(_exifLoader, new FileInfo(imagePath))))
                 {
                     continue;
                 }
 
                 try
                 {
-                    result.Add(await AddImageAsync(imagePath, null, 0, null).ConfigureAwait(false));
+                    var wasOpened = _storage.ImageCache.TryGetImageByFileInfo(new FileInfo(imagePath), out var cached) && cached.IsOpened;
+                    var imageModel = await AddImageAsync(imagePath, null, 0, null).ConfigureAwait(false);
+                    result.Add(imageModel);
+                    if (!wasOpened && !NodeManagerHelper.TryGetDirectory(imageModel.PathId, _storage, out _))
+                    {
+                        newlyOpened.Add(imageModel);
+                    }
                 }
                 catch (Exception ex)
                 {
@@ -58,7 +71,7 @@ namespace Sydalin.DAM.Core.Managers
                 }
             }
 
-            RaiseImagesWithoutFolderAdded(result);
+            RaiseImagesWithoutFolderAdded(newlyOpened);
             return result;
         }
 

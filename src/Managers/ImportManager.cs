@@ -53,13 +53,13 @@ namespace Sydalin.DAM.Core.Managers
         /// <summary>
         /// Imports files already filtered for the folder. A file that belongs to a lost image is
         /// linked back to that image instead of being added twice. Cancellation ends the import
-        /// quietly.
+        /// quietly. True when new images were added.
         /// </summary>
-        public void AddValidatedDataToFolder(FolderNodeModel folderModel, List<FileInfo> files, CancellationToken token, bool startImport = true)
+        public bool AddValidatedDataToFolder(FolderNodeModel folderModel, List<FileInfo> files, CancellationToken token, bool startImport = true)
         {
             if (folderModel == null || !files.HasItems())
             {
-                return;
+                return false;
             }
 
             try
@@ -80,10 +80,11 @@ namespace Sydalin.DAM.Core.Managers
 
                 _imagesManager.LocateImages(lostImages, folderModel);
                 var imagesMetadata = newFiles.Select(ReadMetadata).Where(ImportHelper.IsFileSupported);
-                AddImages(folderModel, imagesMetadata, null, token, true, startImport);
+                return AddImages(folderModel, imagesMetadata, null, token, true, startImport).Count > 0;
             }
             catch (OperationCanceledException)
             {
+                return false;
             }
         }
 
@@ -121,16 +122,12 @@ namespace Sydalin.DAM.Core.Managers
         /// <summary>
         /// Adds one file (an exported or received image) unless it is not a supported image or
         /// the folder already holds it; without startImport it joins the import already started.
+        /// True when it was added.
         /// </summary>
-        public Task AddImagesToFolderAsync(FolderNodeModel folderModel, FileInfo file, bool startImport = true)
+        public Task<bool> AddImagesToFolderAsync(FolderNodeModel folderModel, FileInfo file, bool startImport = true)
         {
-            return Task.Run(() =>
-            {
-                if (ImageFileTypes.IsFileSupported(file) && SearchModelHelper.FindImageModel(folderModel, file.FullName) == null)
-                {
-                    AddValidatedDataToFolder(folderModel, file.ToSingleItemList(), CancellationToken.None, startImport);
-                }
-            });
+            return Task.Run(() => ImageFileTypes.IsFileSupported(file) && SearchModelHelper.FindImageModel(folderModel, file.FullName) == null
+                && AddValidatedDataToFolder(folderModel, file.ToSingleItemList(), CancellationToken.None, startImport));
         }
 
         private List<IDAMImageModel> AddImages(FolderNodeModel folderModel, IEnumerable<ImageMetadata> imagesMetadata, ProgressReporter progressReporter, CancellationToken token, bool updateGallery, bool startImport = true)

@@ -1131,7 +1131,7 @@ namespace Sydalin.DAM.Core.Managers
                 {
                     // Ancestors are built from the top down, so every folder joins the tree under
                     // an already-created parent whatever order the database returns them in.
-                    parentFolder = CreateNewFolderModel(parentDbFolder, GetParentRefFolder(parentDbFolder, dbRefFolders));
+                    parentFolder = GetOrCreateRefFolderModel(parentDbFolder, dbRefFolders);
                 }
             }
 

@@ -65,13 +65,11 @@ namespace Sydalin.DAM.Core.Models.Export
 				FolderNodeModel folderModel = SearchModelHelper.GetExistingRefFolder((FolderNodeModel)_storage.RootFolder, directoryPath);
 				if (folderModel != null)
 				{
-					// The files of one export are one import: the first file starts it, the others join it.
-					if (!_isImportStarted)
+					// The files of one export are one import: the first file added starts it, the others join it.
+					if (await _importManager.AddImagesToFolderAsync(folderModel, new FileInfo(exportedFilePath), !_isImportStarted).ConfigureAwait(false))
 					{
-						_importManager.StartImport();
 						_isImportStarted = true;
 					}
-					await _importManager.AddImagesToFolderAsync(folderModel, new FileInfo(exportedFilePath), false).ConfigureAwait(false);
 				}
 			}
 		}

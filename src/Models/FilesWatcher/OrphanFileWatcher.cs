@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Common.Core.Interfaces;
 using Common.Infrastructure.Extensions;
 using Sydalin.DAM.Core.Interfaces;
@@ -45,6 +46,8 @@ namespace Sydalin.DAM.Core.Models.FilesWatcher
 
         private void OnFileRenamed(string oldName, string newName)
         {
+            // The watcher follows the file to its new name, as the root folder watcher follows its folder.
+            _watcher.SetFilter(Path.GetFileName(newName));
             var args = new OrphanFileRenamedArgs(OrphanImage, oldName, newName);
             Renamed?.Invoke(args);
         }

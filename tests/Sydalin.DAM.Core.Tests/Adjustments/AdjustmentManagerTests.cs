@@ -30,8 +30,8 @@ namespace Sydalin.DAM.Tests.Adjustments
 {
     /// <summary>
     /// Rotating, pasting and undoing edits of gallery images through the AdjustmentManager, image
-    /// models and operation manager that the example's registrations build, over the first
-    /// commit's DBManagerFake or over the catalog database opened directly.
+    /// models and operation manager that the example's registrations build, over DBManagerFake
+    /// or over the catalog database opened directly.
     /// </summary>
     [Collection(SharedDamState.Name)]
     public sealed class AdjustmentManagerTests : System.IDisposable

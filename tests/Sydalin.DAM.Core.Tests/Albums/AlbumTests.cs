@@ -15,8 +15,8 @@ using Xunit;
 namespace Sydalin.DAM.Tests.Albums
 {
     /// <summary>
-    /// Albums through the NodeManager that the example's registrations build, over the first
-    /// commit's DBManagerFake. The fake stores no albums (it makes no row for a new one), so each
+    /// Albums through the NodeManager that the example's registrations build, over DBManagerFake.
+    /// The fake stores no albums (it makes no row for a new one), so each
     /// album node is built over its row as the tree load builds it.
     /// </summary>
     [Collection(SharedDamState.Name)]

@@ -52,8 +52,8 @@ namespace Sydalin.DAM.Tests.Catalog
         }
 
         /// <summary>
-        /// A new container with the example's registrations over the data folder and the first
-        /// commit's DBManagerFake as the catalog, with the process-wide state the library reads.
+        /// A new container with the example's registrations over the data folder and DBManagerFake
+        /// as the catalog, with the process-wide state the library reads.
         /// </summary>
         public static IUnityContainer Registered(string dataFolder, IDBManager dbManager = null)
         {

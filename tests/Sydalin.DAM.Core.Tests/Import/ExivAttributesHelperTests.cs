@@ -31,17 +31,22 @@ namespace Sydalin.DAM.Tests.Import
         }
 
         [Fact]
-        public void WithoutExifTheFileDateAndStoredSizeAreUsedAndUnreadableFilesGiveNoMetadata()
+        public void WithoutExifTheFileDateIsStoredAsWrittenWithTheStoredSizeAndUnreadableFilesGiveNoMetadata()
         {
             var path = Path.Combine(_folder, "plain.jpg");
             TestJpeg.Write(path, 8, 6);
+            // Mono reads a file's creation time from its last write time.
+            var taken = new DateTime(2020, 6, 1, 5, 0, 0);
+            File.SetCreationTime(path, taken);
+            File.SetLastWriteTime(path, taken);
             var broken = Path.Combine(_folder, "broken.jpg");
             File.WriteAllText(broken, "not an image");
             var fileInfo = new FileInfo(path);
 
             var metadata = ExivAttributesHelper.GetImageMetadataDTO(new ExifLoader(), fileInfo);
 
-            Assert.Equal(DateTimeHelper.GetUnixTimeSeconds(fileInfo.CreationTime), metadata.Attributes.DateTime);
+            // Read back as written, as an EXIF time is, whatever the machine's time zone.
+            Assert.Equal(taken, DateTimeOffset.FromUnixTimeSeconds(metadata.Attributes.DateTime).DateTime);
             Assert.Equal((8, 6), (metadata.Width, metadata.Height));
             Assert.Null(ExivAttributesHelper.GetImageMetadataDTO(new ExifLoader(), new FileInfo(broken)));
         }

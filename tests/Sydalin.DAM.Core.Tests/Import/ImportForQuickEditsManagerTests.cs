@@ -42,20 +42,25 @@ namespace Sydalin.DAM.Tests.Import
         }
 
         [Fact]
-        public async Task OpenedImagesAreAddedAndAnnouncedForWatchingAndAFailedDocumentIsNotOpenedAsAnImage()
+        public async Task OpenedImagesAreAnnouncedForWatchingOnceAndAFailedDocumentOrASmallImageIsNotOpened()
         {
             var image = Write("a.jpg");
+            var small = Path.Combine(_catalog.Folder, "small.jpg");
+            TestJpeg.Write(small, 256, 300, "2021:03:07 12:00:00");
             var document = Path.Combine(_catalog.Folder, "edit.sydalin");
             File.WriteAllText(document, "a document that did not unpack");
             var watched = new List<IDAMImageModel>();
             _manager.ImagesWithoutFolderAdded += x => watched.AddRange(x);
 
-            var opened = await _manager.AddImagesWithoutFolderAsync(new List<string> { image, document });
+            var opened = await _manager.AddImagesWithoutFolderAsync(new List<string> { image, small, document });
+            var openedAgain = await _manager.AddImagesWithoutFolderAsync(new List<string> { image });
 
             var model = Assert.Single(opened);
             Assert.Equal(image, model.GetImagePath());
             Assert.True(model.IsOpened);
+            Assert.Equal(opened, openedAgain);
             Assert.Equal(opened, watched);
+            Assert.False(_storage.ImageCache.TryGetImageByFileInfo(new FileInfo(small), out _));
         }
 
         [Fact]
@@ -102,7 +107,7 @@ namespace Sydalin.DAM.Tests.Import
         private string Write(string name)
         {
             var path = Path.Combine(_catalog.Folder, name);
-            TestJpeg.Write(path, 8, 8, "2021:03:07 12:00:00");
+            TestJpeg.Write(path, 260, 260, "2021:03:07 12:00:00");
             return path;
         }
 

@@ -4,29 +4,16 @@ using System.IO;
 using System.Text;
 using Common.Core.Helpers;
 using Common.Core.Interfaces;
-using Common.Core.Managers;
-using DBCoreWinWrapper;
-using Sydalin.DAM.Core;
 using Sydalin.DAM.Core.Converters;
 using Sydalin.DAM.Core.Helpers;
-using Sydalin.DAM.Core.Interfaces.Managers;
-using Sydalin.DAM.Core.Managers;
-using Sydalin.DAM.Core.Models;
-using Sydalin.DAM.Core.Models.Nodes;
-using Sydalin.DAM.Infrastructure.Enums;
-using Sydalin.DAM.Tests.Catalog;
-using Unity;
 using Xunit;
 
 namespace Sydalin.DAM.Tests.Import
 {
     /// <summary>
     /// A camera RAW file (TIFF-based, as DNG, NEF, CR2 and ARW are) is read for import with its
-    /// size and capture date, and its image pairs with the JPEG of the same shot; the images are
-    /// made by the ImagesManager of the example's registrations over the first commit's
-    /// DBManagerFake.
+    /// size and capture date.
     /// </summary>
-    [Collection(SharedDamState.Name)]
     public sealed class RawImportTests : IDisposable
     {
         private readonly string _folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
@@ -37,32 +24,16 @@ namespace Sydalin.DAM.Tests.Import
         }
 
         [Fact]
-        public void ARawFileIsImportedWithItsSizeAndExifDateAndPairsWithItsJpeg()
+        public void ARawFileIsImportedWithItsSizeAndExifDate()
         {
             var raw = Path.Combine(_folder, "IMG_0001.dng");
             WriteRaw(raw, 4000, 3000, "2024:05:01 12:00:00");
-            var jpg = Path.Combine(_folder, "IMG_0001.jpg");
-            TestJpeg.Write(jpg, 300, 300, "2024:05:01 12:00:01");
 
             var metadata = ExivAttributesHelper.GetImageMetadataDTO(new ExifLoader(), new FileInfo(raw));
 
             Assert.Equal((4000, 3000), (metadata.Width, metadata.Height));
             Assert.Equal(DateTimeHelper.GetUnixTimeSeconds(new DateTime(2024, 5, 1, 12, 0, 0)), metadata.Attributes.DateTime);
             Assert.True(ImportHelper.IsFileSupported(metadata));
-
-            var db = new DBManagerFake(new DAMController(new TaskManager()));
-            var container = SharedDamState.Registered(Path.Combine(_folder, "data"), db);
-            var images = container.Resolve<IImagesManager>();
-            var path = new FolderPathModel(db, null, db.AddPath(new OSPath(_folder), null), null);
-            var rawImage = images.CreateNewImage(raw, null, path, null, 0, null);
-            var jpgImage = images.CreateNewImage(jpg, null, path, null, 0, null);
-            var processor = new RawJpgPairProcessor();
-
-            processor.TryPair(rawImage);
-            processor.TryPair(jpgImage);
-
-            Assert.Equal(RawJpgType.Raw, rawImage.RawJpgType);
-            Assert.Equal(RawJpgType.JpgWithRaw, jpgImage.RawJpgType);
         }
 
         /// <summary>

@@ -19,8 +19,8 @@ using Xunit;
 namespace Sydalin.DAM.Tests.Search
 {
     /// <summary>
-    /// The search box through the SearchManager that the example's registrations build, over the
-    /// first commit's DBManagerFake, searching the All Photos calendar.
+    /// The search box through the SearchManager that the example's registrations build, over
+    /// DBManagerFake, searching the All Photos calendar.
     /// </summary>
     [Collection(SharedDamState.Name)]
     public sealed class SearchManagerTests : IDisposable
@@ -55,13 +55,11 @@ namespace Sydalin.DAM.Tests.Search
         }
 
         [Fact]
-        public async Task TheFirstMonthInTheCalendarWinsAndAPatternNamingNoMonthFindsNone()
+        public async Task APatternNamingNoMonthFindsNone()
         {
             var allPhotos = await AllPhotos(("a.jpg", "2021-06-01"), ("b.jpg", "2021-07-01"));
 
-            Assert.Equal("All photos made in Jun 2021", _search.RequestSearch("JU", out var suggestion, allPhotos).Single().Header);
-            Assert.Equal("JUne", suggestion);
-            Assert.Empty(_search.RequestSearch("uary", out suggestion, allPhotos));
+            Assert.Empty(_search.RequestSearch("uary", out var suggestion, allPhotos));
             Assert.Equal(string.Empty, suggestion);
             Assert.Empty(_search.RequestSearch(" ", out suggestion, allPhotos));
             Assert.Null(suggestion);

@@ -59,6 +59,9 @@ namespace Sydalin.DAM.Core.Models.FilesWatcher.Watchers
 		{
 			_filter = filter;
 			_fileSystemWatcher.Filter = _filter;
+			// Restarted, as a change of Path restarts it, since Mono applies a new filter only then.
+			_fileSystemWatcher.EnableRaisingEvents = false;
+			_fileSystemWatcher.EnableRaisingEvents = true;
 		}
 
 		public void Dispose()

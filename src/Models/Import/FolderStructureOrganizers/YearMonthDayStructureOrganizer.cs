@@ -48,8 +48,8 @@ namespace Sydalin.DAM.Core.Models.Import.FolderStructureOrganizers
         }
         
         /// <summary>
-        /// The capture time is read as Unix seconds and taken as a UTC date, so a shot shortly
-        /// after local midnight can land on the previous or next day.
+        /// The capture time is stored as written, as Unix seconds read as UTC, so the shot lands
+        /// on the day it was taken whatever the machine's time zone.
         /// </summary>
         internal (int, int, int) GetYearMonthDay(ImageMetadata imageMetadata)
         {

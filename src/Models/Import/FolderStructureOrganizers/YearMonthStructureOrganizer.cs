@@ -47,7 +47,8 @@ namespace Sydalin.DAM.Core.Models.Import.FolderStructureOrganizers
         }
         
         /// <summary>
-        /// Unix seconds are read as UTC, so the month boundary follows UTC and not local time.
+        /// The capture time is stored as written, as Unix seconds read as UTC, so the month is the
+        /// one the shot was taken in.
         /// </summary>
         internal static (int, int) GetYearMonth(ImageMetadata x)
         {
