@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Common.Core.Containers.Interfaces;
 using Common.Core.Containers.Models;
@@ -69,11 +70,24 @@ namespace Sydalin.DAM.Example
     /// </summary>
     public static class Program
     {
+        [STAThread]
         public static int Main(string[] args)
         {
             var catalogFolder = Path.GetFullPath(args.Length > 0 ? args[0] : "catalog");
             var dataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Sydalin.DAM.Example");
-            return RunAsync(catalogFolder, dataFolder).GetAwaiter().GetResult();
+            // As on the editor's UI thread: the start runs through this thread's Dispatcher, its
+            // awaits come back here, and the Dispatcher loop, which ticks the library's timers,
+            // runs until the start ends.
+            SynchronizationContext.SetSynchronizationContext(new UIThreadContext());
+            var frame = new System.Windows.Threading.DispatcherFrame();
+            Task<int> run = null;
+            SynchronizationContext.Current.Post(_ =>
+            {
+                run = RunAsync(catalogFolder, dataFolder);
+                run.GetAwaiter().OnCompleted(() => frame.Continue = false);
+            }, null);
+            System.Windows.Threading.Dispatcher.PushFrame(frame);
+            return run.GetAwaiter().GetResult();
         }
 
         private static async Task<int> RunAsync(string catalogFolder, string dataFolder)
@@ -102,7 +116,7 @@ namespace Sydalin.DAM.Example
                 Console.WriteLine($"{node.Name}: {node.GetImagesCount()} images");
 
             Console.WriteLine("Running; end the input to quit.");
-            Console.In.ReadToEnd();
+            await Task.Run(() => Console.In.ReadToEnd());
             damContainer.Dispose();
             return 0;
         }
@@ -246,6 +260,17 @@ namespace Sydalin.DAM.Example
             container.RegisterSingleton<ISurveyWebClient, SurveyWebClient>();
             container.RegisterSingleton<IMigrator, DAMMigrator>();
             container.RegisterSingleton<ITutorialService, TutorialService>();
+        }
+
+        /// <summary>
+        /// Posts to the Dispatcher of the thread that made it, as WPF's
+        /// DispatcherSynchronizationContext does, which Mono's WindowsBase does not implement.
+        /// </summary>
+        private sealed class UIThreadContext : SynchronizationContext
+        {
+            private readonly System.Windows.Threading.Dispatcher _dispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
+
+            public override void Post(SendOrPostCallback d, object state) => _dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal, d, state);
         }
     }
 
