@@ -19,6 +19,8 @@ namespace Sydalin.DAM.Core.Models.Nodes
     /// </summary>
     public class RecentAddedNodeModel : SmartFilterNodeModel
     {
+        private readonly object _syncRoot = new object();
+
         public override bool CanBeHidden => true;
 
         protected override bool ShowChildImages => true;
@@ -84,21 +86,26 @@ namespace Sydalin.DAM.Core.Models.Nodes
             var validImages = images.Where(x => ImportHelper.GetIndexIsVisible(x.ImportIndex, currentImportInfo.ImportIndex));
             var groupedByIndex = validImages.GroupBy(x => x.ImportIndex);
 
-            foreach (var imagesByIndex in groupedByIndex)
+            // Updates running at once look up and fill the children one at a time, so an import
+            // index gets one child.
+            lock (_syncRoot)
             {
-                var importIndex = imagesByIndex.Key;
-                var childNode = GetChildByIndex(importIndex);
-                if (childNode == null)
+                foreach (var imagesByIndex in groupedByIndex)
                 {
-                    childNode = new RecentImportNodeModel(importIndex, this, NodeManager);
-                    newImportNodes.Add(childNode);
-                    // New nodes are collected and announced together once all groups have been
-                    // added.
-                    AddChild(childNode);
-                }
+                    var importIndex = imagesByIndex.Key;
+                    var childNode = GetChildByIndex(importIndex);
+                    if (childNode == null)
+                    {
+                        childNode = new RecentImportNodeModel(importIndex, this, NodeManager);
+                        newImportNodes.Add(childNode);
+                        // New nodes are collected and announced together once all groups have been
+                        // added.
+                        AddChild(childNode);
+                    }
 
-                var addedImages = childNode.AddChildImageModels(imagesByIndex, true).ToList();
-                RaiseImageAdded(addedImages, true, true);
+                    var addedImages = childNode.AddChildImageModels(imagesByIndex, true).ToList();
+                    RaiseImageAdded(addedImages, true, true);
+                }
             }
 
             InvokeChildrenAdded(newImportNodes);

@@ -153,7 +153,9 @@ namespace Sydalin.DAM.Core.Models.Nodes
         }
 
         /// <summary>
-        /// Not thread safe. We expect that we are going to call it from a single thread at a time, in an async manner.
+        /// Each call runs its update in its own task, so calls made close together update at the
+        /// same time. The base update is not thread safe; Recently Added fills its children one
+        /// update at a time.
         /// </summary>
         /// <param name="queryImageDataModels"></param>
         public virtual void UpdateQueryImagesAsync(IEnumerable<QueryImageDataModel> queryImageDataModels)

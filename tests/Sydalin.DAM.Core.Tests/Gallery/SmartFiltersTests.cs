@@ -63,6 +63,36 @@ namespace Sydalin.DAM.Tests.Gallery
             Assert.Equal(new[] { lost.Id }, await InQueryAsync(DefaultSmartFiltersEnum.LostEdits, records));
         }
 
+        [Fact]
+        public async Task UpdatesOfOneImportAtOnceGiveRecentlyAddedOneChildHoldingEachImageOnce()
+        {
+            var storage = _catalog.Container.Resolve<DAMStorage>();
+            await new SmartFilterNodeManager(storage, _catalog.Container.Resolve<IDBManager>(), _catalog.Container.Resolve<INodeManager>(),
+                _catalog.Images, _catalog.Container.Resolve<ISmartFilterNameConverter>()).InitSmartFiltersAsync(new List<IDAMImageModel>());
+            storage.SmartFilterCache.TryGetValue(SmartFilterNodeManager.GetDefaultSmartFilterId(DefaultSmartFiltersEnum.RecentAdded), out var recentAdded);
+            var imports = Enumerable.Range(1, 10).Select(index => Enumerable.Range(0, 3).Select(i =>
+            {
+                var image = _catalog.AddImage($"{index}/{i}.jpg");
+                image.DBImage.ImportIndex = index;
+                return image;
+            }).ToList()).ToList();
+
+            // An import that adds to several folders updates the node once for each of them; ten
+            // imports, so that updates that meet on an index do so in at least one of them.
+            foreach (var images in imports)
+            {
+                await Task.WhenAll(Enumerable.Range(0, 16).Select(_ => Task.Run(() => recentAdded.SetImagesFromDBAsync(images))));
+            }
+
+            Assert.Equal(imports.Select(Ids), recentAdded.Children.OrderBy(x => x.Id).Select(x => Ids(x.Images)));
+            Assert.Equal(30, recentAdded.GetImagesCount());
+        }
+
+        private static string Ids(IEnumerable<IDAMImageModel> images)
+        {
+            return string.Join(",", images.Select(x => x.Id).OrderBy(x => x));
+        }
+
         /// <summary>
         /// The records the smart filter's query takes, as a node's re-query asks the catalog.
         /// </summary>
