@@ -23,6 +23,7 @@ namespace Sydalin.DAM.Core.Collections
         private readonly ConcurrentDictionary<FolderNodeModel, HashSet<string>> _imagesCache =
             new ConcurrentDictionary<FolderNodeModel, HashSet<string>>();
 
+        private readonly object _cacheLock = new object();
         private readonly Timer _timer;
         private readonly TimeSpan _taskExecutionTime;
         
@@ -48,12 +49,17 @@ namespace Sydalin.DAM.Core.Collections
             await FileSystemHelper.WaitForFile(path, _taskExecutionTime).ConfigureAwait(false);
             // GetOrAdd may call the factory on its own thread too; the path is added again below,
             // which the set ignores.
-            var cacheItems = _imagesCache.GetOrAdd(folder, model => CreateValue(path));
-            cacheItems.Add(path);
+            bool overflow;
+            lock (_cacheLock)
+            {
+                var cacheItems = _imagesCache.GetOrAdd(folder, model => CreateValue(path));
+                cacheItems.Add(path);
+                overflow = cacheItems.Count >= CacheCapacity;
+            }
 
             // Example: the 20th distinct path in a folder sends the batch at once instead of
             // waiting for the timer.
-            if (cacheItems.Count >= CacheCapacity)
+            if (overflow)
                 OnCacheOverflow(folder);
 
             TryStopTimer();
@@ -68,8 +74,12 @@ namespace Sydalin.DAM.Core.Collections
         {
             // TryRemove lets only one caller send a folder's batch; empty sets are dropped
             // silently.
-            if (!_imagesCache.TryRemove(folder, out var imagePaths) || !imagePaths.Any())
-                return;
+            HashSet<string> imagePaths;
+            lock (_cacheLock)
+            {
+                if (!_imagesCache.TryRemove(folder, out imagePaths) || !imagePaths.Any())
+                    return;
+            }
 
             var imagesCacheArgs = new ImagesCacheArgs(folder, imagePaths);
             CacheOverflow?.Invoke(imagesCacheArgs);
@@ -94,8 +104,13 @@ namespace Sydalin.DAM.Core.Collections
 
         private void TryStopTimer()
         {
-            if (!_imagesCache.Any())
-                _timer?.Stop();
+            lock (_cacheLock)
+            {
+                if (!_imagesCache.Any())
+                    _timer?.Stop();
+                else
+                    _timer?.Start();
+            }
         }
     }
 }
