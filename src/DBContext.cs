@@ -694,7 +694,18 @@ namespace Sydalin.DAM.Core
         private bool OpenNewCatalog(string catalogFilePath, string previewCatalogFilePath)
         {
             var dbReactor = new DBReactorWrapper(_runtimeInfoProvider.GetCurrentVersion().Major);
-            var openedCatalog = InitializeReactor(catalogFilePath, previewCatalogFilePath, dbReactor);
+            var openedCatalog = false;
+            try
+            {
+                openedCatalog = InitializeReactor(catalogFilePath, previewCatalogFilePath, dbReactor);
+            }
+            finally
+            {
+                if (!openedCatalog)
+                {
+                    dbReactor.Dispose();
+                }
+            }
             if (openedCatalog)
             {
                 _catalogPathsProvider.SetCatalogFilePath(catalogFilePath);
@@ -942,8 +953,7 @@ namespace Sydalin.DAM.Core
 
         /// <summary>
         /// Stamps the running application's major version into the catalog. When it fails for a
-        /// non-current catalog, this returns false before the reopen below runs, so the current
-        /// reactor stays closed.
+        /// non-current catalog, the current reactor is reopened and this returns false.
         /// </summary>
         public bool SetVersion(string catalogPath)
         {
@@ -957,7 +967,7 @@ namespace Sydalin.DAM.Core
             }
 
             // The current reactor is closed so the target catalog is not opened by two reactors at
-            // once. It is reopened only on the success path.
+            // once. It is reopened afterwards, also when stamping fails.
             _dbReactorWrapper?.Close();
             try
             {
@@ -971,6 +981,7 @@ namespace Sydalin.DAM.Core
             catch (DBCoreException ex)
             {
                 Log.Warning(ex);
+                _dbReactorWrapper?.Open(currentCatalogPath, _currentPreviewCatalogFilePath);
                 return false;
             }
 
