@@ -142,15 +142,25 @@ namespace Sydalin.DAM.Core.Documents
 						// before the next one starts.
 						cancelToken.ThrowIfCancellationRequested();
 
-						await CreateDocument(filename, _model, cancelToken, loaderId).ConfigureAwait(false);
+						var createdDocument = await CreateDocument(filename, _model, cancelToken, loaderId).ConfigureAwait(false);
 						cancelToken.ThrowIfCancellationRequested();
-						// Start and stop of the load indicator bracket only the history step; if
-						// history throws, stop is skipped.
+						if (createdDocument == null)
+						{
+							return;
+						}
+						// Start and stop of the load indicator bracket only the history step; stop
+						// runs even if history throws.
 						_container.UIController.StartDocumentLoad();
 
-						var historyResult = await LoadHistory(_document, _model, cancelToken).ConfigureAwait(false);
-
-						_container.UIController.StopDocumentLoad();
+						bool? historyResult;
+						try
+						{
+							historyResult = await LoadHistory(_document, _model, cancelToken).ConfigureAwait(false);
+						}
+						finally
+						{
+							_container.UIController.StopDocumentLoad();
+						}
 
 						cancelToken.ThrowIfCancellationRequested();
 
@@ -341,7 +351,7 @@ namespace Sydalin.DAM.Core.Documents
 					await _container.LoadManager.InitDocumentWithImageAsync
 						(_document, _container.RenderManager, image, imageInfo, true, cancellationToken).ConfigureAwait(false);
 					// The document is the field filled by CreateBlankDocument; a null image
-					// returns null and the caller still continues to history.
+					// returns null and the caller stops before history.
 					return _document;
 				}
 
