@@ -12,14 +12,15 @@ namespace Sydalin.DAM.Core.Documents
         /// </summary>
         public long GetNextFreeId()
         {
-            Interlocked.Increment(ref _nextId);
-            if (_nextId < 0)
+            long id = Interlocked.Increment(ref _nextId);
+            if (id < 0)
             {
                 Interlocked.Exchange(ref _nextId, 0);
+                id = 0;
             }
-            // The value is read again after the increment, so under concurrent calls two callers
-            // can receive the same id.
-            return _nextId;
+            // The value returned by the increment is used, so under concurrent calls each caller
+            // receives its own id.
+            return id;
         }
 
         public void ClearCache()
