@@ -72,12 +72,19 @@ namespace Sydalin.DAM.Core.Documents
                 {
                     // The memory cache is tried first and the disk cache only when it returns
                     // null, so the quicker source wins when both hold a Large or smaller preview.
+                    var model = SelectedModel;
                     var preview = await _previewManager.GetEqualOrLesserPreviewFromMemoryCacheAsync(
-                                      SelectedModel,
+                                      model,
                                       PreviewSizeEnum.Large) ??
                                   await _previewManager.GetEqualOrLesserPreviewFromDiskCacheAsync(
-                                      SelectedModel,
+                                      model,
                                       PreviewSizeEnum.Large);
+
+                    // The selection may have changed while the caches were read.
+                    if (model != SelectedModel)
+                    {
+                        return;
+                    }
 
                     // A null preview still goes through UpdatePreview, which sets an empty preview
                     // and still switches to the edit view.
