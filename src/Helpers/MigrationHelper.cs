@@ -3,6 +3,7 @@ using Common.Infrastructure.Logics.Loggers;
 using Common.Settings;
 using System;
 using System.IO;
+using System.Linq;
 using System.Windows;
 using System.Xml.Serialization;
 using Unity;
@@ -26,7 +27,7 @@ namespace Sydalin.DAM.Core.Helpers
             var newDataFolder = Path.Combine(appSettingsFolder, _dataFolder);
             Directory.CreateDirectory(newDataFolder);
 
-            foreach (var sourcePath in Directory.GetDirectories(oldDataFolder, _dirSearchPattern, SearchOption.AllDirectories))
+            foreach (var sourcePath in new[] { oldDataFolder }.Concat(Directory.GetDirectories(oldDataFolder, _dirSearchPattern, SearchOption.AllDirectories)))
             {
                 // Replacing string-wise also rewrites any later occurrence of the old folder path
                 // within the same path.
