@@ -152,9 +152,9 @@ namespace Sydalin.DAM.Core.Logics
         private void AddItemsToRootFolder(FolderNodeModel rootFolder, IReadOnlyCollection<System.IO.FileInfo> addedPaths)
         {
             var addedLocations = new HashSet<string>();
-            // Not sorted, unlike removals, so a child group can be seen before its parent's new
-            // folder is recorded, and then it is not skipped.
-            var addedPathsByDirectory = addedPaths.GroupBy(x => x.Directory.FullName);
+            // Sorted by path, as with removals, so a parent's new folder is recorded before its
+            // child groups are seen, and those groups are then skipped.
+            var addedPathsByDirectory = addedPaths.GroupBy(x => x.Directory.FullName).OrderBy(x => x.Key);
 
             foreach (IGrouping<string, System.IO.FileInfo> pathsInDir in addedPathsByDirectory)
             {
