@@ -278,8 +278,8 @@ namespace Sydalin.DAM.Core.Managers
             _eventAggregator.GetEvent<ShowProgress>().Publish(progressInfo);
 
             // The batch runs off the calling thread. The blocking progress shown above is hidden
-            // at the end of this body.
-            return Task.Run(async () =>
+            // once the batch task completes, whatever its outcome.
+            var task = Task.Run(async () =>
             {
                 int imagesCount = images.Count + 1;
                 Analytics.SendAsync(AnalyticsEventsEnum.ResetImage, imagesCount).DontAwait();
@@ -304,9 +304,9 @@ namespace Sydalin.DAM.Core.Managers
                 }
 
                 await AddStatesToImagesAsync(statefullModels, token).ConfigureAwait(false);
-
-                _eventAggregator.GetEvent<HideProgress>().Publish();
             }, token);
+            task.ContinueWith(_ => _eventAggregator.GetEvent<HideProgress>().Publish(), TaskScheduler.Default);
+            return task;
         }
 
         private async Task ApplyStateToOpenedImage(IList<IDAMImageModel> images, Func<IDAMImageModel, Task<IDBImageStateWrapper>> getStateAction, CancellationToken cancellationToken)
@@ -335,7 +335,7 @@ namespace Sydalin.DAM.Core.Managers
             var progressInfo = new BlockingProgressInfo(TranslatorExtension.Translate("Processing..."));
             _eventAggregator.GetEvent<ShowProgress>().Publish(progressInfo);
 
-            return Task.Run(async () =>
+            var task = Task.Run(async () =>
             {
                 int imagesCount = images.Count + 1;
                 Analytics.SendAsync(isSync ? AnalyticsEventsEnum.Sync : AnalyticsEventsEnum.Paste, imagesCount).DontAwait();
@@ -349,9 +349,9 @@ namespace Sydalin.DAM.Core.Managers
                 }
 
                 await PasteAdjustmentAsync(images, copiedState, cancellationToken);
-
-                _eventAggregator.GetEvent<HideProgress>().Publish();
             }, cancellationToken);
+            task.ContinueWith(_ => _eventAggregator.GetEvent<HideProgress>().Publish(), TaskScheduler.Default);
+            return task;
         }
 
         private async Task EditAdjustmentsAsync(IList<IDAMImageModel> images, StateUpdateArgs args, CancellationToken cancellationToken)
