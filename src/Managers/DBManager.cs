@@ -342,6 +342,7 @@ namespace Sydalin.DAM.Core.Managers
                     Hash = step.Hash,
                     IsOriginal = step.IsOriginal,
                     CropInfo = step.SerializedCropNode,
+                    ImageOrientation = (Int32)step.ImageOrientation,
                     ResourcesNames = resourceNames
                 };
                 dataList.Add(dbImageStateData);

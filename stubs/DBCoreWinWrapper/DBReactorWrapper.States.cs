@@ -18,7 +18,7 @@ namespace DBCoreWinWrapper
         {
             return Write(() => statesData.Select(data =>
             {
-                var state = AddStateRow(data.Guid, data.Name, data.Data, data.Hash, data.IsOriginal, data.CropInfo, 0);
+                var state = AddStateRow(data.Guid, data.Name, data.Data, data.Hash, data.IsOriginal, data.CropInfo, data.ImageOrientation);
                 BindResources(state.Id, data.ResourcesNames ?? new List<OSPath>());
                 return (IDBImageStateWrapper)Clone(state);
             }).ToList());

@@ -76,6 +76,8 @@ namespace DBCoreWinWrapper
 
         string CropInfo { get; set; }
 
+        long ImageOrientation { get; set; }
+
         List<OSPath> ResourcesNames { get; set; }
     }
 
@@ -92,6 +94,8 @@ namespace DBCoreWinWrapper
         public bool IsOriginal { get; set; }
 
         public string CropInfo { get; set; }
+
+        public long ImageOrientation { get; set; }
 
         public List<OSPath> ResourcesNames { get; set; }
     }
