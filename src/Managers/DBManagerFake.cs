@@ -149,7 +149,8 @@ namespace Sydalin.DAM.Core.Managers
             DBPathWrapper path = new DBPathWrapper()
             {
                 Id = GenID(),
-                Path = relativePath
+                Path = relativePath,
+                VolumeId = volume?.VolumeId ?? 0
             };
             _pathsList.Add(path);
             return path;
@@ -162,7 +163,8 @@ namespace Sydalin.DAM.Core.Managers
             DBPathWrapper path = new DBPathWrapper()
             {
                 Id = GenID(),
-                Path = relativePath
+                Path = relativePath,
+                VolumeId = volume?.VolumeId ?? 0
             };
             _pathsList.Add(path);
             return Task.FromResult(path);
