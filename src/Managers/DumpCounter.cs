@@ -21,15 +21,15 @@ namespace Sydalin.DAM.Core.Managers
 
 		public void AddDumpState(bool isNeedSave = false)
 		{
-			System.Threading.Interlocked.Increment(ref _dumpCounter);
+			int dumpNumber = System.Threading.Interlocked.Increment(ref _dumpCounter);
 
 			if (isNeedSave)
 			{
 				lock (_syncObject)
 				{
-					// Reads the counter after the increment without a lock, so two concurrent adds
-					// can record the same number.
-					_statesToSave.Add(_dumpCounter);
+					// Records the number returned by the increment, so each add keeps its own
+					// number.
+					_statesToSave.Add(dumpNumber);
 				}
 			}
 		}
@@ -37,14 +37,14 @@ namespace Sydalin.DAM.Core.Managers
 		public bool IsNeedSaveReceivedState()
 		{
 			bool isNeedSave = false;
-			System.Threading.Interlocked.Increment(ref _stateCounter);
+			int stateNumber = System.Threading.Interlocked.Increment(ref _stateCounter);
 			lock (_syncObject)
 			{
 				// Each marked number is matched once and removed, so the list does not keep
 				// growing.
-				if (_statesToSave.Contains(_stateCounter))
+				if (_statesToSave.Contains(stateNumber))
 				{
-					_statesToSave.Remove(_stateCounter);
+					_statesToSave.Remove(stateNumber);
 					isNeedSave = true;
 				}
 			}
