@@ -125,15 +125,18 @@ namespace Sydalin.DAM.Core.Managers
         private float GetOrderByAlias(DBFavoriteAliasWrapper alias)
         {
             float order = GetNextOrderValue(alias);
-            if (Math.Abs(order - alias.Order) < DeltaBetweenNeighboringOrders)
+            float aliasOrder = alias.Order;
+            if (Math.Abs(order - aliasOrder) < DeltaBetweenNeighboringOrders)
             {
                 // Normalizing rewrites every stored order, so the next value has to be read again.
-                // The alias's own Order is still used from the object in memory.
+                // The alias's own Order is read again from the stored aliases as well.
                 _dbManager.NormalizeFavoriteAliasesTable(NormalizeTableType.NormalizeByOrder);
                 order = GetNextOrderValue(alias);
+                DBFavoriteAliasWrapper storedAlias = _dbManager.GetAllFavoriteAliases().FirstOrDefault(x => x != null && x.Id == alias.Id);
+                aliasOrder = storedAlias != null ? storedAlias.Order : aliasOrder;
             }
 
-            return (alias.Order + order) / 2;
+            return (aliasOrder + order) / 2;
         }
 
         private float GetNextOrderValue(DBFavoriteAliasWrapper alias)
@@ -162,8 +165,8 @@ namespace Sydalin.DAM.Core.Managers
         }
 
         /// <summary>
-        /// Max throws on an empty sequence, so appending needs at least one stored alias.
+        /// Returns 0 when no aliases are stored, so the first appended alias gets order 1.
         /// </summary>
-        private float GetMaxOrderValue() => _dbManager.GetAllFavoriteAliases().Select(x => x.Order).Max();
+        private float GetMaxOrderValue() => _dbManager.GetAllFavoriteAliases().Select(x => x.Order).DefaultIfEmpty().Max();
     }
 }
