@@ -67,9 +67,10 @@ namespace Sydalin.DAM.Core.Managers
                 else
                 {
                     _lock.EnterWriteLock();
-                    // Using |= keeps an earlier pending change marked when TryAdd loses a race for
-                    // the same directory.
-                    _isChangesPresent |= _files.TryAdd(catalog, new HashSet<string>(new[] { fileName }, StringComparer.OrdinalIgnoreCase));
+                    // GetOrAdd under the write lock reuses a set that another thread added for the
+                    // same directory, so the file name is kept either way.
+                    _files.GetOrAdd(catalog, _ => new HashSet<string>(StringComparer.OrdinalIgnoreCase)).Add(fileName);
+                    _isChangesPresent = true;
                 }
             }
             catch (Exception ex)
