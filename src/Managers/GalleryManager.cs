@@ -251,12 +251,11 @@ namespace Sydalin.DAM.Core.Managers
 
             var multiselectedModels = _storage.MultiselectedModels.ToList();
 
-            // The multi-selection is cleared and only re-notified for images still in the gallery.
-            // The collection is not refilled here, so it stays empty unless the handlers of
-            // RaiseImageMultiSelected add the models back.
+            // The multi-selection is cleared and refilled, with notification, only with images
+            // still in the gallery.
             _storage.MultiselectedModels.Clear();
 
-            galleryImages.Intersect(multiselectedModels).ToList().ForEach(model => model.RaiseImageMultiSelected());
+            AddImagesToMultiselectedCollection(galleryImages.Intersect(multiselectedModels).ToList());
 
             var currentImage = CurrentSelectedModel;
 
