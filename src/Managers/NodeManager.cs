@@ -1345,9 +1345,9 @@ namespace Sydalin.DAM.Core.Managers
 
                 if (currentNode != null)
                 {
-                    // The parent is made current, not the child. This call is given false as its
+                    // The saved child is made current. This call is given false as its
                     // second argument.
-                    NodeNavigator.SetCurrentNode(parent, false);
+                    NodeNavigator.SetCurrentNode(currentNode, false);
                 }
             });
         }
