@@ -137,7 +137,7 @@ namespace Sydalin.DAM.Core.Mediators.CommandManagers
         private void RotateRightExecute()
         {
             // The catch only handles a cancellation thrown synchronously. The gallery handlers are
-            // async void, so a cancellation after their first await is not caught here.
+            // async void and catch a cancellation after their first await themselves.
             try
             {
                 if (NavigationManager.Instance.GetCurrentModule() == NavigationToViewEnum.ManageImage)
@@ -163,11 +163,18 @@ namespace Sydalin.DAM.Core.Mediators.CommandManagers
 
         /// <summary>
         /// Async void, so the caller cannot await it. Any exception after the first await is raised
-        /// outside the caller's try block.
+        /// outside the caller's try block, which is why a cancellation is caught here.
         /// </summary>
         private async void RotateRightGalleryExecute()
         {
-            await _container.AdjustmentManager.ChangeStateRotationAsync(Common.Infrastructure.Enums.FlipRotate.RotateDirection.Right);
+            try
+            {
+                await _container.AdjustmentManager.ChangeStateRotationAsync(Common.Infrastructure.Enums.FlipRotate.RotateDirection.Right);
+            }
+            catch (OperationCanceledException)
+            {
+                // Operation was canceled by user. Do nothing.
+            }
         }
 
         private void RotateLeftExecute()
@@ -197,7 +204,14 @@ namespace Sydalin.DAM.Core.Mediators.CommandManagers
 
         private async void RotateLeftGalleryExecute()
         {
-            await _container.AdjustmentManager.ChangeStateRotationAsync(Common.Infrastructure.Enums.FlipRotate.RotateDirection.Left);
+            try
+            {
+                await _container.AdjustmentManager.ChangeStateRotationAsync(Common.Infrastructure.Enums.FlipRotate.RotateDirection.Left);
+            }
+            catch (OperationCanceledException)
+            {
+                // Operation was canceled by user. Do nothing.
+            }
         }
 
         private void FlipVerticalExecute()
@@ -256,12 +270,26 @@ namespace Sydalin.DAM.Core.Mediators.CommandManagers
 
         private async void FlipHorizontalGalleryExecute()
         {
-            await _container.AdjustmentManager.ChangeStateFlipAsync(Common.Infrastructure.Enums.FlipRotate.FlipDirection.Horizontal);
+            try
+            {
+                await _container.AdjustmentManager.ChangeStateFlipAsync(Common.Infrastructure.Enums.FlipRotate.FlipDirection.Horizontal);
+            }
+            catch (OperationCanceledException)
+            {
+                // Operation was canceled by user. Do nothing.
+            }
         }
 
         private async void FlipVerticalGalleryExecute()
         {
-            await _container.AdjustmentManager.ChangeStateFlipAsync(Common.Infrastructure.Enums.FlipRotate.FlipDirection.Vertical);
+            try
+            {
+                await _container.AdjustmentManager.ChangeStateFlipAsync(Common.Infrastructure.Enums.FlipRotate.FlipDirection.Vertical);
+            }
+            catch (OperationCanceledException)
+            {
+                // Operation was canceled by user. Do nothing.
+            }
         }
 
         private void FlipVerticalSingleExecute()
