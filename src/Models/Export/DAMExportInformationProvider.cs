@@ -191,9 +191,12 @@ namespace Sydalin.DAM.Core.Models.Export
 				result = processingImage;
 				finished.Set();
 			}));
-			// Blocks until the print operation calls back; this waits forever if the processing
-			// manager is null, because nothing then sets the event.
-			finished.Wait();
+			// Blocks until the print operation calls back; without a processing manager nothing
+			// is queued, so there is no wait and the result stays null.
+			if (_processingManager != null)
+			{
+				finished.Wait();
+			}
 
 			return result;
 		}
