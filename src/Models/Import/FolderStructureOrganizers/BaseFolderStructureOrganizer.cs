@@ -97,14 +97,18 @@ namespace Sydalin.DAM.Core.Models.Import.FolderStructureOrganizers
                 return;
             }
 
-            // Show and hide are not in a try/finally, so an exception thrown out of StartImport
-            // leaves the progress view on screen.
+            // Hide is in a finally, so the progress view is removed even when StartImport throws.
             ShowProgress();
             
-            var sourceDirectoryInfo = new DirectoryInfo(sourcePath);
-            StartImport(sourceDirectoryInfo, destinationDirectoryInfo, destinationFolder);
-            
-            HideProgress();
+            try
+            {
+                var sourceDirectoryInfo = new DirectoryInfo(sourcePath);
+                StartImport(sourceDirectoryInfo, destinationDirectoryInfo, destinationFolder);
+            }
+            finally
+            {
+                HideProgress();
+            }
         }
 
         #endregion
