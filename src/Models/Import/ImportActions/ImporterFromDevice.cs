@@ -36,6 +36,10 @@ namespace Sydalin.DAM.Core.Models.Import.ImportActions
         /// Set but never read in the shown code.
         /// </summary>
         private bool _isImportDirectoryAdded;
+        /// <summary>
+        /// Folder setup of the current receive session.
+        /// </summary>
+        private Task _importFoldersTask = Task.CompletedTask;
 
         internal ImporterFromDevice(DAMStorage storage, IIgnorePathsProvider ignorePathsProvider, ImportManager importManager, IFolderImporter folderImporter, IDeviceModel deviceModel)
         {
@@ -73,9 +77,10 @@ namespace Sydalin.DAM.Core.Models.Import.ImportActions
         {
             _lockedPaths = new List<string>();
             _isImportDirectoryAdded = false;
-            // The folder setup runs in the background. A file received before it completes finds
-            // no folder and is skipped by AddImportImagesToFolderAsync.
-            AddImportFolders(path).DontAwait();
+            // The folder setup runs in the background. AddImportImagesToFolderAsync waits for it
+            // to complete before looking up the folder.
+            _importFoldersTask = AddImportFolders(path);
+            _importFoldersTask.DontAwait();
         }
 
         private Task AddImportFolders(string path)
@@ -115,6 +120,7 @@ namespace Sydalin.DAM.Core.Models.Import.ImportActions
         {
             if (!string.IsNullOrEmpty(filePath))
             {
+                await Task.WhenAny(_importFoldersTask).FreeContext();
                 var folderPath = Path.GetDirectoryName(filePath);
                 // Images are added only when their directory already exists as a folder node in
                 // the library.
