@@ -320,6 +320,7 @@ namespace Sydalin.DAM.Core.Models.MainContent
             {
                 // The lock keeps concurrent failures from each unsubscribing and disposing twice
                 // for the same selection.
+                Action notify = null;
                 lock (_syncRoot)
                 {
                     var model = _container.NodeManager.NodeNavigator.TryGetSelectedImageModel(args.FileName);
@@ -333,9 +334,9 @@ namespace Sydalin.DAM.Core.Models.MainContent
                         // The failed operation's model is disposed before the view is notified.
                         // Handlers receive the selected image model, not it.
                         args.Model.Dispose();
-                        // This is a synchronous Invoke, so the lock is held until the view
-                        // handlers return on the UI thread.
-                        _container.UIDispatcher.Invoke(() =>
+                        // The view is notified through a synchronous Invoke after the lock is
+                        // released.
+                        notify = () =>
                         {
                             ImageProcessingOperationFailed?.Invoke(new PropagateDAMImageExceptionEventArgs()
                             {
@@ -343,8 +344,13 @@ namespace Sydalin.DAM.Core.Models.MainContent
                                 Exception = args.Exception,
                                 Model = model
                             });
-                        });
+                        };
                     }
+                }
+
+                if (notify != null)
+                {
+                    _container.UIDispatcher.Invoke(notify);
                 }
             }
         }
