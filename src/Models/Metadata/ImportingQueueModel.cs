@@ -39,6 +39,7 @@ namespace Sydalin.DAM.Core.Models.Metadata
         public ConcurrentQueue<Models.IDAMImageModel> _imagesToRemove;
         public int _previousImageCount;
         public bool IsRunning { get; private set; }
+        private volatile Task _worker;
 
       
         public ImportingQueueModel(IImagesManager imagesManager, MetadataModel exivUpdateModel)
@@ -134,20 +135,21 @@ namespace Sydalin.DAM.Core.Models.Metadata
         private void InitTask()
         {
             IsRunning = true;
-            Task.Factory.StartNew(UpdateImagesEvents, CancellationToken.None, TaskCreationOptions.LongRunning,
-                TaskScheduler.Default);
+            var worker = new Task(UpdateImagesEvents, CancellationToken.None, TaskCreationOptions.LongRunning);
+            _worker = worker;
+            worker.Start(TaskScheduler.Default);
         }
 
         private void UpdateImagesEvents()
         {
-            while (IsRunning)
+            while (IsRunning && Task.CurrentId == _worker.Id)
             {
                 _resetEvent.Wait(_idleSpinTimeout);
                 // Reset follows the wait, so an Enqueue signal that arrives after Reset wakes the
                 // next pass.
                 _resetEvent.Reset();
 
-                if (IsRunning)
+                if (IsRunning && Task.CurrentId == _worker.Id)
                 {
                     ExecuteOperations();
                 }
@@ -158,6 +160,16 @@ namespace Sydalin.DAM.Core.Models.Metadata
         {
             // All high-priority items are processed on every pass. Low priority gets at most one
             // item per pass, and only while no folders are importing.
+            while (_queueImportImagesHighPriority.TryDequeue(out Action importHigh))
+            {
+                importHigh?.Invoke();
+            }
+
+            while (_queueImportImagesLowPriority.TryDequeue(out Action importLow))
+            {
+                importLow?.Invoke();
+            }
+
             while (_queueModelsHighPriority.TryDequeue(out UpdateImageMetadataModel model))
             {
                 UpdateMetadata(model);
