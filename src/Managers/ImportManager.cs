@@ -158,11 +158,7 @@ namespace Sydalin.DAM.Core.Managers
 
             var dbImages = _dbManager.AddImagesToFolder(addImageArgs, folderModel.DBFolder, pathModel.DBPath);
             var imageModels = _imagesManager.GetImageModels(dbImages);
-            var addedImages = folderModel.AddChildImageModels(imageModels, updateGallery);
-            if (updateGallery)
-            {
-                folderModel.RaiseGalleryImagesUpdated(addedImages);
-            }
+            folderModel.AddChildImageModels(imageModels, updateGallery);
 
             _imagesManager.RaiseNewImagesAdded(imageModels);
             return imageModels;

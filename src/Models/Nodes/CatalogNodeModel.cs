@@ -335,7 +335,9 @@ namespace Sydalin.DAM.Core.Models.Nodes
         /// <param name="updateGallery">Indicates whether gallery have to be updated</param>
         public IReadOnlyCollection<IDAMImageModel> AddChildImageModels(IEnumerable<IDAMImageModel> images, bool updateGallery = true)
         {
-            return TryAddImagesRange(images);
+            var addedImages = TryAddImagesRange(images);
+            RaiseImageAdded(addedImages, updateGallery, false);
+            return addedImages;
         }
 
         /// <summary>
