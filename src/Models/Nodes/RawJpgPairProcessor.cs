@@ -178,14 +178,16 @@ namespace Sydalin.DAM.Core.Models.Nodes
 
         private void TryUnpairJpg(IDAMImageModel modelJpg, string fileName)
         {
-            // Both images go back to Simple, and the file name is freed even if there was no pair.
+            // Both images go back to Simple, and the file name this image holds is freed even if
+            // there was no pair.
             if (_pairs.TryRemoveByFirstKey(modelJpg, out RawJpgPair pair))
             {
                 pair.JpgModel.SetRawJpgType(RawJpgType.Simple);
                 pair.RawModel.SetRawJpgType(RawJpgType.Simple);
             }
 
-            _imagesJpg.Remove(fileName);
+            if (_imagesJpg.TryGetValue(fileName, out IDAMImageModel storedJpg) && storedJpg == modelJpg)
+                _imagesJpg.Remove(fileName);
         }
 
         private void TryUnpairRaw(IDAMImageModel modelRaw, string fileName)
@@ -196,7 +198,8 @@ namespace Sydalin.DAM.Core.Models.Nodes
                 pair.RawModel.SetRawJpgType(RawJpgType.Simple);
             }
             
-            _imagesRaw.Remove(fileName);
+            if (_imagesRaw.TryGetValue(fileName, out IDAMImageModel storedRaw) && storedRaw == modelRaw)
+                _imagesRaw.Remove(fileName);
         }
 
         private void ForgetJpg(IDAMImageModel modelJpg, string fileName)
@@ -207,7 +210,8 @@ namespace Sydalin.DAM.Core.Models.Nodes
                 pair.RawModel.SetRawJpgType(RawJpgType.Simple);
             }
 
-            _imagesJpg.Remove(fileName);
+            if (_imagesJpg.TryGetValue(fileName, out IDAMImageModel storedJpg) && storedJpg == modelJpg)
+                _imagesJpg.Remove(fileName);
         }
 
         private void ForgetRaw(IDAMImageModel modelRaw, string fileName)
@@ -218,7 +222,8 @@ namespace Sydalin.DAM.Core.Models.Nodes
                 pair.JpgModel.SetRawJpgType(RawJpgType.Simple);
             }
 
-            _imagesRaw.Remove(fileName);
+            if (_imagesRaw.TryGetValue(fileName, out IDAMImageModel storedRaw) && storedRaw == modelRaw)
+                _imagesRaw.Remove(fileName);
         }
 
         private bool IsPairCaptureTimeValid(IDAMImageModel imageModel1, IDAMImageModel imageModel2)
