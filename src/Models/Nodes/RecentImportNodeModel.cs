@@ -47,6 +47,11 @@ namespace Sydalin.DAM.Core.Models.Nodes
         public override void Remove()
         {
             // Detaches from the parent first, then notifies listeners.
+            if (Parent is RecentAddedNodeModel parent)
+            {
+                parent.ImagesAdded -= OnImagesAdded;
+                parent.ImagesRemoved -= OnImagesRemoved;
+            }
             Parent.RemoveChild(this);
             RecentImportNodeRemoved?.Invoke();
         }
