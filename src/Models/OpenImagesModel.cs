@@ -76,7 +76,7 @@ namespace Sydalin.DAM.Core.Models
                 // image path list below.
                 var openDocFiles = selectedFiles.Select(x => new FileInfo(x)).ToList();
                 imagePaths = openDocFiles.Select(x => x.FullName).ToList();
-                await OpenDocumentsAsync(openDocFiles).ConfigureAwait(false);
+                await OpenDocumentsAsync(openDocFiles).ConfigureAwait(true);
                 if (imagePaths != null && imagePaths.Count > 0)
                 {
                     // Resumes on the captured context because selection and the Open command below
