@@ -20,10 +20,11 @@ namespace Sydalin.DAM.Core.Navigation
         public LayersPanelNavigationModel(IEventAggregator eventAggregator)
         {
             _eventAggregator = eventAggregator;
+            Init();
         }
 
         /// <summary>
-        /// Init is private and nothing here calls it, so this class alone never subscribes to the
+        /// The constructor calls Init, so this class subscribes to the
         /// navigation event.
         /// </summary>
         protected abstract IView GetView(NavigationToViewRightPanelEnum rightPanelMode);
