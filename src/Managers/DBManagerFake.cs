@@ -45,11 +45,9 @@ namespace Sydalin.DAM.Core.Managers
         /// <returns></returns>
         private int GenID()
         {
-            // The value is read again after the increment instead of using Increment's return
-            // value. Under concurrent calls two callers can therefore see the same id. Ids start
-            // at 101, because the field starts at 100 and is incremented before the first read.
-            Interlocked.Increment(ref _lastID);
-            return _lastID;
+            // Increment's return value is used, so under concurrent calls each caller gets its own
+            // id. Ids start at 101, because the field starts at 100 and is incremented first.
+            return Interlocked.Increment(ref _lastID);
         }
 
         private DBUserImgAttribWrapper CreateBlankDBUserImgAttribWrapper()
