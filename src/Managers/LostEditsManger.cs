@@ -103,19 +103,24 @@ namespace Sydalin.DAM.Core.Managers
             {
                 var progressInfo = new ProgressInfo(FolderImporter.CreatingImageGalleryText);
                 _eventAggregator.GetEvent<ShowProgress>().Publish(progressInfo);
-                var fileInfos = directoryInfo.GetFiles();
-                var lostImageFileInfo = GetLostImageFileInfo(fileInfos, lostImage);
-                var isImageFound = lostImageFileInfo != null;
-
-                if (isImageFound)
+                try
                 {
-                    await LocateImageAsync(lostImage, directoryInfo, progressInfo, lostImageFileInfo, fileInfos).ConfigureAwait(false);
-                }
+                    var fileInfos = directoryInfo.GetFiles();
+                    var lostImageFileInfo = GetLostImageFileInfo(fileInfos, lostImage);
+                    var isImageFound = lostImageFileInfo != null;
 
-                // HideProgress is published only on the non-throwing path. An exception from the
-                // search or import leaves the indicator shown.
-                _eventAggregator.GetEvent<HideProgress>().Publish();
-                return isImageFound;
+                    if (isImageFound)
+                    {
+                        await LocateImageAsync(lostImage, directoryInfo, progressInfo, lostImageFileInfo, fileInfos).ConfigureAwait(false);
+                    }
+
+                    return isImageFound;
+                }
+                finally
+                {
+                    // HideProgress is published also when the search or import throws.
+                    _eventAggregator.GetEvent<HideProgress>().Publish();
+                }
             }
 
             return false;
