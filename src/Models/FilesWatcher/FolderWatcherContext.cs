@@ -18,6 +18,7 @@ namespace Sydalin.DAM.Core.Models.FilesWatcher
         private readonly TimeSpan _idleSpinTimeout = TimeSpan.FromMilliseconds(300);
 
         public bool IsRunning { get; private set; }
+        private volatile Task _worker;
 
         public FolderWatcherContext()
         {
@@ -59,20 +60,22 @@ namespace Sydalin.DAM.Core.Models.FilesWatcher
         public void Restart()
         {
             Stop();
-            // Stop sets IsRunning to false, so the old loop quits on its next check, and a new
-            // sender task is started.
+            // The old loop quits on its next check, since it is no longer the current worker,
+            // and a new sender task is started.
             InitTask();
         }
 
         private void InitTask()
         {
             IsRunning = true;
-            Task.Factory.StartNew(SendEvents, TaskCreationOptions.LongRunning);
+            var worker = new Task(SendEvents, TaskCreationOptions.LongRunning);
+            _worker = worker;
+            worker.Start();
         }
 
         private void SendEvents()
         {
-            while (IsRunning)
+            while (IsRunning && Task.CurrentId == _worker.Id)
             {
                 // The wait times out after 300 ms so the loop rechecks IsRunning; it waits outside
                 // the lock, so the watcher callbacks can queue and signal meanwhile.
