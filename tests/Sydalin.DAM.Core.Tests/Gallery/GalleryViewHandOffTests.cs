@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using DBCoreWinWrapper;
 using Sydalin.DAM.Core.Interfaces;
 using Sydalin.DAM.Core.Interfaces.Managers;
+using Sydalin.DAM.Core.Managers;
+using Sydalin.DAM.Core.Models;
 using Sydalin.DAM.Core.Models.Nodes;
 using Sydalin.DAM.Core.Settings;
 using Sydalin.DAM.Core.Storages;
@@ -54,6 +58,22 @@ namespace Sydalin.DAM.Tests.Gallery
 
             _album.RaiseGalleryImagesRemoved(new[] { first });
             Assert.Same(second, gallery.Values.Single());
+        }
+
+        [Fact]
+        public async Task ImagesBoundToTheCurrentAlbumReachTheGalleryWhichKeepsItsMultiSelection()
+        {
+            var first = _folder.Add("a.jpg", Noon);
+            var second = _folder.Add("b.jpg", Noon);
+            var gallery = _container.Resolve<GalleryManager>();
+            _nodes.NodeNavigator.SetCurrentNode(_album);
+
+            await _album.BindImagesToNodeAsync(new List<IDAMImageModel> { first, second });
+            gallery.AddImagesToMultiselectedCollection(new[] { first, second });
+            await _album.BindImagesToNodeAsync(new List<IDAMImageModel> { _folder.Add("c.jpg", Noon) });
+
+            Assert.Equal(3, _container.Resolve<DAMStorage>().GalleryImages.Count);
+            Assert.Equal(new[] { first, second }, gallery.GetMultiselectedImageModels().OrderBy(x => x.GetFileName()));
         }
 
         [Fact]
