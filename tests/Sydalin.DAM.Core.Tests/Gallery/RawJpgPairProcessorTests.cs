@@ -92,6 +92,24 @@ namespace Sydalin.DAM.Tests.Gallery
         }
 
         [Fact]
+        public void ASecondImageOfTheSameNameLeavingKeepsTheFirstReadyToPair()
+        {
+            using (var gallery = new GalleryFolder())
+            {
+                var jpg = gallery.Add("a.jpg", Noon);
+                var sameName = gallery.Add("a.jpg", Noon);
+                var processor = new RawJpgPairProcessor();
+                processor.TryPair(jpg);
+                processor.TryPair(sameName);
+
+                processor.Forget(sameName);
+                processor.TryPair(gallery.Add("a.CR2", Noon));
+
+                Assert.Equal(RawJpgType.JpgWithRaw, jpg.RawJpgType);
+            }
+        }
+
+        [Fact]
         public void AnImageMovedToAnotherFolderLeavesItsOldPair()
         {
             using (var gallery = new GalleryFolder())
