@@ -88,9 +88,10 @@ namespace Sydalin.DAM.Tests.Import
             var renamed = Path.Combine(_catalog.Folder, "b.jpg");
 
             Assert.Equal(0, rename(image.GetImagePath(), renamed));
-            WaitUntil(() => image.GetImagePath() == renamed);
+            // The record is renamed first and the cache re-keyed after it.
+            WaitUntil(() => image.GetImagePath() == renamed && _storage.ImageCache.TryGetImageByFileInfo(new FileInfo(renamed), out _));
 
-            Assert.True(_storage.ImageCache.TryGetImageByFileInfo(new FileInfo(renamed), out var found));
+            _storage.ImageCache.TryGetImageByFileInfo(new FileInfo(renamed), out var found);
             Assert.Same(image, found);
             Assert.Same(image, (await _manager.AddImagesWithoutFolderAsync(new List<string> { renamed })).Single());
 
