@@ -129,7 +129,7 @@ namespace Sydalin.DAM.Core.Containers
             AdjustmentManager = IOContainer.Instance.Resolve<AdjustmentManager>();
             FileSystemManager = IOContainer.Instance.Resolve<FileSystemManager>();
             ImagesManager = IOContainer.Instance.Resolve<IImagesManager>();
-            var jpgRatingCaptureDateService = IOContainer.Instance.Resolve<IExifLoader>();
+            var exifLoader = IOContainer.Instance.Resolve<IExifLoader>();
             NodeManager= IOContainer.Instance.Resolve<INodeManager>();
             FolderImporter = IOContainer.Instance.Resolve<IFolderImporter>();
             FileSystemWatcherEventsManager = IOContainer.Instance.Resolve<FileSystemWatcherEventsManager>();
@@ -147,7 +147,7 @@ namespace Sydalin.DAM.Core.Containers
             SearchManager = IOContainer.Instance.Resolve<ISearchManager>();
             
             // Needs NodeManager's navigator, so NodeManager must be resolved first.
-            LostEditsManger = new LostEditsManger(ImagesManager, Storage, FolderImporter, jpgRatingCaptureDateService, RawJpgPairManager, NodeManager.NodeNavigator);
+            LostEditsManger = new LostEditsManger(ImagesManager, Storage, FolderImporter, exifLoader, RawJpgPairManager, NodeManager.NodeNavigator);
         }
         
         private async Task InitDBManagerAsync(ICatalogPathCreator pathCreator)
@@ -227,10 +227,10 @@ namespace Sydalin.DAM.Core.Containers
             var layersManager = IOContainer.Instance.Resolve<ILayersManager>();
             var brushService = IOContainer.Instance.Resolve<IBrushService>();
             document.HistoryManager = new HistoryManager(UIController, _historyStateLoader);
-            var damPathManager = IOContainer.Instance.Resolve<IDAMPathsProvider>();
+            var pathsProvider = IOContainer.Instance.Resolve<IDAMPathsProvider>();
             var collection = IOContainer.Instance.Resolve<FiltersPreviewCollection>();
             var fileSystemApi = IOContainer.Instance.Resolve<IFileSystemApi>();
-            document.CacheManager = new Managers.DAMCacheManager(damPathManager, collection, fileSystemApi);
+            document.CacheManager = new Managers.DAMCacheManager(pathsProvider, collection, fileSystemApi);
             document.LayersManager = layersManager;
             document.MoveManager = new MoveManager(document.ProcessingManager, RenderManager.ImageState);
             document.ExportManager = new ExportManager(document.ProcessingManager, document.ImageStorage, procSettings, document.NumberGeneratorService, _filtersInfo, _effectParameterFactory);

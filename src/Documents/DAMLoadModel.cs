@@ -291,10 +291,10 @@ namespace Sydalin.DAM.Core.Documents
 				var deserializer = new DAMDeserializeSpecific(_imageLoader, model);
 
 				var layersManager = IOContainer.Instance.Resolve<ILayersManager>();
-				var settingsProvideToolSettingser = IOContainer.Instance.Resolve<Common.Core.Services.IBrushService>();
+				var brushService = IOContainer.Instance.Resolve<Common.Core.Services.IBrushService>();
 
 				var historyResult = await new GetHistoryStepsModel(_container.DBManager, _container.RenderManager,
-					layersManager, settingsProvideToolSettingser, _container.UIController, _debugSettingsProvider)
+					layersManager, brushService, _container.UIController, _debugSettingsProvider)
 					.LoadHistory(document, deserializer, model, cancellationToken).ConfigureAwait(false);
 
 				// An explicit false is reported here; the caller then skips making the document

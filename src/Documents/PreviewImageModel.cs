@@ -209,10 +209,10 @@ namespace Sydalin.DAM.Core.Documents
             }
 
             // Every preview update ends with the edit view shown.
-            RaiseNavigateToMove();
+            RaiseNavigateToEdit();
         }
 
-        private void RaiseNavigateToMove()
+        private void RaiseNavigateToEdit()
         {
             if (!NavigationManager.Instance.IsCurrentModule(NavigationToViewEnum.Edit))
             {

@@ -213,14 +213,14 @@ namespace Sydalin.DAM.Core.Logics
             if (movedFiles.HasItems())
             {
                 var movedFilesByDirectory = movedFiles.GroupBy(x => x.Directory.FullName).OrderBy(x => x.Key);
-                foreach (IGrouping<string, System.IO.FileInfo> add in movedFilesByDirectory)
+                foreach (IGrouping<string, System.IO.FileInfo> pathsInDir in movedFilesByDirectory)
                 {
-                    var directory = new System.IO.DirectoryInfo(add.Key);
+                    var directory = new System.IO.DirectoryInfo(pathsInDir.Key);
                     string dirPath = directory.FullName;
 
                     FolderNodeModel destFolder = SearchModelHelper.FindFolderModel(rootFolder, dirPath);
                     var images = new List<IDAMImageModel>();
-                    foreach (System.IO.FileInfo filePath in add)
+                    foreach (System.IO.FileInfo filePath in pathsInDir)
                     {
                         if (_storage.ImageCache.TryGetImageByFileInfo(filePath, out IDAMImageModel model))
                         {

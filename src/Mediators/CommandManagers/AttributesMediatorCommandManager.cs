@@ -64,10 +64,7 @@ namespace Sydalin.DAM.Core.Mediators.CommandManagers
             mediatorContainer.AttributesCommands.SetRatingWithoutSelection.ActionExecute = SetRatingWithoutSelectionCommandExecute;
             mediatorContainer.AttributesCommands.SetRatingWithoutSelection.FunctionCanExecute = SetRatingCommandCanExecute;
 
-            // The parameterised overload named SetColorCommandCanExecute is the one that sets the
-            // colour. The parameterless overload is the real can-execute check, and overload
-            // resolution picks between them by delegate type.
-            mediatorContainer.AttributesCommands.SetColor.ActionExecute = SetColorCommandCanExecute;
+            mediatorContainer.AttributesCommands.SetColor.ActionExecute = SetColorCommandExecute;
             mediatorContainer.AttributesCommands.SetColor.FunctionCanExecute = SetColorCommandCanExecute;
 
             mediatorContainer.AttributesCommands.RejectOrSubtractCommand.ActionExecute = RejectOrSubtractCommandExecute;
@@ -207,7 +204,7 @@ namespace Sydalin.DAM.Core.Mediators.CommandManagers
                 _attributesManager.SyncFlagAttributes(parameterTuple.Value.image, parameterTuple.Value.flag);
         }
 
-        private void SetColorCommandCanExecute(ImageColorType? color)
+        private void SetColorCommandExecute(ImageColorType? color)
         {
             if (color != null)
                 _attributesManager.SyncColorAttributes(color.Value);

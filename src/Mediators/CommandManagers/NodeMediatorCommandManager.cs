@@ -268,9 +268,9 @@ namespace Sydalin.DAM.Core.Mediators.CommandManagers
             // Does nothing when no image is selected or when no folder is found for the image's
             // PathId.
             if (selectedImageModel != null && 
-                NodeManagerHelper.TryGetDirectory(selectedImageModel.PathId, _container.Storage, out FolderNodeModel dayModel))
+                NodeManagerHelper.TryGetDirectory(selectedImageModel.PathId, _container.Storage, out FolderNodeModel folderModel))
             {
-                _container.NodeManager.NodeNavigator.SetCurrentNode(dayModel, false);
+                _container.NodeManager.NodeNavigator.SetCurrentNode(folderModel, false);
             }
         }
 
