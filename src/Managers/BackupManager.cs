@@ -153,10 +153,10 @@ namespace Sydalin.DAM.Core.Managers
             {
                 var catalogDirectory = Path.GetDirectoryName(catalogFilePath);
                 var backupsDirectory = BackupHelper.GetBackupDirectoryPath(catalogDirectory);
-                var resourcesBackups = GetValidBackupModels(BackupHelper.GetFilesBackups(backupsDirectory, _pathProvider.SydalinBackupExtension));
+                var catalogBackups = GetValidBackupModels(BackupHelper.GetFilesBackups(backupsDirectory, _pathProvider.SydalinBackupExtension));
 
                 // The last entry from the backups list is treated as the newest catalog backup.
-                var lastBackup = resourcesBackups.LastOrDefault();
+                var lastBackup = catalogBackups.LastOrDefault();
 
                 if (lastBackup != null)
                 {
@@ -353,15 +353,15 @@ namespace Sydalin.DAM.Core.Managers
             return backups;
         }
 
-        private void CheckBackupsDirectory(string catalogFolder)
+        private void CheckBackupsDirectory(string backupFolderPath)
         {
-            if (!Directory.Exists(catalogFolder))
+            if (!Directory.Exists(backupFolderPath))
             {
-                Directory.CreateDirectory(catalogFolder);
+                Directory.CreateDirectory(backupFolderPath);
             }
 
             // Backups fail early here if the folder cannot be written.
-            FileOperationsHelper.CheckFolderIsWritable(catalogFolder, true);
+            FileOperationsHelper.CheckFolderIsWritable(backupFolderPath, true);
         }
 
         private static void CopyCatalogFile(string catalogFilePath, string backupFilePath)

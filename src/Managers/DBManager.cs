@@ -267,8 +267,8 @@ namespace Sydalin.DAM.Core.Managers
 
         public Task<DBPathWrapper> GetPathAsync(Int64 id)
         {
-            GetPathOperation path = new GetPathOperation(id);
-            return EnqueueAsync(path, SubPriorityEnum.BackgroundOperation);
+            GetPathOperation op = new GetPathOperation(id);
+            return EnqueueAsync(op, SubPriorityEnum.BackgroundOperation);
         }
 
         public List<DBPathWrapper> GetAllPaths()

@@ -48,9 +48,9 @@ namespace Sydalin.DAM.Core.Managers
         public MoveImageCommand CreateMoveImageCommand(IDAMImageModel image, FolderNodeModel destinationFolder)
         {
             // The image keeps its file name and only changes parent directory.
-            string oldParentDirectory = destinationFolder.Path;
+            string destinationDirectory = destinationFolder.Path;
             string locationPath = image.GetPath().PathToFile;
-            string newLocation = Path.Combine(oldParentDirectory, image.GetFileName());
+            string newLocation = Path.Combine(destinationDirectory, image.GetFileName());
             return new MoveImageCommand(_ignorePathsProvider, _taskManager, locationPath, newLocation);
         }
 

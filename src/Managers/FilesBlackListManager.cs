@@ -45,11 +45,11 @@ namespace Sydalin.DAM.Core.Managers
                 return;
             }
 
-            string catalog = Path.GetDirectoryName(filePath);
+            string directory = Path.GetDirectoryName(filePath);
             string fileName = Path.GetFileName(filePath);
 
             // Only files that currently exist on disk are recorded.
-            if (string.IsNullOrEmpty(catalog) || string.IsNullOrEmpty(fileName) || !File.Exists(filePath))
+            if (string.IsNullOrEmpty(directory) || string.IsNullOrEmpty(fileName) || !File.Exists(filePath))
             {
                 return;
             }
@@ -58,7 +58,7 @@ namespace Sydalin.DAM.Core.Managers
             {
                 // The lookup runs before the lock is taken. The write lock only guards the HashSet
                 // mutation and the dirty flag.
-                if (_files.TryGetValue(catalog, out var fileNames))
+                if (_files.TryGetValue(directory, out var fileNames))
                 {
                     _lock.EnterWriteLock();
                     fileNames.Add(fileName);
@@ -69,7 +69,7 @@ namespace Sydalin.DAM.Core.Managers
                     _lock.EnterWriteLock();
                     // GetOrAdd under the write lock reuses a set that another thread added for the
                     // same directory, so the file name is kept either way.
-                    _files.GetOrAdd(catalog, _ => new HashSet<string>(StringComparer.OrdinalIgnoreCase)).Add(fileName);
+                    _files.GetOrAdd(directory, _ => new HashSet<string>(StringComparer.OrdinalIgnoreCase)).Add(fileName);
                     _isChangesPresent = true;
                 }
             }
@@ -96,20 +96,20 @@ namespace Sydalin.DAM.Core.Managers
                 return true;
             }
 
-            string catalog = Path.GetDirectoryName(filePath);
-            if (string.IsNullOrEmpty(catalog))
+            string directory = Path.GetDirectoryName(filePath);
+            if (string.IsNullOrEmpty(directory))
             {
                 return true;
             }
 
-            string pathName = Path.GetFileName(filePath);
+            string fileName = Path.GetFileName(filePath);
 
             try
             {
                 _lock.EnterReadLock();
                 // Dictionary keys are compared case-sensitively, while file names inside a set are
                 // not.
-                return _files.ContainsKey(catalog) && _files[catalog].Contains(pathName);
+                return _files.ContainsKey(directory) && _files[directory].Contains(fileName);
             }
             catch (Exception)
             {

@@ -25,7 +25,7 @@ namespace Sydalin.DAM.Core.Managers
         private readonly ImportingQueueModel _importingQueueModel;
         private readonly MetadataModel _exivUpdateModel;
         private readonly IImagesManager _imagesManager;
-        private CancellationTokenSource _cancellationToken;
+        private CancellationTokenSource _cancellationTokenSource;
 
         public bool IsFoldersImporting => _imagesManager.IsFoldersImporting;
 
@@ -36,7 +36,7 @@ namespace Sydalin.DAM.Core.Managers
             // dependency.
             _exivUpdateModel = new MetadataModel(dbManager, imagesManager, exifLoader, mediatorContainer);
             _importingQueueModel = new ImportingQueueModel(imagesManager, _exivUpdateModel);
-            _cancellationToken = new CancellationTokenSource();
+            _cancellationTokenSource = new CancellationTokenSource();
             // Forwards the queue's own finish notification, so subscribers never need to reach the
             // queue directly.
             _importingQueueModel.ImportFinished += RaiseImportFinished;
@@ -59,12 +59,12 @@ namespace Sydalin.DAM.Core.Managers
                                     {
                                         // The source is read on every pass, so a StopUpdate call
                                         // during the loop stops further chunks from being queued.
-                                        if (_cancellationToken.IsCancellationRequested)
+                                        if (_cancellationTokenSource.IsCancellationRequested)
                                         {
                                             return;
                                         }
 
-                                        var model = new UpdateImageMetadataModel(chunk.ToList(), _exivUpdateModel, SubPriorityEnum.Low, _cancellationToken.Token, catalogNodeModel);
+                                        var model = new UpdateImageMetadataModel(chunk.ToList(), _exivUpdateModel, SubPriorityEnum.Low, _cancellationTokenSource.Token, catalogNodeModel);
                                         _importingQueueModel.EnqueueUpdateMetadataLow(model);
                                     }
                                 }
@@ -85,7 +85,7 @@ namespace Sydalin.DAM.Core.Managers
 
         public void StopUpdate()
         {
-            _cancellationToken?.Cancel();
+            _cancellationTokenSource?.Cancel();
             _importingQueueModel.Stop();
         }
 
@@ -93,8 +93,8 @@ namespace Sydalin.DAM.Core.Managers
         {
             // The old source is cancelled before it is replaced, so work queued under it sees
             // cancellation and does not keep running alongside the new batch.
-            _cancellationToken?.Cancel();
-            _cancellationToken = new CancellationTokenSource();
+            _cancellationTokenSource?.Cancel();
+            _cancellationTokenSource = new CancellationTokenSource();
             _importingQueueModel.Restart();
         }
 
@@ -108,7 +108,7 @@ namespace Sydalin.DAM.Core.Managers
             // VideoAttributesManager.
             if (!imageModel.IsVideo 
              && _exivUpdateModel.GetIsShortMetadataUpdateNeeded(imageModel)
-             && !_cancellationToken.IsCancellationRequested)
+             && !_cancellationTokenSource.IsCancellationRequested)
             {
                 // Uses the caller's token rather than the manager's own, so only the caller can
                 // cancel this single-image request.
@@ -130,7 +130,7 @@ namespace Sydalin.DAM.Core.Managers
             {
                 foreach (IEnumerable<IDAMImageModel> chunk in imageModels.ChunkBy(100))
                 {
-                    if (_cancellationToken.IsCancellationRequested)
+                    if (_cancellationTokenSource.IsCancellationRequested)
                     {
                         return;
                     }
@@ -143,7 +143,7 @@ namespace Sydalin.DAM.Core.Managers
 
         public void UpdateImageMetadataIfNeeded(IDAMImageModel imageModel)
         {
-            if (imageModel == null || _cancellationToken.IsCancellationRequested)
+            if (imageModel == null || _cancellationTokenSource.IsCancellationRequested)
             {
                 return;
             }

@@ -643,8 +643,8 @@ namespace Sydalin.DAM.Core.Managers
         /// <inheritdoc/>
         public void RemoveFolderFromCatalogWithDialog(FolderNodeModel folderModel)
         {
-            var deleteOriginalFile = new DeleteRootFolderDialog();
-            if (deleteOriginalFile.ConfirmDeleteFolder())
+            var deleteRootFolderDialog = new DeleteRootFolderDialog();
+            if (deleteRootFolderDialog.ConfirmDeleteFolder())
             {
                 RemoveFolderFromCatalogImmediately(folderModel);
             }

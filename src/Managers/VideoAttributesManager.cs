@@ -14,9 +14,9 @@ namespace Sydalin.DAM.Core.Managers
         private readonly IVideoFilesHelper _videoHelper;
 
         [InjectionConstructor]
-        public VideoAttributesManager(IVideoFilesHelper videoPreviewLoader)
+        public VideoAttributesManager(IVideoFilesHelper videoHelper)
         {
-            _videoHelper = videoPreviewLoader;
+            _videoHelper = videoHelper;
         }
 
         public void UpdateVideosMetadata(IEnumerable<IDAMImageModel> videos)

@@ -111,11 +111,11 @@ namespace Sydalin.DAM.Core.Managers.Fake
         /// Creates the folder if it is missing, and prunes old backups only when a new one is due.
         /// It throws from the writability check if the folder cannot be written.
         /// </summary>
-        private void CheckBackupsDirectory(string catalogFolder, out bool shouldBackupNow)
+        private void CheckBackupsDirectory(string backupFolderPath, out bool shouldBackupNow)
         {
-            if (Directory.Exists(catalogFolder))
+            if (Directory.Exists(backupFolderPath))
             {
-                var backups = BackupHelper.GetFilesBackups(catalogFolder, string.Empty);
+                var backups = BackupHelper.GetFilesBackups(backupFolderPath, string.Empty);
 
                 // Only the last entry is checked, on the assumption that it is the newest. An
                 // empty folder yields null, so a backup is due.
@@ -136,10 +136,10 @@ namespace Sydalin.DAM.Core.Managers.Fake
             }
             else
             {
-                Directory.CreateDirectory(catalogFolder);
+                Directory.CreateDirectory(backupFolderPath);
             }
 
-            FileOperationsHelper.CheckFolderIsWritable(catalogFolder, true);
+            FileOperationsHelper.CheckFolderIsWritable(backupFolderPath, true);
             shouldBackupNow = true;
         }
 
