@@ -101,8 +101,7 @@ namespace Sydalin.DAM.Core
                 }
             }
 
-            var result = new OpenCatalogResult(catalogOpened, openedCatalogPath);
-            return result;
+            return new OpenCatalogResult(catalogOpened, openedCatalogPath);
         }
 
         public bool GetIsSecondaryDBEmpty()
@@ -537,8 +536,7 @@ namespace Sydalin.DAM.Core
         public DBResourceWrapper GetResourceByPath(string path)
         {
             var osPath = new OSPath(path);
-            var res = _dbReactorWrapper.GetResourceByPath(osPath);
-            return res;
+            return _dbReactorWrapper.GetResourceByPath(osPath);
         }
 
         public bool BindStateWithResourcesFromBaseStateID(IDBImageStateWrapper state, long baseStateId)

@@ -425,8 +425,7 @@ namespace Sydalin.DAM.Core.Managers
             // This operation's result is itself a Task<Boolean>. The first await gets that inner
             // task from the worker, and the second await waits for it to finish.
             Task<Boolean> innerResult = await EnqueueAsync(op, SubPriorityEnum.BackgroundOperation).ConfigureAwait(false);
-            Boolean result = await innerResult.ConfigureAwait(false);
-            return result;
+            return await innerResult.ConfigureAwait(false);
         }
 
         public void FetchImageAttributes(IDBImageWrapper dbImage)

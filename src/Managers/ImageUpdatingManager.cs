@@ -135,8 +135,7 @@ namespace Sydalin.DAM.Core.Managers
                         return;
                     }
 
-                    var list = chunk.ToList();
-                    _exivUpdateModel.FillImagesMetadata(list);
+                    _exivUpdateModel.FillImagesMetadata(chunk.ToList());
                 }
             }
         }

@@ -132,7 +132,7 @@ namespace Sydalin.DAM.Core.Managers
             var imagesToLocate = new List<IDAMImageModel>();
             // The folder is reused if the catalog already holds it. Otherwise it is imported
             // first, so LocateImages always gets a folder node.
-            var existingRefFolder = SearchModelHelper.GetExistingRefFolder((FolderNodeModel)_storage.RootFolder, directoryInfo) ??
+            var existingRefFolder = SearchModelHelper.GetExistingRefFolder(_storage.RootFolder, directoryInfo) ??
                                     await CreateNewFolder(directoryInfo, progressInfo).ConfigureAwait(false);
             // The rename is applied before locating, so a match found under a different name takes
             // that file's name.
@@ -243,7 +243,7 @@ namespace Sydalin.DAM.Core.Managers
                                       .Select(CreateImportImageData)
                                       .ToList();
 
-            var folderList = new AddFolderParameters(directoryInfo.FullName, (FolderNodeModel)_storage.RootFolder, assets, true, false, false, true)
+            var folderList = new AddFolderParameters(directoryInfo.FullName, _storage.RootFolder, assets, true, false, false, true)
                             .ToSingleItemList();
 
             var progressReporter = new ImportProgressReporter(progressInfo);

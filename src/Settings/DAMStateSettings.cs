@@ -206,7 +206,7 @@ namespace Sydalin.DAM.Core.Settings
 
                     // If the result is not a DAMStateSettings, the cast yields null and the copy
                     // throws. That exception is caught below and the method returns false.
-                    Load((IDAMStateSettings)(data as DAMStateSettings));
+                    Load(data as DAMStateSettings);
 
                     return true;
                 }

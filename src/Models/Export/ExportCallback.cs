@@ -62,7 +62,7 @@ namespace Sydalin.DAM.Core.Models.Export
 			{
 				string directoryPath = Path.GetDirectoryName(exportedFilePath);
 				// Files exported outside any cataloged folder are not imported.
-				FolderNodeModel folderModel = SearchModelHelper.GetExistingRefFolder((FolderNodeModel)_storage.RootFolder, directoryPath);
+				FolderNodeModel folderModel = SearchModelHelper.GetExistingRefFolder(_storage.RootFolder, directoryPath);
 				if (folderModel != null)
 				{
 					// The files of one export are one import: the first file added starts it, the others join it.

@@ -50,7 +50,7 @@ namespace Sydalin.DAM.Core.Models.Nodes
         public CatalogNodeModel GetMonthNodeModel(DateTime dateTime)
         {
             var yearNodeModels = Children.Where(x => x.Id == dateTime.Year);
-            return GetMonthNodeModels((int)dateTime.Month, yearNodeModels).FirstOrDefault();
+            return GetMonthNodeModels(dateTime.Month, yearNodeModels).FirstOrDefault();
         }
 
         /// <summary>

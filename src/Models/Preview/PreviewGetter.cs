@@ -539,8 +539,7 @@ namespace Sydalin.DAM.Core.Models.Preview
         /// </summary>
         private BitmapCacheOption GetBitmapCacheOptionBySize(PreviewSizeEnum previewSize)
         {
-            var bitmapCacheOption = BitmapCacheOption.OnLoad;
-            return bitmapCacheOption;
+            return BitmapCacheOption.OnLoad;
         }
         #endregion
     }

@@ -28,7 +28,7 @@ namespace Sydalin.DAM.Core.Models.Import.Helpers
             // Requires free space to exceed the total plus the 1 MB reserve; for example 10 MB
             // free and a 9.5 MB import fails because only 0.5 MB would remain. The first test
             // prevents the unsigned subtraction from wrapping.
-            var result = freeSpace > (ulong) totalFilesSize && (ulong) (freeSpace - (ulong) totalFilesSize) > MinimumFreeBytesAllowed;
+            var result = freeSpace > (ulong) totalFilesSize && (freeSpace - (ulong) totalFilesSize) > MinimumFreeBytesAllowed;
 
             if (!result)
             {
