@@ -228,7 +228,7 @@ namespace Sydalin.DAM.Core.Models
             }
         }
 
-        #region DAM-4076 Workspace (Edit button in DAM)
+        #region Workspace (Edit button in DAM)
 
         /// <summary>
         /// Opening is allowed only outside the viewer, edit and develop modules, with search hidden
@@ -238,7 +238,7 @@ namespace Sydalin.DAM.Core.Models
         {
             bool result = true;
 
-            // Check that current module isn't 'Image viewer' (DAM-3142), 'Edit' or 'Develop'
+            // Check that current module isn't 'Image viewer', 'Edit' or 'Develop'
             var currentLightroomModule = Common.Infrastructure.Logics.NavigationManager.Instance.GetCurrentModule();
             if (currentLightroomModule == NavigationToViewEnum.ImageViewer || currentLightroomModule == NavigationToViewEnum.Edit ||
                 currentLightroomModule == NavigationToViewEnum.Edit_Plugin || currentLightroomModule == NavigationToViewEnum.Develop_Worksapce ||

@@ -81,9 +81,9 @@ namespace Sydalin.DAM.Core.Models.Export
 			_fileSystemManager.UnlockPaths(_lockedPaths);
 		}
 
-		private void LockPathsForFolderWatcher(string exportFolderPath)
+		private void LockPathsForFolderWatcher(string filePath)
 		{
-			_lockedPaths = GetExportingImages(exportFolderPath);
+			_lockedPaths = GetExportingImages(filePath);
 			_fileSystemManager.LockPaths(_lockedPaths);
 		}
 		

@@ -269,14 +269,14 @@ namespace Sydalin.DAM.Core.Models.Export
 
             if (isNeedToAddCurrentDocument)
             {
-                var imageOption = _container.Storage.SelectedModel.GetFileName();
+                var selectedImageModelFilename = _container.Storage.SelectedModel.GetFileName();
                 result = new DAMExportInformationProvider(
                     currentDocument,
                     _imageReader,
                     _pathsProvider,
                     _layersManager,
                     _eventAggregator,
-                    imageOption);
+                    selectedImageModelFilename);
             }
 
             return result;

@@ -19,7 +19,7 @@ namespace Sydalin.DAM.Core.Models.Metadata
     public class MetadataModel
     {
         /// <summary>
-        /// Not used by the shown code.
+        /// Not read anywhere.
         /// </summary>
         public const int CountItemsByIteration = 100;
         private readonly IDBManager _dbManager;

@@ -42,10 +42,10 @@ namespace Sydalin.DAM.Core.Models.Nodes
         {
             // Works on a safe copy of Children; if no shortcut matches, null is passed to
             // RemoveChild, and the event fires only if RemoveChild succeeds.
-            var originalModel = Children.GetSafeCopy().OfType<UserShortcutNodeModel>().FirstOrDefault(x => x.OriginalModel == model);
-            if (RemoveChild(originalModel))
+            var shortcut = Children.GetSafeCopy().OfType<UserShortcutNodeModel>().FirstOrDefault(x => x.OriginalModel == model);
+            if (RemoveChild(shortcut))
             {
-                ShortcutRemoved?.Invoke(originalModel);
+                ShortcutRemoved?.Invoke(shortcut);
             }
         }
 

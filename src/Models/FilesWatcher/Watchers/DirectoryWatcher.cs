@@ -147,8 +147,8 @@ namespace Sydalin.DAM.Core.Models.FilesWatcher.Watchers
 			if (_ignorePathsProvider.IsPathAvailable(e.FullPath))
 			{
 				Log.Info("OnDelete " + Path.GetFileName(e.FullPath));
-				var fileChangedEvent = new FileDeletedEvent(e.FullPath, FileDeleted);
-				_context.EnqueueEvent(fileChangedEvent);
+				var fileDeletedEvent = new FileDeletedEvent(e.FullPath, FileDeleted);
+				_context.EnqueueEvent(fileDeletedEvent);
 			}
 		}
 
@@ -159,16 +159,16 @@ namespace Sydalin.DAM.Core.Models.FilesWatcher.Watchers
 			if (_ignorePathsProvider.IsPathAvailable(e.OldFullPath) && _ignorePathsProvider.IsPathAvailable(e.FullPath))
 			{
 				Log.Info("OnRenamed to " + Path.GetFileName(e.FullPath));
-				var fileChangedEvent = new FileRenamedEvent(e.OldFullPath, e.FullPath, FileRenamed);
-				_context.EnqueueEvent(fileChangedEvent);
+				var fileRenamedEvent = new FileRenamedEvent(e.OldFullPath, e.FullPath, FileRenamed);
+				_context.EnqueueEvent(fileRenamedEvent);
 			}
 		}
 
 		private void OnError(object sender, ErrorEventArgs e)
 		{
 			// Only the message is kept; the exception itself is not forwarded.
-			var fileChangedEvent = new ErrorOccurredEvent(e.GetException().Message, ErrorOccurred);
-			_context.EnqueueEvent(fileChangedEvent);
+			var errorOccurredEvent = new ErrorOccurredEvent(e.GetException().Message, ErrorOccurred);
+			_context.EnqueueEvent(errorOccurredEvent);
 		}
 	}
 }

@@ -40,14 +40,14 @@ namespace Sydalin.DAM.Core.Models.Import.Helpers
         private static void ShowNotEnoughSpaceOnDisk(string rootFullName, long totalFilesSize, long freeSpace, long totalDiskSize, string message)
         {
             var nl = System.Environment.NewLine;
-            var percentString = "There is not enough space on disc".Translate();
+            var caption = "There is not enough space on disc".Translate();
             // When the shortfall comes only from the reserve, totalFilesSize - freeSpace is zero
             // or negative.
             var text = string.Format("You need an additional {0}".Translate(), FileSizeHelper.ToString(totalFilesSize - freeSpace)) + " " + message;
             var discString = string.Format("Disc {0}".Translate(), rootFullName);
             var currentFreeSpace = string.Format("Space free: {0}".Translate(), FileSizeHelper.ToString(freeSpace));
             var totalSize = string.Format("Total size: {0}".Translate(), FileSizeHelper.ToString(totalDiskSize));
-            System.Windows.MessageBox.Show(text + nl + discString + nl + currentFreeSpace + nl + totalSize + nl, percentString, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
+            System.Windows.MessageBox.Show(text + nl + discString + nl + currentFreeSpace + nl + totalSize + nl, caption, System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Warning);
         }
     }
 }

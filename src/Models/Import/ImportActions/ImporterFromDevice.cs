@@ -33,7 +33,7 @@ namespace Sydalin.DAM.Core.Models.Import.ImportActions
         /// </summary>
         private List<string> _lockedPaths;
         /// <summary>
-        /// Set but never read in the shown code.
+        /// Set but never read.
         /// </summary>
         private bool _isImportDirectoryAdded;
         /// <summary>
@@ -146,11 +146,11 @@ namespace Sydalin.DAM.Core.Models.Import.ImportActions
             _fileSystemManager.UnlockPaths(_lockedPaths);
         }
 
-        private void LockPathsForFolderWatcher(string exportFolderPath)
+        private void LockPathsForFolderWatcher(string filePath)
         {
             // Each file path is locked as it starts arriving and is remembered for unlocking at
             // the end of the session.
-            var pathsForLock = new List<string> { exportFolderPath };
+            var pathsForLock = new List<string> { filePath };
 
             _lockedPaths.AddRange(pathsForLock);
 

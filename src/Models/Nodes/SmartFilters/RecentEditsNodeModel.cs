@@ -28,13 +28,13 @@ namespace Sydalin.DAM.Core.Models.Nodes.SmartFilters
             var wasEdited = imageModel.GetImageWasEdited();
             // Both conditions are required: the photo was edited at all, and its last edit falls
             // within the window.
-            return base.CanAddImage(imageModel) && wasEdited && ImageWasEdited30DaysAgo(imageModel);
+            return base.CanAddImage(imageModel) && wasEdited && ImageWasEditedWithin30Days(imageModel);
         }
         
         public override bool CanBeHidden => true;
         public override NodeTypeEnum NodeType => NodeTypeEnum.RecentEdits;
 
-        private bool ImageWasEdited30DaysAgo(IDAMImageModel imageModel)
+        private bool ImageWasEditedWithin30Days(IDAMImageModel imageModel)
         {
             var timeStamp = DateTimeHelper.GetUnixTimeSeconds(DateTime.Now);
             var editTimeStamp = imageModel.LastEditTimestamp;
