@@ -25,13 +25,13 @@ namespace Sydalin.DAM.Core.Collections
 
         private readonly object _cacheLock = new object();
         private readonly Timer _timer;
-        private readonly TimeSpan _taskExecutionTime;
+        private readonly TimeSpan _waitForFileTimeout;
         
         public event Action<ImagesCacheArgs> CacheOverflow;
 
         public ImagePathsCache()
         {
-            _taskExecutionTime = TimeSpan.FromSeconds(WaitForFileSeconds);
+            _waitForFileTimeout = TimeSpan.FromSeconds(WaitForFileSeconds);
             _timer = new Timer(CacheStoringIntervalMilliseconds);
             _timer.Elapsed += TimerOnElapsed;
         }
@@ -46,7 +46,7 @@ namespace Sydalin.DAM.Core.Collections
             // Every addition restarts the 500 ms countdown, so a steady stream of files keeps the
             // timer from firing.
             RefreshTimer();
-            await FileSystemHelper.WaitForFile(path, _taskExecutionTime).ConfigureAwait(false);
+            await FileSystemHelper.WaitForFile(path, _waitForFileTimeout).ConfigureAwait(false);
             // GetOrAdd may call the factory on its own thread too; the path is added again below,
             // which the set ignores.
             bool overflow;

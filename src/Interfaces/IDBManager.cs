@@ -139,7 +139,7 @@ namespace Sydalin.DAM.Core.Interfaces
         /// <summary>
         /// Creates another instance of image and saves image file in the destination folder
         /// </summary>
-        IDBImageWrapper CopyImage(IDAMImageModel dbImage, string destFilePath, FolderNodeModel destinationFolder);
+        IDBImageWrapper CopyImage(IDAMImageModel image, string destFilePath, FolderNodeModel destinationFolder);
 
         /// <summary>
         /// Creates a new collection

@@ -498,13 +498,13 @@ namespace Sydalin.DAM.Core.Managers
             EnqueueAsync(operation, SubPriorityEnum.BackgroundOperation);
         }
 
-        public IDBImageWrapper CopyImage(IDAMImageModel dbImage, String destFilePath, FolderNodeModel destinationFolder)
+        public IDBImageWrapper CopyImage(IDAMImageModel image, String destFilePath, FolderNodeModel destinationFolder)
         {
-            dbImage.VerifyNotNull(nameof(dbImage));
+            image.VerifyNotNull(nameof(image));
             destFilePath.VerifyNotNull(nameof(destFilePath));
             destinationFolder.VerifyNotNull(nameof(destinationFolder));
 
-            CopyImageOperation op = new CopyImageOperation(dbImage, destFilePath, destinationFolder);
+            CopyImageOperation op = new CopyImageOperation(image, destFilePath, destinationFolder);
             return EnqueueSync(op, SubPriorityEnum.BackgroundOperation);
         }
 

@@ -244,7 +244,7 @@ namespace Sydalin.DAM.Core.Managers
         {
         }
 
-        public IDBImageWrapper CopyImage(IDAMImageModel dbImage, string destFilePath, FolderNodeModel destinationFolder)
+        public IDBImageWrapper CopyImage(IDAMImageModel image, string destFilePath, FolderNodeModel destinationFolder)
         {
             return null;
         }
