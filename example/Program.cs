@@ -170,7 +170,7 @@ namespace Sydalin.DAM.Example
             container.RegisterInstance<IRuntimeInfoProvider>(new RuntimeInfoProvider(typeof(DAMContainer).Assembly.GetName().Version));
             container.RegisterSingleton<IEventMediatorContainer, EventMediatorContainer>();
             container.RegisterSingleton<ITaskManager, TaskManager>(new Unity.Injection.InjectionConstructor());
-            container.RegisterSingleton<IDispatcher, Dispatcher>();
+            container.RegisterSingleton<IDispatcher, CallingThreadDispatcher>();
             container.RegisterSingleton<IUIController, UIController>();
             container.RegisterSingleton<IRenderManager, RenderManager>();
             container.RegisterSingleton<IOperationManager, OperationManager>();

@@ -219,16 +219,16 @@ namespace DBCoreWinWrapper
         {
             return WritePreviews(() =>
             {
-                Previews.Previews.RemoveAll(x => x.PreviewId == previewId);
+                PreviewTables.Previews.RemoveAll(x => x.PreviewId == previewId);
                 var preview = new DBPreviewWrapper
                 {
-                    Id = ++Previews.LastId,
+                    Id = ++PreviewTables.LastId,
                     Path = fullPath.WinPath,
                     PreviewId = previewId,
                     FileSize = fileSize,
                     ModificationDate = modificationDate
                 };
-                Previews.Previews.Add(preview);
+                PreviewTables.Previews.Add(preview);
                 return Clone(preview);
             });
         }
@@ -240,7 +240,7 @@ namespace DBCoreWinWrapper
         {
             return WritePreviews(() =>
             {
-                var preview = Previews.Previews.FirstOrDefault(x => x.PreviewId == previewId);
+                var preview = PreviewTables.Previews.FirstOrDefault(x => x.PreviewId == previewId);
                 if (preview != null)
                 {
                     preview.ModificationDate = modificationDate;
@@ -255,17 +255,17 @@ namespace DBCoreWinWrapper
         /// </summary>
         public List<DBPreviewWrapper> GetOldestPreviews(int count)
         {
-            return Read(() => Previews.Previews.OrderBy(x => x.ModificationDate).Take(count).Select(Clone).ToList());
+            return Read(() => PreviewTables.Previews.OrderBy(x => x.ModificationDate).Take(count).Select(Clone).ToList());
         }
 
         public void RemovePreview(DBPreviewWrapper preview)
         {
-            WritePreviews(() => Previews.Previews.RemoveAll(x => x.Id == preview.Id));
+            WritePreviews(() => PreviewTables.Previews.RemoveAll(x => x.Id == preview.Id));
         }
 
         public long GetSumPreviewSize()
         {
-            return Read(() => Previews.Previews.Sum(x => x.FileSize));
+            return Read(() => PreviewTables.Previews.Sum(x => x.FileSize));
         }
 
         private DBImageStateWrapper AddStateRow(string guid, string name, string data, string hash, bool isOriginal, string cropInfo, long imageOrientation)

@@ -85,7 +85,7 @@ namespace DBCoreWinWrapper
         private string _previewPath;
         private bool _readOnly;
         private DBCatalogTables _tables;
-        private DBPreviewTables _previews;
+        private DBPreviewTables _previewTables;
 
         public DBReactorWrapper(int majorVersion)
         {
@@ -94,7 +94,7 @@ namespace DBCoreWinWrapper
 
         private DBCatalogTables Tables => _tables ?? throw new DBCoreException("No catalog is open.");
 
-        private DBPreviewTables Previews => _previews ?? throw new DBCoreException("No catalog is open.");
+        private DBPreviewTables PreviewTables => _previewTables ?? throw new DBCoreException("No catalog is open.");
 
         /// <summary>
         /// A missing or empty catalog file becomes a new empty catalog of the current version. A
@@ -108,12 +108,12 @@ namespace DBCoreWinWrapper
                 _previewPath = previewPath;
                 _readOnly = false;
                 _tables = null;
-                _previews = null;
+                _previewTables = null;
 
                 var catalogExists = !IsMissing(catalogPath);
                 var previewMissing = IsMissing(previewPath);
                 _tables = catalogExists ? Load<DBCatalogTables>(catalogPath) : new DBCatalogTables { Version = _majorVersion };
-                _previews = previewMissing ? new DBPreviewTables() : Load<DBPreviewTables>(previewPath);
+                _previewTables = previewMissing ? new DBPreviewTables() : Load<DBPreviewTables>(previewPath);
 
                 if (_tables.Version > _majorVersion)
                 {
@@ -180,7 +180,7 @@ namespace DBCoreWinWrapper
             lock (_sync)
             {
                 _tables = null;
-                _previews = null;
+                _previewTables = null;
             }
         }
 
@@ -215,7 +215,7 @@ namespace DBCoreWinWrapper
         /// </summary>
         public bool IsSecondaryDBEmpty()
         {
-            return Read(() => Previews.Previews.Count == 0);
+            return Read(() => PreviewTables.Previews.Count == 0);
         }
 
         private long NextId()
@@ -272,7 +272,7 @@ namespace DBCoreWinWrapper
         {
             if (!_readOnly && !string.IsNullOrEmpty(_previewPath))
             {
-                WriteJson(_previewPath, Previews);
+                WriteJson(_previewPath, PreviewTables);
             }
         }
 

@@ -25,7 +25,7 @@ namespace Prism.Events
     public class EventAggregator : IEventAggregator
     {
         private readonly Dictionary<Type, EventBase> _events = new Dictionary<Type, EventBase>();
-        private readonly SynchronizationContext _uiThread = SynchronizationContext.Current;
+        private readonly SynchronizationContext _uiContext = SynchronizationContext.Current;
 
         public static IEventAggregator Instance { get; } = new EventAggregator();
 
@@ -35,7 +35,7 @@ namespace Prism.Events
             {
                 if (!_events.TryGetValue(typeof(TEventType), out var existing))
                 {
-                    existing = new TEventType { UIThread = _uiThread };
+                    existing = new TEventType { UIContext = _uiContext };
                     _events.Add(typeof(TEventType), existing);
                 }
 
@@ -51,7 +51,7 @@ namespace Prism.Events
     {
         private readonly List<KeyValuePair<Action<object>, ThreadOption>> _subscribers = new List<KeyValuePair<Action<object>, ThreadOption>>();
 
-        internal SynchronizationContext UIThread { private get; set; }
+        internal SynchronizationContext UIContext { private get; set; }
 
         private protected void Add(Action<object> handler, ThreadOption threadOption)
         {
@@ -72,9 +72,9 @@ namespace Prism.Events
             foreach (var subscriber in subscribers)
             {
                 var handler = subscriber.Key;
-                if (subscriber.Value == ThreadOption.UIThread && UIThread != null)
+                if (subscriber.Value == ThreadOption.UIThread && UIContext != null)
                 {
-                    UIThread.Post(_ => handler(payload), null);
+                    UIContext.Post(_ => handler(payload), null);
                 }
                 else
                 {

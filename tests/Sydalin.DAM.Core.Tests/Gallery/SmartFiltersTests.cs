@@ -33,19 +33,19 @@ namespace Sydalin.DAM.Tests.Gallery
         [Fact]
         public async Task ALostImageMovesToLostEditsAndBackToAllPhotosWhenFound()
         {
-            var image = new List<IDAMImageModel> { _catalog.AddImage("a.jpg") };
+            var images = new List<IDAMImageModel> { _catalog.AddImage("a.jpg") };
             var storage = _catalog.Container.Resolve<DAMStorage>();
             await new SmartFilterNodeManager(storage, _catalog.Container.Resolve<IDBManager>(), _catalog.Container.Resolve<INodeManager>(),
-                _catalog.Images, _catalog.Container.Resolve<ISmartFilterNameConverter>()).InitSmartFiltersAsync(image);
+                _catalog.Images, _catalog.Container.Resolve<ISmartFilterNameConverter>()).InitSmartFiltersAsync(images);
             var allPhotos = storage.AllPhotosNodeModel;
             storage.SmartFilterCache.TryGetValue(SmartFilterNodeManager.GetDefaultSmartFilterId(DefaultSmartFiltersEnum.LostEdits), out var lostEdits);
-            Assert.Equal(image, allPhotos.GetAllVisibleNodeImages());
+            Assert.Equal(images, allPhotos.GetAllVisibleNodeImages());
 
-            _catalog.Images.SetImagesLostAttribute(image, true);
-            Assert.True(SpinWait.SpinUntil(() => lostEdits.Images.SequenceEqual(image) && !allPhotos.GetAllVisibleNodeImages().Any(), 30000));
+            _catalog.Images.SetImagesLostAttribute(images, true);
+            Assert.True(SpinWait.SpinUntil(() => lostEdits.Images.SequenceEqual(images) && !allPhotos.GetAllVisibleNodeImages().Any(), 30000));
 
-            _catalog.Images.SetImagesLostAttribute(image, false);
-            Assert.True(SpinWait.SpinUntil(() => !lostEdits.Images.Any() && allPhotos.GetAllVisibleNodeImages().SequenceEqual(image), 30000));
+            _catalog.Images.SetImagesLostAttribute(images, false);
+            Assert.True(SpinWait.SpinUntil(() => !lostEdits.Images.Any() && allPhotos.GetAllVisibleNodeImages().SequenceEqual(images), 30000));
         }
 
         [Fact]

@@ -50,7 +50,7 @@ namespace Common.Infrastructure.ApplicationEnvironment
     /// <summary>
     /// A host without a UI thread: the work runs at once on the calling thread.
     /// </summary>
-    public class Dispatcher : IDispatcher
+    public class CallingThreadDispatcher : IDispatcher
     {
         public void Invoke(Action action)
         {
