@@ -158,8 +158,9 @@ namespace Sydalin.DAM.Core.Models.Metadata
 
         private void ExecuteOperations()
         {
-            // All high-priority items are processed on every pass. Low priority gets at most one
-            // item per pass, and only while no folders are importing.
+            // Queued import actions all run first. Of the metadata models, all high-priority items
+            // are processed on every pass; low priority gets at most one item per pass, and only
+            // while no folders are importing.
             while (_queueImportImagesHighPriority.TryDequeue(out Action importHigh))
             {
                 importHigh?.Invoke();
