@@ -38,13 +38,11 @@ namespace Sydalin.DAM.Core.Managers.Nodes
                 RelativePath = volume.GetPathWithoutVolume(path),
                 Name = d.Name
             };
-            // Read before the ignore check, so an unreadable folder throws even when it is
-            // ignored.
-            DirectoryInfo[] subDirectories = d.GetDirectories();
             // An ignored folder is still returned, but as a leaf with no children or
-            // existing-folder ids.
+            // existing-folder ids, and is not listed, so an unreadable one does not throw.
             if (!_ignorePathsProvider.IsIgnoreListContainsPath(path))
             {
+                DirectoryInfo[] subDirectories = d.GetDirectories();
                 _ignorePathsProvider.ValidateDirectoryForSydalinCatalog(d);
 
                 if (includeSubdirectories)
