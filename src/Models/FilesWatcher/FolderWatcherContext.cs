@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Threading;
 using System.Threading.Tasks;
 using Common.Core.Interfaces;
+using Common.Infrastructure.Logics.Loggers;
 using Sydalin.DAM.Core.Models.FilesWatcher.FileEvents;
 
 namespace Sydalin.DAM.Core.Models.FilesWatcher
@@ -96,7 +97,15 @@ namespace Sydalin.DAM.Core.Models.FilesWatcher
         {
             while (_events.TryDequeue(out var fileEvent))
             {
-                fileEvent.RaiseEvent();
+                // A handler that throws is logged, so the sender goes on with the next event.
+                try
+                {
+                    fileEvent.RaiseEvent();
+                }
+                catch (Exception e)
+                {
+                    Log.Warning(e);
+                }
             }
         }
     }

@@ -63,6 +63,19 @@ namespace Sydalin.DAM.Tests.FileSystem
             Assert.Equal(new[] { "created last.jpg" }, _reports.ToArray());
         }
 
+        [Fact]
+        public void AHandlerThatThrowsDoesNotStopTheEventsAfterIt()
+        {
+            _watcher.FileCreated += path =>
+            {
+                if (path.EndsWith("bad.jpg")) throw new IOException("handler failed");
+            };
+            File.WriteAllText(Path.Combine(_folder, "bad.jpg"), "image");
+            WaitFor("created bad.jpg");
+            File.WriteAllText(Path.Combine(_folder, "next.jpg"), "image");
+            WaitFor("created next.jpg");
+        }
+
         /// <summary>
         /// A rename as a file manager does it: Mono's File.Move links and unlinks, which inotify
         /// reports as a new file and a deleted one.
