@@ -101,38 +101,45 @@ namespace Sydalin.DAM.Core.Models.Export
 
 			StartExport();
 
-			Analytics.Send(AnalyticsEventsEnum.DevicesImages, (
-				imagesCount: infoProviders.Count(),
-				ConnectionHash: _deviceModel.ConnectionHash
-			));
-
-			// Exactly one provider goes through the path that reuses the composer already open for
-			// the selected image; zero or many go through the loop that creates a composer per
-			// image.
-			if (infoProviders?.Count() == 1)
+			// The export is finished also when rendering or sending throws, so the next export is
+			// not dropped.
+			try
 			{
-				await HandleExport(infoProviders).FreeContext();
-			}
-			else
-			{
-				await HandleMultiExport(infoProviders).FreeContext();
-			}
+				Analytics.Send(AnalyticsEventsEnum.DevicesImages, (
+					imagesCount: infoProviders.Count(),
+					ConnectionHash: _deviceModel.ConnectionHash
+				));
 
-			// A cancel during rendering skips the transfer entirely, but the files that were
-			// already rendered are still deleted by FinishExport.
-			if (!_isCancel)
-			{
-				await SendImagesAsync(_exportsFiles).FreeContext();
-			}
+				// Exactly one provider goes through the path that reuses the composer already open for
+				// the selected image; zero or many go through the loop that creates a composer per
+				// image.
+				if (infoProviders?.Count() == 1)
+				{
+					await HandleExport(infoProviders).FreeContext();
+				}
+				else
+				{
+					await HandleMultiExport(infoProviders).FreeContext();
+				}
 
-			// Without a cancel, fewer confirmed files than rendered files means the transfer
-			// stopped early, for example 3 rendered and 2 sent.
-			if (!_isCancel && _filesSent.Count != _exportsFiles.Count)
-			{
-				ShowConnectionLostDialog();
-			}
+				// A cancel during rendering skips the transfer entirely, but the files that were
+				// already rendered are still deleted by FinishExport.
+				if (!_isCancel)
+				{
+					await SendImagesAsync(_exportsFiles).FreeContext();
+				}
 
-			FinishExport();
+				// Without a cancel, fewer confirmed files than rendered files means the transfer
+				// stopped early, for example 3 rendered and 2 sent.
+				if (!_isCancel && _filesSent.Count != _exportsFiles.Count)
+				{
+					ShowConnectionLostDialog();
+				}
+			}
+			finally
+			{
+				FinishExport();
+			}
 		}
 
 		private void ShowConnectionLostDialog()
